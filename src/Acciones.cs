@@ -6,7 +6,6 @@ using System.Data.Odbc;
 using System.IO;
 using PSIGContracts;
 using System.Threading;
-using DALDataObject;
 
 namespace DotNet
 {

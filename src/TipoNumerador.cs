@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using PSIGContracts;
 using UtilQuery;
 using ConnectionUtils;
-using PSIGConstants;
 using DALDataObject;
 
 namespace  DotNet
@@ -58,7 +57,6 @@ namespace  DotNet
                 bool _ValorLocalExiste = false;
                 bool localdepExiste = false;
                 short tipo_numeracion = -1;
-                odbcDR.InitializeLifetimeService();
                 if (odbcDR.Read())
                 {
                     try

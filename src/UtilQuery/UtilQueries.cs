@@ -1,0 +1,44 @@
+using System.Collections.Generic;
+
+namespace UtilQuery
+{
+    /// <summary>
+    /// Builds WHERE conditions with their values written into the SQL text.
+    /// </summary>
+    public class UtilQueries
+    {
+        /// <summary>
+        /// "alias.name = value" for each parameter given, joined with AND; "" for none. A text
+        /// parameter with no text is not a condition.
+        /// </summary>
+        public string ConcatParameterWithAnd(string pAlias, ParamValue pParam1, ParamValue pParam2 = null)
+        {
+            List<string> wCondiciones = new List<string>();
+            foreach (ParamValue wParam in new ParamValue[] { pParam1, pParam2 })
+            {
+                if (wParam != null && !(wParam.Tipo == typeof(string) && string.IsNullOrEmpty(wParam.StrValue)))
+                    wCondiciones.Add(pAlias + "." + wParam.Name + " = " + this.Literal(wParam));
+            }
+            return string.Join(" AND ", wCondiciones);
+        }
+
+        /// <summary>Joins the non-blank parts with AND.</summary>
+        public string ConcatStrWithAnd(params string[] pPartes)
+        {
+            List<string> wPartes = new List<string>();
+            foreach (string wParte in pPartes)
+            {
+                if (!string.IsNullOrWhiteSpace(wParte)) wPartes.Add(wParte);
+            }
+            return string.Join(" AND ", wPartes);
+        }
+
+        private string Literal(ParamValue pParam)
+        {
+            string wTexto = pParam.StrValue ?? string.Empty;
+            if (pParam.Tipo == typeof(string))
+                return "'" + wTexto.Replace("'", "''") + "'";
+            return wTexto;
+        }
+    }
+}
