@@ -4,7 +4,8 @@ using DALDataObject;
 namespace ConnectionUtils
 {
     /// <summary>
-    /// The caller's open ODBC connection to a company database, with the kind of database behind it.
+    /// The caller's open ODBC connection to a company database, with the kind of database behind it
+    /// and the system database of the sign-in and permission service.
     /// </summary>
     public class ConnectionClass
     {
@@ -20,5 +21,9 @@ namespace ConnectionUtils
 
         public OdbcConnection OdbcConn { get; set; }
         public TipoBD TipoBaseDatos { get; set; }
+
+        /// <summary>The system database that the sign-in and permission service answers from.</summary>
+        public string ConnectionStringSistemaSeven { get; set; }
+        public SevenDatos.SevenAuthEntities ContextoSevenSistema { get; set; }
     }
 }

@@ -8,7 +8,9 @@ namespace DotNet.Tests
 {
     /// <summary>
     /// A fresh company database made from db/schema.sql on the server that the test script started
-    /// (PGHOST, PGPORT), with an open connection to it. Each test class gets its own.
+    /// (PGHOST, PGPORT), with an open connection to it. Each test class gets its own. The tables of
+    /// the sign-in and permission stand-in (stubs/sistema.sql) are in it too: it is also the system
+    /// database.
     /// </summary>
     public class BaseDatos : IDisposable
     {
@@ -31,7 +33,10 @@ namespace DotNet.Tests
             OdbcConnection wConexion = new OdbcConnection(this.ConnectionString);
             wConexion.Open();
             new OdbcCommand(File.ReadAllText(Path.Combine(Raiz, "db", "schema.sql")), wConexion).ExecuteNonQuery();
+            new OdbcCommand(File.ReadAllText(Path.Combine(Raiz, "stubs", "sistema.sql")), wConexion).ExecuteNonQuery();
             this.Conexion = new ConnectionClass(wConexion, TipoBD.PostgreSQL);
+            this.Conexion.ConnectionStringSistemaSeven = this.ConnectionString;
+            this.Conexion.ContextoSevenSistema = new SevenDatos.SevenAuthEntities(this.ConnectionString);
         }
 
         public static string Cadena(string pBase)
