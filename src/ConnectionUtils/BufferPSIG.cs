@@ -1,0 +1,67 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Utils;
+
+namespace ConnectionUtils
+{
+    /// <summary>
+    /// The process cache of parameter rows that the business classes read again and again, kept
+    /// per company (the company's name in its connection string) until the company's buffer is
+    /// cleared. One cache for local calls and one for the others.
+    /// </summary>
+    public class BufferPSIG
+    {
+        private static readonly Dictionary<bool, BufferPSIG> Instancias = new Dictionary<bool, BufferPSIG>();
+
+        private readonly Dictionary<string, object> mDatos = new Dictionary<string, object>();
+
+        public static BufferPSIG Instance(bool pEsLocal, bool pCrear = true)
+        {
+            lock (Instancias)
+            {
+                if (!Instancias.ContainsKey(pEsLocal)) Instancias[pEsLocal] = new BufferPSIG();
+                return Instancias[pEsLocal];
+            }
+        }
+
+        /// <summary>Forgets every row kept for the company.</summary>
+        public void BorrarBuffer(string pEmpresa)
+        {
+            lock (this.mDatos)
+            {
+                foreach (string wClave in new List<string>(this.mDatos.Keys))
+                {
+                    if (wClave.StartsWith(pEmpresa + "|")) this.mDatos.Remove(wClave);
+                }
+            }
+        }
+
+        /// <summary>How many rows are kept, for every company.</summary>
+        public long GetBufferSize()
+        {
+            long wFilas = 0;
+            lock (this.mDatos)
+            {
+                foreach (object wDato in this.mDatos.Values) wFilas += wDato is ICollection ? ((ICollection)wDato).Count : 1;
+            }
+            return wFilas;
+        }
+
+        /// <summary>The company's kept value under the key, read with pLeer the first time.</summary>
+        private T Obtener<T>(ConnectionClass pConnectionClass, string pEmpresa, string pClave, Func<T> pLeer)
+        {
+            string wClave = Util.GetDNSFromConnectionString(pConnectionClass.OdbcConn.ConnectionString, pConnectionClass.TipoBaseDatos, pEmpresa) + "|" + pClave;
+            lock (this.mDatos)
+            {
+                object wDato;
+                if (!this.mDatos.TryGetValue(wClave, out wDato))
+                {
+                    wDato = pLeer();
+                    this.mDatos[wClave] = wDato;
+                }
+                return (T)wDato;
+            }
+        }
+    }
+}
