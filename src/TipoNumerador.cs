@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using PSIGContracts;
 using UtilQuery;
 using ConnectionUtils;
+using PSIGConstants;
 using DALDataObject;
 
 namespace  DotNet
