@@ -44,3 +44,49 @@ CREATE TABLE accipars (
     tipo        char(1),
     valor       varchar(255)
 );
+
+-- StockFisico.cs, StockValorado.cs: stock parameters, states, lots, the monthly closed stock (each
+-- month's movement, mes = the month's first day) and the day movements, per state, balance type
+-- (0 = the state's own stock), article, deposit and lot, in units and valued in MN, ME and TR.
+CREATE TABLE parstk (
+    fulcpstk    date
+);
+
+CREATE TABLE parstk_est (
+    estado        varchar(10),
+    abiertodep    char(1),
+    abiertodepval char(1)
+);
+
+CREATE TABLE partidas (
+    articulo    varchar(20),
+    partida     varchar(20),
+    descripcion varchar(60),
+    vencimiento date
+);
+
+CREATE TABLE stock_mes (
+    estado      varchar(10),
+    tiposaldo   smallint DEFAULT 0,
+    articulo    varchar(20),
+    deposito    varchar(10),
+    partida     varchar(20) DEFAULT '',
+    mes         date,
+    cantidad    numeric(14,3),
+    importemn   numeric(14,2) DEFAULT 0,
+    importeme   numeric(14,2) DEFAULT 0,
+    importetr   numeric(14,2) DEFAULT 0
+);
+
+CREATE TABLE stock_mov (
+    estado      varchar(10),
+    tiposaldo   smallint DEFAULT 0,
+    articulo    varchar(20),
+    deposito    varchar(10),
+    partida     varchar(20) DEFAULT '',
+    fecha       date,
+    cantidad    numeric(14,3),
+    importemn   numeric(14,2) DEFAULT 0,
+    importeme   numeric(14,2) DEFAULT 0,
+    importetr   numeric(14,2) DEFAULT 0
+);

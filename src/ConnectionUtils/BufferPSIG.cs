@@ -1,6 +1,8 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using DALDataObject;
+using DBClases;
 using Utils;
 
 namespace ConnectionUtils
@@ -62,6 +64,12 @@ namespace ConnectionUtils
                 }
                 return (T)wDato;
             }
+        }
+
+        /// <summary>The company's stock parameters row (parstk).</summary>
+        public List<DBParstk> GetParStk(ConnectionClass pConnectionClass)
+        {
+            return this.Obtener(pConnectionClass, string.Empty, "parstk", () => UtilDAL.Leer<DBParstk>(pConnectionClass, "SELECT fulcpstk FROM parstk"));
         }
     }
 }

@@ -1,6 +1,8 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
+using PSIGContracts;
 
 namespace Utils
 {
@@ -24,6 +26,24 @@ namespace Utils
                 if (!string.IsNullOrWhiteSpace(wParte)) wLista.Add(wParte.Trim());
             }
             return wLista;
+        }
+
+        /// <summary>The deposits named in a signed deposit formula such as "D1+D2-D3", signs left out.</summary>
+        public static List<ListaDepositos> CrearListaDepositos(string pDepositos)
+        {
+            List<ListaDepositos> wLista = new List<ListaDepositos>();
+            foreach (TerminoClass wTermino in TerminosDeFormula.GetTerminos(pDepositos))
+                wLista.Add(new ListaDepositos { Deposito = wTermino.Termino });
+            return wLista;
+        }
+
+        /// <summary>Each term of a signed formula with its sign as "+" or "-".</summary>
+        public static Hashtable EvaluarFuncion(string pFormula)
+        {
+            Hashtable wTerminos = new Hashtable();
+            foreach (TerminoClass wTermino in TerminosDeFormula.GetTerminos(pFormula))
+                wTerminos[wTermino.Termino] = wTermino.Signo > 0 ? "+" : "-";
+            return wTerminos;
         }
     }
 }
