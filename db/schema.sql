@@ -44,3 +44,22 @@ CREATE TABLE accipars (
     tipo        char(1),
     valor       varchar(255)
 );
+
+-- DatosSistema.cs, Paginacion.cs, Boletas.cs
+-- Stock deposits (paged as the entity depositos).
+CREATE TABLE parstk_dep (
+    codigo      varchar(10) PRIMARY KEY,
+    nombre      varchar(60)
+);
+
+-- Service tickets: customer, technician, date, minutes worked, billing type, contract, billed S/N.
+CREATE TABLE boletas (
+    boleta      integer PRIMARY KEY,
+    cliente     varchar(20),
+    tecnico     varchar(20),
+    fecha       date,
+    minutos     integer,
+    facturacion varchar(10),
+    contrato    varchar(20),
+    facturada   char(1) DEFAULT 'N'
+);

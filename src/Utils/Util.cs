@@ -74,5 +74,24 @@ namespace Utils
         {
             Trace.TraceError(pEx.ToString());
         }
+
+        /// <summary>
+        /// The data sources that unixODBC defines: the section names of the system odbc.ini
+        /// (in ODBCSYSINI, else /etc) for the local machine, else of the user's (ODBCINI, else ~/.odbc.ini).
+        /// </summary>
+        public List<string> ODBCDataSources(bool pLocalMachine)
+        {
+            string wArchivo = pLocalMachine
+                ? Path.Combine(Environment.GetEnvironmentVariable("ODBCSYSINI") ?? "/etc", "odbc.ini")
+                : Environment.GetEnvironmentVariable("ODBCINI") ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".odbc.ini");
+            List<string> wFuentes = new List<string>();
+            if (!File.Exists(wArchivo)) return wFuentes;
+            foreach (string wLinea in File.ReadAllLines(wArchivo))
+            {
+                string wTexto = wLinea.Trim();
+                if (wTexto.StartsWith("[") && wTexto.EndsWith("]")) wFuentes.Add(wTexto.Substring(1, wTexto.Length - 2).Trim());
+            }
+            return wFuentes;
+        }
     }
 }
