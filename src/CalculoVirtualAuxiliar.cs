@@ -8,6 +8,7 @@ using PSIGContracts;
 using DBClases;
 using Utils;
 using UtilesGenerales;
+using Units = UtilesGenerales.Units;
 
 namespace DotNet
 {

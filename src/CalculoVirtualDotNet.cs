@@ -4,12 +4,9 @@ using System.Collections;
 using System.Data.Odbc;
 using System.Collections.Generic;
 
-using PSIGLib;
 using DBClases;
 using DALDataObject;
-using dtoDefs;
 using Utils;
-using DBGlobalLib;
 using DALDataObjectEspecificos;
 using ConnectionUtils;
 

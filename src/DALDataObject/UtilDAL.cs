@@ -41,5 +41,11 @@ namespace DALDataObject
             List<T> wFilas = Leer<T>(pConnectionClass, pSql, pValores);
             return wFilas.Count > 0 ? wFilas[0] : null;
         }
+
+        /// <summary>A stored S/N flag as a bool: true only for "S" (any case, blanks ignored).</summary>
+        public bool FromStringToBool(string pValor)
+        {
+            return pValor != null && pValor.Trim().ToUpperInvariant() == "S";
+        }
     }
 }

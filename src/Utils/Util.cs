@@ -74,5 +74,14 @@ namespace Utils
         {
             Trace.TraceError(pEx.ToString());
         }
+
+        /// <summary>
+        /// The kind of extra line data ("más datos de línea") that the document's lines carry: the
+        /// one its header names, blank when it names none.
+        /// </summary>
+        public static string GetTipomdlin(string pTipomdlin, TipoBD pTipoBD, string pServidor, Dictionary<string, object> pOrigenRutina, string pTipoDoc)
+        {
+            return pTipomdlin == null ? string.Empty : pTipomdlin.Trim();
+        }
     }
 }
