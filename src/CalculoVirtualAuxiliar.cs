@@ -575,13 +575,9 @@ namespace DotNet
             pLinea.TDesLinCIV = pLinea.DesLinCIV + pLinea.DesGloCIV;
             pLinea.NetoSIV = this.Redondeo((pLinea.BrutoRSIV - pLinea.TDesLinSIV), lMonedaAredondear);
 
-            // The shared net flag is cleared here only for ImpuNuevo invoices. Otherwise its value
-            // carries over from the previous line or the previous call, and the first deduction
-            // below then divides the existing NetoSIV.
-            if (fact.ImpuNuevo)
-            {
-                Units.CARGO_NETO = 0;
-            }
+            // The shared net flag is cleared at the start of each line, so the first deduction
+            // below starts again from BrutoCIV.
+            Units.CARGO_NETO = 0;
 
             //CALCULO NETO //DESCONTANDOLE I.V.A y B.R.O.M para facturas con impuesto incluido
             if (!fact.ExentoIva && this.mParamDoc.IVAIncl != null)
@@ -660,7 +656,7 @@ namespace DotNet
                     // base of 122.
                     if (this.mParamDoc.ImpAdicIncl.Value != 1 && this.mParamDoc.RelIVAImpAdic.Value == 2)
                     {
-                        pLinea.ImponibleAdicional = pLinea.ImponibleAdicional + pLinea.Iva;
+                        pLinea.ImponibleAdicional = pLinea.ImponibleAdicional + pLinea.IvaIndice;
                         Units.IMPONIBLEB_MAX = Units.IMPONIBLEB_MAX + Convert.ToDecimal(pLinea.Iva);
                     }
                 }
@@ -697,7 +693,7 @@ namespace DotNet
                         // gross with tax minus taxes and global discount is compared with the net
                         // computed above. When they differ, the computed net wins and the bases
                         // are set again from it.
-                        Units.NETO_MAX = Convert.ToDecimal(pLinea.BrutoCIV - pLinea.Iva - pLinea.Adicional - pLinea.DesGloCIV);
+                        Units.NETO_MAX = Convert.ToDecimal(pLinea.BrutoCIV - pLinea.IvaIndice - pLinea.Adicional - pLinea.DesGloCIV);
                         if (Convert.ToDecimal(pLinea.NetoSIV) != Units.NETO_MAX)
                         {
                             Units.NETO_MAX = Convert.ToDecimal(pLinea.NetoSIV);
@@ -716,14 +712,14 @@ namespace DotNet
                             // additions.
                             if (this.mParamDoc.ImpAdicIncl.Value != 1 && this.mParamDoc.RelIVAImpAdic.Value == 2)
                             {
-                                pLinea.ImponibleAdicional = pLinea.ImponibleAdicional + pLinea.Iva;
+                                pLinea.ImponibleAdicional = pLinea.ImponibleAdicional + pLinea.IvaIndice;
                             }
 
                             if (!fact.ExentoIva)
                             {
                                 if (this.mParamDoc.ImpAdicIncl.Value != 1 && this.mParamDoc.RelIVAImpAdic.Value == 2)
                                 {
-                                    pLinea.ImponibleAdicional = pLinea.ImponibleAdicional + pLinea.Iva;
+                                    pLinea.ImponibleAdicional = pLinea.ImponibleAdicional + pLinea.IvaIndice;
                                 }
                                 if (this.mParamDoc.IVAIncl.Value != 1 && this.mParamDoc.RelIVAImpAdic.Value == 3)
                                 {
@@ -846,8 +842,8 @@ namespace DotNet
             }
 
             // SumaNetEAdic takes the net of lines with no additional tax, of invoices exempt from
-            // it, or of any line when ImpAdicIncl is not 1.
-            if (pLinea.AdicionalIndice == 0 || fact.ExentoImpAdic || (this.mParamDoc.ImpAdicIncl != null && this.mParamDoc.ImpAdicIncl.Value != 1))
+            // it, or of any line when ImpAdicIncl is 1.
+            if (pLinea.AdicionalIndice == 0 || fact.ExentoImpAdic || (this.mParamDoc.ImpAdicIncl != null && this.mParamDoc.ImpAdicIncl.Value == 1))
             {
                 fact.SumaNetEAdic = this.Redondeo((fact.SumaNetEAdic + pLinea.NetoSIV), lMonedaAredondear);
             }
@@ -998,7 +994,7 @@ namespace DotNet
 
             if (!fact.ExentoImpAdic)
             {
-                double lVarAdic = pLinea.Adicional;
+                double lVarAdic = pLinea.AdicionalIndice;
                 if (this.mParamDoc.ImpAdicIncl != null)
                 {
                     if (this.mParamDoc.ImpAdicIncl.Value == 2 || this.mParamDoc.ImpAdicIncl.Value == 4)
@@ -1200,11 +1196,11 @@ namespace DotNet
                 Units.CARGO_NETO = 1;
             }
 
-            double lVarAdic = pLinea.Adicional;
+            double lVarAdic = pLinea.AdicionalIndice;
             if (lVarAdic != 0)
             {
                 double lVarAdicAuxiliar;
-                lVarAdicAuxiliar = pLinea.Adicional;
+                lVarAdicAuxiliar = pLinea.AdicionalIndice;
                 // Example: with VAT already removed, 110.00 at a 10% additional tax becomes
                 // 100.00.
                 lValCalc = pLinea.NetoSIV /
@@ -1214,8 +1210,7 @@ namespace DotNet
         }
 
         /// <summary>
-        /// Computes the VAT amount on the VAT base at the line's rate. Convert.ToInt32 then rounds
-        /// it to a whole number, halves to even, so 22.5 is stored as 22.
+        /// Computes the VAT amount on the VAT base at the line's rate (slot Iva) into IvaIndice.
         /// </summary>
         private void CalculoIva(ref TransaccionContract fact, ref TransaccionLineaContract pLinea)
         {
@@ -1228,25 +1223,24 @@ namespace DotNet
             else
             {
                 lValCalc = (pLinea.ImponibleIVA) * (this.GetPorcentajeIvaDeFactura(ref fact, lVarIva) / 100);
-                pLinea.IvaIndice = Convert.ToInt32(this.Redondeo(lValCalc, this.GetMonedaARedondear(ref fact)));
+                pLinea.IvaIndice = this.Redondeo(lValCalc, this.GetMonedaARedondear(ref fact));
             }
         }
 
         private void CalculoBrom(ref TransaccionContract fact, ref TransaccionLineaContract pLinea)
         {
             double lValCalc;
-            double lVarAdic = pLinea.Adicional;
+            double lVarAdic = pLinea.AdicionalIndice;
             if (lVarAdic == 0)
             {
-                pLinea.AdicionalIndice = 0;
+                pLinea.Adicional = 0;
             }
             else
             {
-                // The additional tax amount is computed from AdicionalIndice and stored back into
-                // AdicionalIndice as a whole number. Convert.ToInt16 throws OverflowException
-                // above 32767.
-                lValCalc = (pLinea.AdicionalIndice) * (this.GetPorcentajeAdicionalDeFactura(ref fact, lVarAdic) / 100);
-                pLinea.AdicionalIndice = (int)Convert.ToInt16(this.Redondeo(lValCalc, this.GetMonedaARedondear(ref fact)));
+                // The additional tax amount is computed on ImponibleAdicional at the rate of slot
+                // AdicionalIndice, into Adicional.
+                lValCalc = (pLinea.ImponibleAdicional) * (this.GetPorcentajeAdicionalDeFactura(ref fact, lVarAdic) / 100);
+                pLinea.Adicional = this.Redondeo(lValCalc, this.GetMonedaARedondear(ref fact));
             }
         }
 
@@ -1345,7 +1339,7 @@ namespace DotNet
             }
 
             // The stored Bromatolog value fills both Adicional and AdicionalIndice. The
-            // calculation reads the first as the rate slot and overwrites the second with the tax
+            // calculation reads the second as the rate slot and overwrites the first with the tax
             // amount.
             if (cLinea.Bromatolog != null)
             {
@@ -1520,14 +1514,14 @@ namespace DotNet
                 retItem.Impuesto3 = (double)cLinea.impuesto3.Value;
             }
 
-            // The stored VAT value goes into IvaIndice, while Iva starts at 0. CalculoIva later
-            // overwrites IvaIndice with the computed amount.
+            // The stored VAT slot goes into Iva, while IvaIndice starts at 0. CalculoIva later
+            // sets IvaIndice to the computed amount.
             if (cLinea.IVA != null)
             {
-                retItem.IvaIndice = (int)cLinea.IVA.Value;
+                retItem.Iva = (int)cLinea.IVA.Value;
             }
 
-            retItem.Iva = 0;
+            retItem.IvaIndice = 0;
 
             if (cLinea.MasDatos != null)
             {
@@ -1663,7 +1657,7 @@ namespace DotNet
             pLinea.DesLinSIV = 0;
             pLinea.ImponibleAdicional = 0;
             pLinea.ImponibleIVA = 0;
-            pLinea.AdicionalIndice = 0;
+            pLinea.Adicional = 0;
             pLinea.IvaIndice = 0;
             pLinea.PrecioCIV = 0;
             pLinea.PrecioSIV = 0;

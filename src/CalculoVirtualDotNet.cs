@@ -570,7 +570,7 @@ namespace DotNet
                 gDBFacturasCabezal.Bromatolog7 != null || gDBFacturasCabezal.Bromatolog8 != null || gDBFacturasCabezal.Bromatolog9 != null ||
                 gDBFacturasCabezal.Bromatolog10 != null)
             {
-                lReturn.ImpuestosAdicionales = new List<GrpImpuestoAdicional>();
+                lReturn.ImpuestosAdicionales = new List<GrpImpuestoAdicional>() { new GrpImpuestoAdicional() };
 
             }
 
@@ -1291,7 +1291,7 @@ namespace DotNet
             {
                 if(lReturn.IVAS == null)
                 {
-                    lReturn.IVAS = new List<GrpIVA>();
+                    lReturn.IVAS = new List<GrpIVA>() { new GrpIVA() };
                 }
 
                 GrpIVA lOUTIva = new GrpIVA();
@@ -1307,7 +1307,7 @@ namespace DotNet
             {
                 if (lReturn.IVAS == null)
                 {
-                    lReturn.IVAS = new List<GrpIVA>();
+                    lReturn.IVAS = new List<GrpIVA>() { new GrpIVA() };
                 }
 
                 GrpIVA lOUTIva = new GrpIVA();
@@ -1323,7 +1323,7 @@ namespace DotNet
             {
                 if (lReturn.IVAS == null)
                 {
-                    lReturn.IVAS = new List<GrpIVA>();
+                    lReturn.IVAS = new List<GrpIVA>() { new GrpIVA() };
                 }
 
                 GrpIVA lOUTIva = new GrpIVA();
@@ -1418,6 +1418,12 @@ namespace DotNet
             if (gDBFacturasCabezal.Rechazo != null)
             {
                 lReturn.Rechazo = gDBFacturasCabezal.Rechazo.Value.ToString().TrimEnd();
+            }
+
+            //Redondeo
+            if (gDBFacturasCabezal.Redondeo != null)
+            {
+                lReturn.Redondeo = gDBFacturasCabezal.Redondeo.Value;
             }
 
             //Ruc
@@ -2336,13 +2342,9 @@ namespace DotNet
                 l_linea.NetoSIV = Redondeo((l_linea.BrutoRSIV - l_linea.TDesLinSIV), l_factura.Redondeo);
             }
 
-            if (l_factura.ImpuNuevo)
-            {
-                // Clears the shared flag at the start of each line when ImpuNuevo is set. This
-                // makes the first included-tax step on this line start again from BrutoCIV.
-                // Without ImpuNuevo the flag keeps whatever value the previous line left.
-                Utils.Units.CARGO_NETO = 0;
-            }
+            // Clears the shared flag at the start of each line. This makes the first included-tax
+            // step on this line start again from BrutoCIV.
+            Utils.Units.CARGO_NETO = 0;
 
             //IVA debe ser antes que Brom
             if (l_factura.ExentoIva == false && l_paramDoc.IVAIncl != null)
@@ -2519,10 +2521,6 @@ namespace DotNet
             l_factura.SumaBrutoCIV = l_factura.SumaBrutoCIV + Math.Round(l_linea.BrutoCIV, 2);
             l_factura.SumaDesGloSIV = l_factura.SumaDesGloSIV + Math.Round(l_linea.DesGloSIV, 2);
             l_factura.SumaDesGloCIV = l_factura.SumaDesGloCIV + Math.Round(l_linea.DesGloCIV, 2);
-            // This adds the line discount onto SumaDesLinSIV and SumaDesLinCIV a second time in
-            // the same call.
-            l_factura.SumaDesLinSIV = l_factura.SumaDesLinSIV + Math.Round(l_linea.DesLinSIV, 2);
-            l_factura.SumaDesLinCIV = l_factura.SumaDesLinCIV + Math.Round(l_linea.DesLinCIV, 2);
             l_factura.SumaNetoSIV = l_factura.SumaNetoSIV + Math.Round(l_linea.NetoSIV, 2);
             l_factura.SumaIComiLiSIV = l_factura.SumaIComiLiSIV + Math.Round(l_linea.ComiLin, 2);
 
@@ -2575,10 +2573,10 @@ namespace DotNet
                 }
             }
 
-            // The net goes into SumaNetEBrom when ImpAdicIncl is not 1. The array slot 10 below
-            // uses the opposite test, ImpAdicIncl equal to 1.
+            // The net goes into SumaNetEBrom when the line bears no additional tax, as in the
+            // array slot 10 below.
             if (l_linea.BromatologIndice == 0 ||
-                l_factura.ExentoImpAdic || ((l_paramDoc.ImpAdicIncl != null) && (l_paramDoc.ImpAdicIncl.Value != 1)))
+                l_factura.ExentoImpAdic || ((l_paramDoc.ImpAdicIncl != null) && (l_paramDoc.ImpAdicIncl.Value == 1)))
             {
                 l_factura.SumaNetEBrom = l_factura.SumaNetEBrom + Math.Round(l_linea.NetoSIV, 2);
             }
