@@ -6,7 +6,6 @@ using DALDataObject;
 using DBClases;
 using System.Reflection;
 using Utils;
-using UtilesGenerales.UtilGrals.Seguridad;
 using ConnectionUtils;
 using PSIGContracts;
 using PSIGContractsNull;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data.Common;
 using System.Diagnostics;
 using System.IO;
+using System.Reflection;
 using DALDataObject;
 
 namespace Utils
@@ -73,6 +74,62 @@ namespace Utils
         public static void Tracear(Exception pEx)
         {
             Trace.TraceError(pEx.ToString());
+        }
+
+        /// <summary>The display name of a kind of database.</summary>
+        public static string GetStringFromTipoBD(TipoBD pTipoBD)
+        {
+            return pTipoBD.ToString();
+        }
+
+        /// <summary>
+        /// The database file behind an ODBC data source (its DBQ, or Database, entry in the user's or
+        /// the machine's odbc.ini); "" when the data source is not there.
+        /// </summary>
+        public static string GetDirCatalogoODBCDataSource(string pDSN)
+        {
+            string wHome = Environment.GetEnvironmentVariable("HOME") ?? "";
+            foreach (string wArchivo in new string[] { Environment.GetEnvironmentVariable("ODBCINI"), Path.Combine(wHome, ".odbc.ini"), "/etc/odbc.ini" })
+            {
+                if (string.IsNullOrEmpty(wArchivo) || !File.Exists(wArchivo)) continue;
+                bool wEnSeccion = false;
+                foreach (string wLinea in File.ReadAllLines(wArchivo))
+                {
+                    string wTexto = wLinea.Trim();
+                    if (wTexto.StartsWith("["))
+                        wEnSeccion = wTexto.Equals("[" + pDSN + "]", StringComparison.OrdinalIgnoreCase);
+                    else if (wEnSeccion && wTexto.Contains("="))
+                    {
+                        string wClave = wTexto.Substring(0, wTexto.IndexOf('=')).Trim();
+                        if (wClave.Equals("DBQ", StringComparison.OrdinalIgnoreCase) || wClave.Equals("Database", StringComparison.OrdinalIgnoreCase))
+                            return wTexto.Substring(wTexto.IndexOf('=') + 1).Trim();
+                    }
+                }
+            }
+            return string.Empty;
+        }
+
+        /// <summary>The names of the marked (true) properties of a projection; null when none is marked.</summary>
+        public static List<string> GetValoresProyeccion(object pProyeccion)
+        {
+            List<string> wLista = new List<string>();
+            foreach (PropertyInfo wProp in pProyeccion.GetType().GetProperties())
+            {
+                if (wProp.PropertyType == typeof(bool) && (bool)wProp.GetValue(pProyeccion)) wLista.Add(wProp.Name);
+            }
+            return wLista.Count > 0 ? wLista : null;
+        }
+
+        /// <summary>A copy of the row, of its own type, with only the named properties set.</summary>
+        public static object Proyectar(object pFila, List<string> pCampos)
+        {
+            object wCopia = Activator.CreateInstance(pFila.GetType());
+            foreach (string wCampo in pCampos)
+            {
+                PropertyInfo wProp = pFila.GetType().GetProperty(wCampo);
+                if (wProp != null) wProp.SetValue(wCopia, wProp.GetValue(pFila));
+            }
+            return wCopia;
         }
     }
 }

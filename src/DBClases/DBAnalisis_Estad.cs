@@ -1,0 +1,14 @@
+using DALDataObject;
+
+namespace DBClases
+{
+    /// <summary>A row of analisis_estad: a statistics analysis and whether it keeps quantities and amounts.</summary>
+    public class DBAnalisis_Estad : DBRegistro
+    {
+        public CStringField Analisis { get; set; }
+        public CStringField Nombre { get; set; }
+        public CStringField Cantidad { get; set; }
+        public CStringField ImpMN { get; set; }
+        public CStringField ImpTR { get; set; }
+    }
+}

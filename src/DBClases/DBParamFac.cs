@@ -1,0 +1,10 @@
+using DALDataObject;
+
+namespace DBClases
+{
+    /// <summary>The row of paramfac: the billing parameters.</summary>
+    public class DBParamFac : DBRegistro
+    {
+        public CStringField litimpadic { get; set; }
+    }
+}
