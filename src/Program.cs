@@ -1183,6 +1183,12 @@ namespace DotNet
                 {
                     pAtributo = "tipocambio";
                 }
+                if (pAtributo.Equals("decimales"))
+                {
+                    wResponse.ResponseValue = GetDecimalesMoneda(wMoneda).ToString();
+                    wResponse.ResponseType = typeof(System.Double).Name;
+                    return wResponse;
+                }
                 CCustomField wField = wMoneda.Properties.Find(p => p != null && p.FieldName.ToLowerInvariant().Equals(pAtributo.ToLowerInvariant()));
 
                 #region Con getProperty en vez de ToString
@@ -1306,18 +1312,18 @@ namespace DotNet
             List<string> wEmpresaCodigos = new List<string>();
             List<string> wCategoriasCodigos = new List<string>();
 
-            if (!String.IsNullOrEmpty(pEmpresas))
+            if (!String.IsNullOrEmpty(pCategorias))
             {
-                wEmpresaCodigos = UtilStr.GetListFromString(pEmpresas, '+');
+                wCategoriasCodigos = UtilStr.GetListFromString(pCategorias, '+');
             }
             else
             {
                 throw new Exception("GetContactos_Categoria requiere al menos una categoria como parametro.");
             }
 
-            if (!String.IsNullOrEmpty(pCategorias))
+            if (!String.IsNullOrEmpty(pEmpresas))
             {
-                wCategoriasCodigos = UtilStr.GetListFromString(pCategorias, '+');
+                wEmpresaCodigos = UtilStr.GetListFromString(pEmpresas, '+');
             }
 
             return wDALDatosEntidades.GetContactos_Categoria(wCategoriasCodigos, wEmpresaCodigos, pConnectionClass);
