@@ -38,5 +38,7 @@ namespace DBClases
         public CStringField Litdataux8 { get; set; }
         public CStringField Litdataux9 { get; set; }
         public CStringField Litdataux10 { get; set; }
+        public CStringField TipoDoc { get; set; }
+        public CStringField DescPD { get; set; }
     }
 }

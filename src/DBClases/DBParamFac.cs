@@ -35,5 +35,6 @@ namespace DBClases
         public CDoubleField redto14 { get; set; }
         public CStringField moneda15 { get; set; }
         public CDoubleField redto15 { get; set; }
+        public CStringField litimpadic { get; set; }
     }
 }

@@ -6,5 +6,7 @@ namespace DBClases
     public class DBParam_Sistema : DBRegistro
     {
         public CStringField Version { get; set; }
+        public CStringField Cliente { get; set; }
+        public CStringField Monesis { get; set; }
     }
 }
