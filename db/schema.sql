@@ -667,3 +667,15 @@ CREATE TABLE stock_mov (
     importemn   numeric(14,2) DEFAULT 0,
     importeme   numeric(14,2) DEFAULT 0,
     importetr   numeric(14,2) DEFAULT 0
+);
+
+-- ListaDePrecio.cs: the suppliers' prices of the articles, per currency, with the unit and the
+-- date they apply from.
+CREATE TABLE articulos_proveedor (
+    proveedor   varchar(20),
+    articulo    varchar(20),
+    moneda      varchar(3),
+    unidad      varchar(10),
+    precio      numeric(18,4),
+    fecha       date
+);
