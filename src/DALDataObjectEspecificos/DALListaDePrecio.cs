@@ -26,7 +26,8 @@ namespace DALDataObjectEspecificos
 
         /// <summary>
         /// One row per article in the list: articulo, moneda, unidad, precioactual, precioant, and
-        /// precio and fecha of the current price, or of the previous one with pPrecioAnterior.
+        /// precio and fecha of the current price, or of the previous one with pPrecioAnterior (a
+        /// missing price is 0, its missing date null).
         /// </summary>
         public List<Hashtable> ObtenerPrecioListaArticulo(List<string> pArticulos, string pListaPrecio, bool pPrecioAnterior, ConnectionClass pConnectionClass, DatosLlamada pDatosLlamada, out Tuple<string, bool> pPermiso)
         {
@@ -34,8 +35,8 @@ namespace DALDataObjectEspecificos
             foreach (string wArticulo in pArticulos)
             {
                 if (!Permitido(wArticulo, "LISPRE", pListaPrecio, pConnectionClass, pDatosLlamada, out pPermiso)) return new List<Hashtable>();
-                wFilas.AddRange(Filas(pConnectionClass, "SELECT articulo, moneda, unidad, precio AS precioactual, precioant, " +
-                    (pPrecioAnterior ? "precioant AS precio, fechaant AS fecha" : "precio, fecha") + " FROM lista_precios WHERE lista = ? AND articulo = ?", pListaPrecio, wArticulo));
+                wFilas.AddRange(Filas(pConnectionClass, "SELECT articulo, moneda, unidad, COALESCE(precio, 0) AS precioactual, COALESCE(precioant, 0) AS precioant, " +
+                    (pPrecioAnterior ? "COALESCE(precioant, 0) AS precio, fechaant AS fecha" : "COALESCE(precio, 0) AS precio, fecha") + " FROM lista_precios WHERE lista = ? AND articulo = ?", pListaPrecio, wArticulo));
             }
             pPermiso = new Tuple<string, bool>("ARTICULO", true);
             return wFilas;

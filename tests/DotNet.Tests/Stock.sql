@@ -1,6 +1,7 @@
--- StockTests' rows. The user ana may not see the state BLOQ. The cost cutoff is 2024-03-12.
+-- StockTests' rows. The user ana may not see the state BLOQ nor the article A2. The cost cutoff is 2024-03-12.
 INSERT INTO usuarios (usuario, clave) VALUES ('ana', 'x');
-INSERT INTO usuario_denegados (usuario, objeto, accion, dato) VALUES ('ana', 'ESTASTK', 'Consulta', 'BLOQ');
+INSERT INTO usuario_denegados (usuario, objeto, accion, dato) VALUES ('ana', 'ESTASTK', 'Consulta', 'BLOQ'), ('ana', 'ARTICULO', 'Consulta', 'A2');
+INSERT INTO articulos_unids (articulo, numero, unidad, factor, decimales) VALUES ('A1', 1, 'UN', 1, 0), ('A1', 2, 'CJ', 10, 0);
 INSERT INTO parstk (fulcpstk) VALUES ('2024-03-12');
 INSERT INTO parstk_est (estado, abiertodep, abiertodepval) VALUES ('DISP', 'S', 'N');
 INSERT INTO partidas (articulo, partida, descripcion, vencimiento) VALUES ('A1', 'P1', 'Lote uno', '2024-12-31'), ('A1', 'P2', 'Lote dos', '2025-06-30');

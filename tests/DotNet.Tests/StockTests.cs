@@ -65,6 +65,9 @@ namespace DotNet.Tests
             Assert.Equal(173, this.mFisico.GetSaldoFinalStockFisicoResumido(true, "DISP", "A1", "MN", Dia, this.mBD.Conexion, this.mLlamada));
             // Whole months: the closed March (-14+8+5) included.
             Assert.Equal(169, this.mFisico.GetSaldoFinalStockFisicoResumido(false, "DISP", "A1", "MN", Dia, this.mBD.Conexion, this.mLlamada));
+            // In boxes of 10; an article the user may not see is refused.
+            Assert.Equal(17.3, this.mFisico.GetSaldoFinalStockFisicoResumido(true, "DISP", "A1", "MN:CJ", Dia, this.mBD.Conexion, this.mLlamada), 6);
+            Assert.Throws<Utils.PermisoException>(() => this.mFisico.GetSaldoFinalStockFisicoResumido(true, "DISP", "A2", "MN:CJ", Dia, this.mBD.Conexion, this.mLlamada));
         }
 
         [Fact]
