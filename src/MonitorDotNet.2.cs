@@ -4,23 +4,13 @@ using System.Data;
 using System.Data.Odbc;
 using System.Linq;
 
-using Factura;
-using DBODBC;
-using DALTablasGenerales;
-using DALTablasGenerales.DataSetTableAdapters;
-using DALSaldos;
 using ConnectionUtils;
-using DAO.ODBC;
-using CriteriosReportes;
 
 using Psig6Interop;
 using UtilesGenerales;
 using Utils;
 using UtilQuery;
 using DBClases;
-using UtilQuery.DALDataObjectEspecificos;
-using UtilesGenerales.TraceTimeByType;
-using UtilesGenerales.ConstQueriesSQLGenerales;
 using Interfaces;
 
 

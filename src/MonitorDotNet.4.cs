@@ -1,6 +1,5 @@
 namespace DotNet
 {
-    using ClasesContract;
     using System;
     using System.Collections.Generic;
     using System.Data;
@@ -8,7 +7,6 @@ namespace DotNet
     using System.Data.OleDb;
     using System.Linq;
     using System.Reflection;
-    using ClasesContract.Filters;
     using UtilQuery;
     using Utils;
     using DALDataObject;

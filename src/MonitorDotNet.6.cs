@@ -1,24 +1,17 @@
 using System;
 using System.Collections.Generic;
 using System.Data.Odbc;
-using UtilesGenerales.UtilesNS;
 using System.Xml;
 using System.Xml.XPath;
 using System.Linq;
-using UtilesGenerales.ControlesUsuario;
 using Psig6Interop;
-using LoggerNS;
 using ConnectionUtils;
 using Utils;
-using DB;
 using PSIGContracts;
 using DBClases;
 using DALDataObject;
-using static DALDataObject.DALTerminales;
 using DALDataObjectEspecificos;
-using TypeValidator;
 using UtilQuery;
-using SevenDatos.Parallel;
 
 namespace DotNet
 {

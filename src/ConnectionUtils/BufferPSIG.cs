@@ -1,6 +1,8 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using DALDataObjectEspecificos;
+using DBClases;
 using Utils;
 
 namespace ConnectionUtils
@@ -62,6 +64,12 @@ namespace ConnectionUtils
                 }
                 return (T)wDato;
             }
+        }
+
+        /// <summary>The company's system parameters (param_sistema), read once.</summary>
+        public DBParam_Sistema GetParamSys(ConnectionClass pConnectionClass, string pEmpresa)
+        {
+            return this.Obtener(pConnectionClass, pEmpresa, "param_sistema", () => new DALFactura().GetParSys(pConnectionClass));
         }
     }
 }

@@ -7,6 +7,8 @@ using System.Globalization;
 using ConnectionUtils;
 using DALDataObject;
 using DBClases;
+using UtilQuery;
+using Utils;
 
 namespace DALDataObjectEspecificos
 {
@@ -115,6 +117,45 @@ namespace DALDataObjectEspecificos
         private static int Numero(object pNumero)
         {
             return Convert.ToInt32(pNumero, CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>
+        /// The condition on the header table for the key filters given (each a value or a range, as
+        /// Util.ParseStrToStrFiltro reads them; dates as yyyy-MM-dd), its values added to the
+        /// command: " WHERE ..." or "" for none. The last three options of the callers change nothing.
+        /// </summary>
+        public string GetWhereCondition(string pTableName, string pFecha, string pTipoDoc, string pNumero, object pOpcion, bool pOpcion2, bool pOpcion3, OdbcCommand pCommand, TipoBD pTipoBD)
+        {
+            string wCondicion = new UtilQueries().ConcatStrWithAnd(
+                Util.ParseStrToStrFiltro(pFecha, pTableName, "fecha", typeof(DateTime), pCommand, pTipoBD),
+                Util.ParseStrToStrFiltro(pTipoDoc, pTableName, "tipodoc", typeof(string), pCommand, pTipoBD),
+                Util.ParseStrToStrFiltro(pNumero, pTableName, "numero", typeof(int), pCommand, pTipoBD));
+            return wCondicion.Length == 0 ? string.Empty : " WHERE " + wCondicion;
+        }
+
+        /// <summary>The query of the headers that match the key filters given, in key order; its values are added to the command.</summary>
+        public string GetQueryCabezalFactura(string pFecha, string pTipoDoc, string pNumero, ConnectionClass pConnectionClass, OdbcCommand pCommand, string pEmpresa, bool pEsLocal)
+        {
+            return "SELECT * FROM facturas_cabezal" + this.GetWhereCondition("facturas_cabezal", pFecha, pTipoDoc, pNumero, null, false, false, pCommand, pConnectionClass.TipoBaseDatos) +
+                " order by facturas_cabezal.fecha, facturas_cabezal.tipodoc, facturas_cabezal.numero";
+        }
+
+        /// <summary>The headers that the query reads with the command's values.</summary>
+        public List<DBFacturas_Cabezal> ExecuteQueryFacturas(string pQuery, ConnectionClass pConnectionClass, OdbcCommand pCommand, string pEmpresa, bool pEsLocal)
+        {
+            List<DBFacturas_Cabezal> wCabezales = new List<DBFacturas_Cabezal>();
+            pCommand.CommandText = pQuery;
+            pCommand.Connection = pConnectionClass.OdbcConn;
+            using (OdbcDataReader wDR = pCommand.ExecuteReader())
+            {
+                while (wDR.Read())
+                {
+                    DBFacturas_Cabezal wCabezal = new DBFacturas_Cabezal();
+                    wCabezal.Cargar(wDR);
+                    wCabezales.Add(wCabezal);
+                }
+            }
+            return wCabezales;
         }
     }
 }

@@ -99,5 +99,20 @@ namespace DBClases
         public CDateTimeField Venc1 { get; set; }
         public CDateTimeField Venc2 { get; set; }
         public CStringField Vendedor { get; set; }
+
+        public DBFacturas_Cabezal()
+        {
+        }
+
+        /// <summary>A header of a database of the kind given; the kind changes nothing here.</summary>
+        public DBFacturas_Cabezal(TipoBD pTipoBD)
+        {
+        }
+
+        /// <summary>The table the headers are kept in.</summary>
+        public string TableName
+        {
+            get { return "facturas_cabezal"; }
+        }
     }
 }

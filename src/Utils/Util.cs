@@ -1,8 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.Data.Common;
+using System.Data.Odbc;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
+using System.Reflection;
 using DALDataObject;
 
 namespace Utils
@@ -82,6 +86,133 @@ namespace Utils
         public static string GetTipomdlin(string pTipomdlin, TipoBD pTipoBD, string pServidor, Dictionary<string, object> pOrigenRutina, string pTipoDoc)
         {
             return pTipomdlin == null ? string.Empty : pTipomdlin.Trim();
+        }
+
+        /// <summary>The column's value as a double; 0 when NULL.</summary>
+        public static double GetDouble(IDataRecord pRegistro, string pColumna)
+        {
+            object wValor = pRegistro[pColumna];
+            return wValor is DBNull ? 0 : Convert.ToDouble(wValor, CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>The column's value as an int; 0 when NULL.</summary>
+        public static int GetInt(IDataRecord pRegistro, string pColumna)
+        {
+            object wValor = pRegistro[pColumna];
+            return wValor is DBNull ? 0 : Convert.ToInt32(wValor, CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>The column's value as a decimal; 0 when NULL.</summary>
+        public static decimal GetDecimal(IDataRecord pRegistro, string pColumna)
+        {
+            object wValor = pRegistro[pColumna];
+            return wValor is DBNull ? 0 : Convert.ToDecimal(wValor, CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>The column's value as text, "" when NULL; trailing blanks dropped only when pTrim.</summary>
+        public static string GetStr(IDataRecord pRegistro, string pColumna, bool pTrim)
+        {
+            string wValor = Convert.ToString(pRegistro[pColumna], CultureInfo.InvariantCulture);
+            return pTrim ? wValor.TrimEnd() : wValor;
+        }
+
+        public static void Tracear(Exception pEx, bool pEsLocal)
+        {
+            Tracear(pEx);
+        }
+
+        public static void Tracear(string pMensaje, bool pEsLocal)
+        {
+            Trace.TraceInformation(pMensaje);
+        }
+
+        /// <summary>
+        /// A filter value of the caller as a condition on pTabla.pCampo, its values added to the
+        /// command as parameters in the order of their ? markers; "" for no value. The value is one
+        /// value ("C1": equal to it) or a range ("C1:C9", either end may be blank), converted to
+        /// pTipo. The fulfilment flags nocumplido, parcialmentecumplido and cumplido stand for the
+        /// column cumplido being blank, 'P' or 'X': "true" asks for it, any other value for the rest.
+        /// </summary>
+        public static string ParseStrToStrFiltro(string pValor, string pTabla, string pCampo, Type pTipo, OdbcCommand pCommand, TipoBD pTipoBD)
+        {
+            if (string.IsNullOrEmpty(pValor)) return string.Empty;
+            string wColumna = pTabla + "." + pCampo;
+            string[] wCumplido = { "nocumplido", "", "parcialmentecumplido", "P", "cumplido", "X" };
+            int wFlag = Array.IndexOf(wCumplido, pCampo.ToLowerInvariant());
+            if (wFlag >= 0)
+            {
+                pCommand.Parameters.AddWithValue("@" + pCampo, wCumplido[wFlag + 1]);
+                return "COALESCE(" + pTabla + ".cumplido, '') " + (pValor.Trim().Equals("true", StringComparison.OrdinalIgnoreCase) ? "=" : "<>") + " ?";
+            }
+            string[] wRango = pValor.Split(':');
+            if (wRango.Length != 2)
+            {
+                pCommand.Parameters.AddWithValue("@" + pCampo, Convert.ChangeType(pValor.Trim(), pTipo, CultureInfo.InvariantCulture));
+                return wColumna + " = ?";
+            }
+            List<string> wCondiciones = new List<string>();
+            if (!string.IsNullOrWhiteSpace(wRango[0]))
+            {
+                pCommand.Parameters.AddWithValue("@" + pCampo + "Desde", Convert.ChangeType(wRango[0].Trim(), pTipo, CultureInfo.InvariantCulture));
+                wCondiciones.Add(wColumna + " >= ?");
+            }
+            if (!string.IsNullOrWhiteSpace(wRango[1]))
+            {
+                pCommand.Parameters.AddWithValue("@" + pCampo + "Hasta", Convert.ChangeType(wRango[1].Trim(), pTipo, CultureInfo.InvariantCulture));
+                wCondiciones.Add(wColumna + " <= ?");
+            }
+            return wCondiciones.Count == 0 ? string.Empty : "(" + string.Join(" AND ", wCondiciones) + ")";
+        }
+
+        /// <summary>
+        /// Loads the company's own routine assembly, the file named after the company (pClave +
+        /// ".dll") in the folder of the setting RutinasMonitorCliente, and keeps an object of its
+        /// routine class under pClave. With no folder set, the company has none.
+        /// </summary>
+        public static void CargarAssmeblyCliente(string pClave, Dictionary<string, object> pOrigenRutina, string pRutina)
+        {
+            string wCarpeta = GetParametroFromConfig("", "RutinasMonitorCliente", false);
+            if (string.IsNullOrEmpty(wCarpeta)) return;
+            pOrigenRutina[pClave] = CargarRutinas(Path.Combine(wCarpeta, pClave + ".dll"), pRutina);
+        }
+
+        /// <summary>
+        /// Loads the standard routine assembly, the file of the setting RutinasMonitorEstandar
+        /// (beside the library when the path is relative), and keeps an object of its routine class
+        /// under pClave. With no file set, there is none.
+        /// </summary>
+        public static void CargarAssemblyEstandar(string pClave, Dictionary<string, object> pOrigenRutina, string pRutina)
+        {
+            string wArchivo = GetParametroFromConfig("", "RutinasMonitorEstandar", false);
+            if (string.IsNullOrEmpty(wArchivo)) return;
+            pOrigenRutina[pClave] = CargarRutinas(wArchivo, pRutina);
+        }
+
+        /// <summary>An object of the assembly's class that has the routine, else of its first class.</summary>
+        private static object CargarRutinas(string pArchivo, string pRutina)
+        {
+            Assembly wAssembly = Assembly.LoadFrom(Path.Combine(Path.GetDirectoryName(typeof(Util).Assembly.Location), pArchivo));
+            List<Type> wClases = new List<Type>(wAssembly.GetExportedTypes()).FindAll(t => t.IsClass && !t.IsAbstract);
+            Type wClase = wClases.Find(t => t.GetMethod(pRutina) != null) ?? wClases[0];
+            return Activator.CreateInstance(wClase);
+        }
+
+        /// <summary>
+        /// Runs the routine with the parameters in order on the company's routine object; when it has
+        /// no such routine and pBuscarEnEstandar, on the standard one. Null when none runs it.
+        /// </summary>
+        public static object EjecutarRutinaCliente(object pCliente, Type pTipoCliente, List<object> pParametros, string pRutina, bool pBuscarEnEstandar, object pEstandar, Type pTipoEstandar)
+        {
+            MethodInfo wRutina = pTipoCliente.GetMethod(pRutina);
+            if (wRutina != null) return wRutina.Invoke(pCliente, pParametros.ToArray());
+            return pBuscarEnEstandar ? EjecutarRutinaEstandarMonitorCarga(pEstandar, pTipoEstandar, pParametros, pRutina) : null;
+        }
+
+        /// <summary>Runs the monitor's load routine with the parameters in order on the standard routine object; null when it has no such routine.</summary>
+        public static object EjecutarRutinaEstandarMonitorCarga(object pEstandar, Type pTipoEstandar, List<object> pParametros, string pRutina)
+        {
+            MethodInfo wRutina = pTipoEstandar.GetMethod(pRutina);
+            return wRutina == null ? null : wRutina.Invoke(pEstandar, pParametros.ToArray());
         }
     }
 }

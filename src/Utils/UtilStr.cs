@@ -25,5 +25,18 @@ namespace Utils
             }
             return wLista;
         }
+
+        /// <summary>
+        /// A date kept as a number, yyyyMMdd when pAnioPrimero, else ddMMyyyy (a leading zero may be
+        /// lost), as yyyy-MM-dd text; "" when the number is no date (0 for instance).
+        /// </summary>
+        public static string FromDateIntToString(int pFecha, bool pAnioPrimero)
+        {
+            DateTime wFecha;
+            string wTexto = pFecha.ToString("D8", CultureInfo.InvariantCulture);
+            if (!DateTime.TryParseExact(wTexto, pAnioPrimero ? "yyyyMMdd" : "ddMMyyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out wFecha))
+                return string.Empty;
+            return wFecha.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
+        }
     }
 }
