@@ -327,3 +327,88 @@ CREATE TABLE facturas_enlaces (
     tipodocenlace varchar(4),
     numeroenlace  integer
 );
+
+-- MonitorDotNet.cs, MonitorDotNet.2.cs to MonitorDotNet.6.cs: the monitors (their columns, titles,
+-- document types and the ranges that select their documents), the documents' authorizations, and
+-- the header and link columns the monitors show and filter on. A range's defaults leave it open.
+CREATE TABLE param_monitor (
+    codmoni varchar(10),
+    descmoni varchar(60) DEFAULT '',
+    fechadia char(1) DEFAULT 'N',
+    fechadesde integer DEFAULT 0, fechahasta integer DEFAULT 0,
+    clidesde varchar(60) DEFAULT '', clihasta varchar(60) DEFAULT '',
+    venddesde varchar(60) DEFAULT '', vendhasta varchar(60) DEFAULT '',
+    libretadesde varchar(60) DEFAULT '', libretahasta varchar(60) DEFAULT '',
+    localdesde varchar(60) DEFAULT '', localhasta varchar(60) DEFAULT '',
+    monedesde varchar(5) DEFAULT '', monehasta varchar(5) DEFAULT '',
+    ctaclidesde varchar(20) DEFAULT '', ctaclihasta varchar(20) DEFAULT '',
+    ctavenddesde varchar(20) DEFAULT '', ctavendhasta varchar(20) DEFAULT '',
+    fpagdesde varchar(10) DEFAULT '', fpaghasta varchar(10) DEFAULT '',
+    operadesde varchar(60) DEFAULT '', operahasta varchar(60) DEFAULT '',
+    servidesde varchar(60) DEFAULT '', servihasta varchar(60) DEFAULT '',
+    unidaddesde varchar(60) DEFAULT '', unidadhasta varchar(60) DEFAULT '',
+    artidesde varchar(60) DEFAULT '', artihasta varchar(60) DEFAULT '',
+    fliadesde varchar(60) DEFAULT '', fliahasta varchar(60) DEFAULT '',
+    partidadesde varchar(60) DEFAULT '', partidahasta varchar(60) DEFAULT '',
+    rubrodesde varchar(60) DEFAULT '', rubrohasta varchar(60) DEFAULT '',
+    tenladesde varchar(4) DEFAULT '', tenlahasta varchar(4) DEFAULT '',
+    vto1desde integer DEFAULT 0, vto1hasta integer DEFAULT 0,
+    vto2desde integer DEFAULT 0, vto2hasta integer DEFAULT 0,
+    fgrabdesde integer DEFAULT 0, fgrabhasta integer DEFAULT 0,
+    vtopartdesde integer DEFAULT 0, vtoparthasta integer DEFAULT 0,
+    fenladesde integer DEFAULT 0, fenlahasta integer DEFAULT 0,
+    fechaentregadesde integer DEFAULT 0, fechaentregahasta integer DEFAULT 0,
+    horadesde integer DEFAULT 0, horahasta integer DEFAULT 2359,
+    nrodocdesde integer DEFAULT 0, nrodochasta integer DEFAULT 999999999,
+    dtoglobaldesde double precision DEFAULT -99.99, dtoglobalhasta double precision DEFAULT 99.99,
+    dtolindesde double precision DEFAULT 0, dtolinhasta double precision DEFAULT 99.99,
+    comilindesde double precision DEFAULT -99.99, comilinhasta double precision DEFAULT 0,
+    preciodesde double precision DEFAULT -9999999, preciohasta double precision DEFAULT 9999999,
+    cantidaddesde double precision DEFAULT -9999999, cantidadhasta double precision DEFAULT 9999999,
+    cantidadinidesde double precision DEFAULT -9999999, cantidadinihasta double precision DEFAULT 9999999,
+    enladesde double precision DEFAULT 0, enlahasta double precision DEFAULT 0,
+    nrodocendesde double precision DEFAULT 0, nrodocenhasta double precision DEFAULT 0,
+    filtroestado integer DEFAULT 0,
+    estad varchar(10) DEFAULT '',
+    rangosdatoaux varchar(240) DEFAULT '',
+    rangosfdatoaux varchar(160) DEFAULT '',
+    rangosextension varchar(240) DEFAULT '',
+    rangooperador varchar(144) DEFAULT '',
+    ordenc1 integer DEFAULT 0, ordenc2 integer DEFAULT 0, ordenc3 integer DEFAULT 0,
+    ascdes1 char(1) DEFAULT 'A',
+    rutinac varchar(60) DEFAULT ''
+);
+
+CREATE TABLE param_monitor_docsele (
+    codmoni varchar(10),
+    tipodoc varchar(4)
+);
+
+CREATE TABLE param_monitor_items (
+    codmoni  varchar(10),
+    item     integer,
+    posicion integer
+);
+
+CREATE TABLE param_monitor_titulos (
+    codmoni  varchar(10),
+    posicion integer,
+    titulo   varchar(60)
+);
+
+CREATE TABLE facturas_autoriza (
+    fecha       date,
+    tipodoc     varchar(4),
+    numero      integer,
+    descripcion varchar(60),
+    usuario     varchar(60) DEFAULT ''
+);
+
+ALTER TABLE facturas_enlaces ADD COLUMN fila integer;
+
+ALTER TABLE facturas_cabezal ADD COLUMN terminal varchar(10) DEFAULT '',
+    ADD COLUMN operadormodi varchar(6), ADD COLUMN fechamodi date, ADD COLUMN horamodi integer,
+    ADD COLUMN operadorreimp varchar(6), ADD COLUMN fechareimp date, ADD COLUMN horareimp integer,
+    ADD COLUMN operadoranula varchar(6), ADD COLUMN fechaanula date, ADD COLUMN horaanula integer,
+    ADD COLUMN operadordesanula varchar(6), ADD COLUMN fechadesanula date, ADD COLUMN horadesanula integer,
+    ADD COLUMN operadorelimina varchar(6), ADD COLUMN fechaelimina date, ADD COLUMN horaelimina integer;
