@@ -408,17 +408,16 @@ namespace DotNet
             }
             else//Si no tiene Where se lo agrego
             {
-                // With no existing where, the header condition is used as it is, including its
-                // WHERE.
+                // With no existing where, the header condition is used without its WHERE.
                 if (!string.IsNullOrEmpty(auxWhere))//Si el Where es diferente a vacío significa que tiene datos. Además tiene que ser diferente de null
                 {
-                    whereAux += auxWhere;
+                    whereAux += auxWhere.Replace(" WHERE ", "");
                 }
             }
 
-            // auxWhere is reused for the secondary conditions. The header condition has already
-            // been merged into whereAux above.
-            auxWhere = AgregarFiltrosSecundariosConsulta(pWhere, ref pQuery, pCommand, pConnection, doc);
+            // auxWhere is reused for the secondary conditions, added after the header condition
+            // merged into whereAux above.
+            auxWhere = AgregarFiltrosSecundariosConsulta(whereAux, ref pQuery, pCommand, pConnection, doc);
 
             // When whereAux holds text, WHERE is turned into AND. When whereAux is empty, the
             // keyword is removed so the caller receives bare conditions.

@@ -502,15 +502,15 @@ namespace DotNet
             }
             string fecha = utilQuery.ConcatDesdeHastaWithAnd("facturas_cabezal", desde, hasta);
 
-            if (String.IsNullOrEmpty(utilQuery.ConcatStrWithAnd(strCliente, fecha)))
+            if (String.IsNullOrEmpty(utilQuery.ConcatStrWithAnd(strCliente, strVendedor)))
             {
                 cadena = "";
             }
             else
             {
-                cadena = " " + utilQuery.ConcatStrWithAnd(strCliente, fecha) + " ";
+                cadena = " " + utilQuery.ConcatStrWithAnd(strCliente, strVendedor) + " ";
             }
-            cadena = utilQuery.ConcatStrWithAnd(cadena, strVendedor);
+            cadena = utilQuery.ConcatStrWithAnd(cadena, fecha);
             // Each step prefixes strDatoAux only when the whole string is empty. Once padding
             // spaces have been added the string is no longer empty, so the else branches run.
             if (String.IsNullOrEmpty(cadena))

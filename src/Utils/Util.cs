@@ -132,6 +132,7 @@ namespace Utils
         /// value ("C1": equal to it) or a range ("C1:C9", either end may be blank), converted to
         /// pTipo. The fulfilment flags nocumplido, parcialmentecumplido and cumplido stand for the
         /// column cumplido being blank, 'P' or 'X': "true" asks for it, any other value for the rest.
+        /// The condition comes between blanks, as the callers join conditions without them.
         /// </summary>
         public static string ParseStrToStrFiltro(string pValor, string pTabla, string pCampo, Type pTipo, OdbcCommand pCommand, TipoBD pTipoBD)
         {
@@ -142,13 +143,13 @@ namespace Utils
             if (wFlag >= 0)
             {
                 pCommand.Parameters.AddWithValue("@" + pCampo, wCumplido[wFlag + 1]);
-                return "COALESCE(" + pTabla + ".cumplido, '') " + (pValor.Trim().Equals("true", StringComparison.OrdinalIgnoreCase) ? "=" : "<>") + " ?";
+                return " COALESCE(" + pTabla + ".cumplido, '') " + (pValor.Trim().Equals("true", StringComparison.OrdinalIgnoreCase) ? "=" : "<>") + " ? ";
             }
             string[] wRango = pValor.Split(':');
             if (wRango.Length != 2)
             {
                 pCommand.Parameters.AddWithValue("@" + pCampo, Convert.ChangeType(pValor.Trim(), pTipo, CultureInfo.InvariantCulture));
-                return wColumna + " = ?";
+                return " " + wColumna + " = ? ";
             }
             List<string> wCondiciones = new List<string>();
             if (!string.IsNullOrWhiteSpace(wRango[0]))
@@ -161,7 +162,7 @@ namespace Utils
                 pCommand.Parameters.AddWithValue("@" + pCampo + "Hasta", Convert.ChangeType(wRango[1].Trim(), pTipo, CultureInfo.InvariantCulture));
                 wCondiciones.Add(wColumna + " <= ?");
             }
-            return wCondiciones.Count == 0 ? string.Empty : "(" + string.Join(" AND ", wCondiciones) + ")";
+            return wCondiciones.Count == 0 ? string.Empty : " (" + string.Join(" AND ", wCondiciones) + ") ";
         }
 
         /// <summary>
