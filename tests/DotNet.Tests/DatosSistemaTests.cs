@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using ConnectionUtils;
 using DALDataObject;
 using PSIGContracts;
@@ -95,14 +94,12 @@ namespace DotNet.Tests
         [Fact]
         public void TheBufferIsMeasuredAndClearedPerCompany()
         {
-            // Rows kept as a reader of parameter rows keeps them.
-            MethodInfo wObtener = typeof(BufferPSIG).GetMethod("Obtener", BindingFlags.NonPublic | BindingFlags.Instance).MakeGenericMethod(typeof(List<int>));
             long wAntes = this.mSistema.GetBufferSize(false);
-            wObtener.Invoke(BufferPSIG.Instance(false), new object[] { this.mBD.Conexion, "", "filas", (Func<List<int>>)(() => new List<int> { 1, 2, 3 }) });
-            Assert.Equal(wAntes + 3, this.mSistema.GetBufferSize(false));
+            BufferPSIG.Instance(false).GetParamSys(this.mBD.Conexion, "");
+            Assert.Equal(wAntes + 1, this.mSistema.GetBufferSize(false));
 
             this.mSistema.BorrarBuffer("otra", false);
-            Assert.Equal(wAntes + 3, this.mSistema.GetBufferSize(false));
+            Assert.Equal(wAntes + 1, this.mSistema.GetBufferSize(false));
             this.mSistema.BorrarBuffer(this.mBD.Nombre, false);
             Assert.Equal(wAntes, this.mSistema.GetBufferSize(false));
         }
