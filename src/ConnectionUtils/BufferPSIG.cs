@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using DALDataObject;
+using DALDataObjectEspecificos;
 using DBClases;
 using Utils;
 
@@ -64,6 +65,12 @@ namespace ConnectionUtils
                 }
                 return (T)wDato;
             }
+        }
+
+        /// <summary>The company's system parameters (param_sistema), read once.</summary>
+        public DBParam_Sistema GetParamSys(ConnectionClass pConnectionClass, string pEmpresa)
+        {
+            return this.Obtener(pConnectionClass, pEmpresa, "param_sistema", () => new DALFactura().GetParSys(pConnectionClass));
         }
 
         /// <summary>The company's stock parameters row (parstk).</summary>
