@@ -667,3 +667,74 @@ CREATE TABLE stock_mov (
     importeme   numeric(14,2) DEFAULT 0,
     importetr   numeric(14,2) DEFAULT 0
 );
+
+-- SaldosContables.cs, Documentos.cs: the chapters (an account's first character) and the sign of
+-- their balances; the balance pointers of an account and code (codigo '' and vista '': the whole
+-- account) and of a statistics analysis's order and parameters; each pointer's monthly totals
+-- (tipo 1 accounts, 2 statistics; mes = the month's first day; ME is the quantity for statistics);
+-- the journal lines (documento: the document the line is imputed to, 0 for none; dbcr D or C);
+-- the parameter types of an analysis's orders and the base whose sign an analysis takes.
+CREATE TABLE capitulos (
+    capitulo    varchar(1),
+    signo       smallint
+);
+
+CREATE TABLE punteros_cnt (
+    puntero     integer,
+    rubro       varchar(20),
+    codigo      varchar(20) DEFAULT '',
+    vista       varchar(10) DEFAULT ''
+);
+
+CREATE TABLE punteros_estad (
+    puntero     integer,
+    analisis    varchar(10),
+    orden       varchar(10),
+    parametro1  varchar(20) DEFAULT '',
+    parametro2  varchar(20) DEFAULT '',
+    parametro3  varchar(20) DEFAULT '',
+    parametro4  varchar(20) DEFAULT ''
+);
+
+CREATE TABLE sldcnt (
+    tipo        smallint DEFAULT 1,
+    puntero     integer,
+    mes         date,
+    debitosmn   numeric(14,2) DEFAULT 0,
+    debitosme   numeric(14,2) DEFAULT 0,
+    debitostr   numeric(14,2) DEFAULT 0,
+    creditosmn  numeric(14,2) DEFAULT 0,
+    creditosme  numeric(14,2) DEFAULT 0,
+    creditostr  numeric(14,2) DEFAULT 0,
+    fultmov     date
+);
+
+CREATE TABLE movcnt (
+    fecha       date,
+    lote        varchar(10) DEFAULT '',
+    asiento     integer,
+    linea       smallint,
+    rubro       varchar(20),
+    codigo      varchar(20) DEFAULT '',
+    documento   bigint DEFAULT 0,
+    dbcr        char(1),
+    impmn       numeric(14,2) DEFAULT 0,
+    impme       numeric(14,2) DEFAULT 0,
+    imptr       numeric(14,2) DEFAULT 0,
+    fvalor      date,
+    refe        varchar(60) DEFAULT '',
+    facfecha    date,
+    facnum      integer,
+    factipodoc  varchar(4) DEFAULT ''
+);
+
+CREATE TABLE analisis_orden (
+    analisis    varchar(10),
+    orden       varchar(10),
+    tipo1       varchar(2) DEFAULT '',
+    tipo2       varchar(2) DEFAULT '',
+    tipo3       varchar(2) DEFAULT '',
+    tipo4       varchar(2) DEFAULT ''
+);
+
+ALTER TABLE analisis_estad ADD COLUMN base varchar(255);

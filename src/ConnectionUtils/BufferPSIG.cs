@@ -71,5 +71,13 @@ namespace ConnectionUtils
         {
             return this.Obtener(pConnectionClass, string.Empty, "parstk", () => UtilDAL.Leer<DBParstk>(pConnectionClass, "SELECT fulcpstk FROM parstk"));
         }
+
+        /// <summary>The company's chart of accounts: the account pRubro, or every account for "".</summary>
+        public List<DBRubro> GetPlan_de_Cuenta(string pRubro, ConnectionClass pConnectionClass, string pEmpresa)
+        {
+            return this.Obtener(pConnectionClass, pEmpresa, "plan_de_cuentas|" + pRubro, () => string.IsNullOrEmpty(pRubro)
+                ? UtilDAL.Leer<DBRubro>(pConnectionClass, "SELECT * FROM plan_de_cuentas ORDER BY rubro")
+                : UtilDAL.Leer<DBRubro>(pConnectionClass, "SELECT * FROM plan_de_cuentas WHERE rubro = ?", pRubro));
+        }
     }
 }

@@ -159,5 +159,86 @@ namespace Utils
             }
             return wCopia;
         }
+
+        public static void Tracear(string pMensaje, bool pEsLocal)
+        {
+            Trace.TraceInformation(pMensaje);
+        }
+
+        public static void Tracear(Exception pEx, bool pEsLocal)
+        {
+            Tracear(pEx);
+        }
+
+        /// <summary>pImporte1 plus or minus pImporte2 ("+" or "-"), currency by currency, as a new amount.</summary>
+        public static PSIGContracts.Importes OperarImportes(PSIGContracts.Importes pImporte1, PSIGContracts.Importes pImporte2, string pOperacion)
+        {
+            return new PSIGContracts.Importes
+            {
+                ImporteMN = Operar(pImporte1.ImporteMN, pImporte2.ImporteMN, pOperacion),
+                ImporteMR = Operar(pImporte1.ImporteMR, pImporte2.ImporteMR, pOperacion),
+                ImporteTR = Operar(pImporte1.ImporteTR, pImporte2.ImporteTR, pOperacion)
+            };
+        }
+
+        /// <summary>Every currency of pImporte operated ("*") with pFactor, as a new amount.</summary>
+        public static PSIGContracts.Importes OperarImportes(PSIGContracts.Importes pImporte, int pFactor, string pOperacion)
+        {
+            return OperarImportes(pImporte, new PSIGContracts.Importes { ImporteMN = pFactor, ImporteMR = pFactor, ImporteTR = pFactor }, pOperacion);
+        }
+
+        /// <summary>
+        /// pSaldos1 plus or minus pSaldos2, amount by amount, as a new result with the names of
+        /// pSaldos1 and the later of the two last-movement dates.
+        /// </summary>
+        public static PSIGContracts.SaldosContablesImportes OperarSaldosContImportes(PSIGContracts.SaldosContablesImportes pSaldos1, PSIGContracts.SaldosContablesImportes pSaldos2, string pOperacion)
+        {
+            return new PSIGContracts.SaldosContablesImportes
+            {
+                SaldoInicial = OperarImportes(pSaldos1.SaldoInicial, pSaldos2.SaldoInicial, pOperacion),
+                Debitos = OperarImportes(pSaldos1.Debitos, pSaldos2.Debitos, pOperacion),
+                Creditos = OperarImportes(pSaldos1.Creditos, pSaldos2.Creditos, pOperacion),
+                SaldoFinal = OperarImportes(pSaldos1.SaldoFinal, pSaldos2.SaldoFinal, pOperacion),
+                AjusteDebe = OperarImportes(pSaldos1.AjusteDebe, pSaldos2.AjusteDebe, pOperacion),
+                AjusteHaber = OperarImportes(pSaldos1.AjusteHaber, pSaldos2.AjusteHaber, pOperacion),
+                NombreRubro = pSaldos1.NombreRubro,
+                MonedaRubro = pSaldos1.MonedaRubro,
+                NombreCodigo = pSaldos1.NombreCodigo,
+                SignoRubro = pSaldos1.SignoRubro,
+                Rubro = pSaldos1.Rubro,
+                Codigo = pSaldos1.Codigo,
+                FechaUltimoMovimiento = pSaldos1.FechaUltimoMovimiento > pSaldos2.FechaUltimoMovimiento ? pSaldos1.FechaUltimoMovimiento : pSaldos2.FechaUltimoMovimiento
+            };
+        }
+
+        /// <summary>The closing (F) and opening (I) balance of pSaldos operated ("*") with pFactor; the movements stay.</summary>
+        public static PSIGContracts.SaldosContablesImportes OperarSaldosFyI(PSIGContracts.SaldosContablesImportes pSaldos, int pFactor, string pOperacion)
+        {
+            pSaldos.SaldoFinal = OperarImportes(pSaldos.SaldoFinal, pFactor, pOperacion);
+            pSaldos.SaldoInicial = OperarImportes(pSaldos.SaldoInicial, pFactor, pOperacion);
+            return pSaldos;
+        }
+
+        /// <summary>Changes the sign of every amount of pSaldos.</summary>
+        public static void SaldosContImportesNegativo(PSIGContracts.SaldosContablesImportes pSaldos)
+        {
+            pSaldos.SaldoInicial = OperarImportes(pSaldos.SaldoInicial, -1, "*");
+            pSaldos.Debitos = OperarImportes(pSaldos.Debitos, -1, "*");
+            pSaldos.Creditos = OperarImportes(pSaldos.Creditos, -1, "*");
+            pSaldos.SaldoFinal = OperarImportes(pSaldos.SaldoFinal, -1, "*");
+            pSaldos.AjusteDebe = OperarImportes(pSaldos.AjusteDebe, -1, "*");
+            pSaldos.AjusteHaber = OperarImportes(pSaldos.AjusteHaber, -1, "*");
+        }
+
+        private static double Operar(double pValor1, double pValor2, string pOperacion)
+        {
+            switch (pOperacion)
+            {
+                case "+": return pValor1 + pValor2;
+                case "-": return pValor1 - pValor2;
+                case "*": return pValor1 * pValor2;
+            }
+            throw new Exception("Operación no válida: " + pOperacion);
+        }
     }
 }

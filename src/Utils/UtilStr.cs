@@ -45,5 +45,12 @@ namespace Utils
                 wTerminos[wTermino.Termino] = wTermino.Signo > 0 ? "+" : "-";
             return wTerminos;
         }
+
+        /// <summary>The ledger code of a contabilidad such as "CT:KG" (the part before ':'), cut to pLargo characters.</summary>
+        public static string ContabilidadFromString(string pContabilidad, int pLargo)
+        {
+            string wContabilidad = (pContabilidad ?? string.Empty).Split(':')[0].Trim();
+            return wContabilidad.Length > pLargo ? wContabilidad.Substring(0, pLargo) : wContabilidad;
+        }
     }
 }
