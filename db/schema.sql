@@ -626,9 +626,10 @@ CREATE TABLE datos_usuarios (
     email       varchar(60)
 );
 
--- StockFisico.cs, StockValorado.cs: stock parameters, states, lots, the monthly closed stock (each
--- month's movement, mes = the month's first day) and the day movements, per state, balance type
--- (0 = the state's own stock), article, deposit and lot, in units and valued in MN, ME and TR.
+-- StockFisico.cs, StockValorado.cs (and parstk.fulcpstk, the date of the last stock cost
+-- calculation): states, lots, the monthly closed stock (each month's movement, mes = the month's
+-- first day) and the day movements, per state, balance type (0 = the state's own stock), article,
+-- deposit and lot, in units and valued in MN, ME and TR.
 CREATE TABLE parstk_est (
     estado        varchar(10),
     abiertodep    char(1),
@@ -666,6 +667,17 @@ CREATE TABLE stock_mov (
     importemn   numeric(14,2) DEFAULT 0,
     importeme   numeric(14,2) DEFAULT 0,
     importetr   numeric(14,2) DEFAULT 0
+);
+
+-- ListaDePrecio.cs: the suppliers' prices of the articles, per currency, with the unit and the
+-- date they apply from.
+CREATE TABLE articulos_proveedor (
+    proveedor   varchar(20),
+    articulo    varchar(20),
+    moneda      varchar(3),
+    unidad      varchar(10),
+    precio      numeric(18,4),
+    fecha       date
 );
 
 -- SaldosContables.cs, Documentos.cs: the chapters (an account's first character) and the sign of
