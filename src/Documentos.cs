@@ -112,7 +112,7 @@ namespace DotNet
 
             foreach (RubrosSigno rubro in baseEspandida.Rubros)
             {
-                var listaRubroPagosAsignados = this.gDalDocumentos.GetPagosAsignados_ACuentas(pRubro, pCodigo, pDocumento, pFecha, pConnectionClass);
+                var listaRubroPagosAsignados = this.gDalDocumentos.GetPagosAsignados_ACuentas(rubro.Rubro, pCodigo, pDocumento, pFecha, pConnectionClass);
 
                 listaPagosAsignados = listaPagosAsignados.Union(listaRubroPagosAsignados).ToList();
             }

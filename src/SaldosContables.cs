@@ -1479,11 +1479,11 @@ namespace DotNet
                     }
                     if (pHasta == null)
                     {
-                        pHasta = DateTime.MaxValue;
+                        pHasta = DateTime.MaxValue.Date;
                     }
                     // Runs a full balance calculation for each rubro while the reader is still
                     // open on the same connection.
-                    SaldosContablesImportes lSaldos = GetEvolucion_SaldosContImportes(true, lRubroSigno, pCodigo, false, "", (DateTime)pDesde, (DateTime)pHasta, pConnectionClass, pDatosLlamada, null, null, true, pContabilidad);
+                    SaldosContablesImportes lSaldos = GetEvolucion_SaldosContImportes(true, lRubroSigno, pCodigo, EsGrupo, "", (DateTime)pDesde, (DateTime)pHasta, pConnectionClass, pDatosLlamada, null, null, true, pContabilidad);
                     // The balances are multiplied by the base sign once more. That sign was
                     // already applied inside GetEvolucion_SaldosContImportes.
                     lEstadoCtaAEnviar.SaldoInicial = Utils.Util.OperarImportes(lSaldos.SaldoInicial, Convert.ToInt32(lSaldos.SignoRubro), "*");
