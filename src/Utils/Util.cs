@@ -85,15 +85,28 @@ namespace Utils
         /// </summary>
         public List<string> ODBCDataSources(bool pLocalMachine)
         {
+            return new List<string>(LeerOdbcIni(pLocalMachine).Keys);
+        }
+
+        /// <summary>The data sources of the machine's or the user's odbc.ini, each with its entries.</summary>
+        private static Dictionary<string, Dictionary<string, string>> LeerOdbcIni(bool pLocalMachine)
+        {
             string wArchivo = pLocalMachine
                 ? Path.Combine(Environment.GetEnvironmentVariable("ODBCSYSINI") ?? "/etc", "odbc.ini")
                 : Environment.GetEnvironmentVariable("ODBCINI") ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".odbc.ini");
-            List<string> wFuentes = new List<string>();
+            Dictionary<string, Dictionary<string, string>> wFuentes = new Dictionary<string, Dictionary<string, string>>(StringComparer.OrdinalIgnoreCase);
             if (!File.Exists(wArchivo)) return wFuentes;
+            Dictionary<string, string> wEntradas = null;
             foreach (string wLinea in File.ReadAllLines(wArchivo))
             {
                 string wTexto = wLinea.Trim();
-                if (wTexto.StartsWith("[") && wTexto.EndsWith("]")) wFuentes.Add(wTexto.Substring(1, wTexto.Length - 2).Trim());
+                if (wTexto.StartsWith("[") && wTexto.EndsWith("]"))
+                {
+                    wEntradas = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+                    wFuentes[wTexto.Substring(1, wTexto.Length - 2).Trim()] = wEntradas;
+                }
+                else if (wEntradas != null && wTexto.Contains("="))
+                    wEntradas[wTexto.Substring(0, wTexto.IndexOf('=')).Trim()] = wTexto.Substring(wTexto.IndexOf('=') + 1).Trim();
             }
             return wFuentes;
         }
@@ -119,23 +132,12 @@ namespace Utils
         /// </summary>
         public static string GetDirCatalogoODBCDataSource(string pDSN)
         {
-            string wHome = Environment.GetEnvironmentVariable("HOME") ?? "";
-            foreach (string wArchivo in new string[] { Environment.GetEnvironmentVariable("ODBCINI"), Path.Combine(wHome, ".odbc.ini"), "/etc/odbc.ini" })
+            foreach (bool wLocalMachine in new bool[] { false, true })
             {
-                if (string.IsNullOrEmpty(wArchivo) || !File.Exists(wArchivo)) continue;
-                bool wEnSeccion = false;
-                foreach (string wLinea in File.ReadAllLines(wArchivo))
-                {
-                    string wTexto = wLinea.Trim();
-                    if (wTexto.StartsWith("["))
-                        wEnSeccion = wTexto.Equals("[" + pDSN + "]", StringComparison.OrdinalIgnoreCase);
-                    else if (wEnSeccion && wTexto.Contains("="))
-                    {
-                        string wClave = wTexto.Substring(0, wTexto.IndexOf('=')).Trim();
-                        if (wClave.Equals("DBQ", StringComparison.OrdinalIgnoreCase) || wClave.Equals("Database", StringComparison.OrdinalIgnoreCase))
-                            return wTexto.Substring(wTexto.IndexOf('=') + 1).Trim();
-                    }
-                }
+                Dictionary<string, string> wEntradas;
+                string wValor;
+                if (LeerOdbcIni(wLocalMachine).TryGetValue(pDSN, out wEntradas) && (wEntradas.TryGetValue("DBQ", out wValor) || wEntradas.TryGetValue("Database", out wValor)))
+                    return wValor;
             }
             return string.Empty;
         }
