@@ -161,7 +161,23 @@ CREATE TABLE facturas_cabezal (
     comision double precision,
     pricuota double precision,
     tipocambio double precision,
-    redondeo double precision
+    redondeo double precision,
+    terminal varchar(10) DEFAULT '',
+    operadormodi varchar(6),
+    fechamodi date,
+    horamodi integer,
+    operadorreimp varchar(6),
+    fechareimp date,
+    horareimp integer,
+    operadoranula varchar(6),
+    fechaanula date,
+    horaanula integer,
+    operadordesanula varchar(6),
+    fechadesanula date,
+    horadesanula integer,
+    operadorelimina varchar(6),
+    fechaelimina date,
+    horaelimina integer
 );
 
 CREATE TABLE facturas_linea (
@@ -348,7 +364,8 @@ CREATE TABLE facturas_enlaces (
     numero        integer,
     fechaenlace   date,
     tipodocenlace varchar(4),
-    numeroenlace  integer
+    numeroenlace  integer,
+    fila          integer
 );
 
 -- Program.cs (DatosEntidades), DALDatosEntidades, DALFactura.GetParamFac, DALSaldosContables.GetFechaUltimaActualizacion.
@@ -556,7 +573,8 @@ CREATE TABLE analisis_estad (
     nombre      varchar(60),
     cantidad    char(1),
     impmn       char(1),
-    imptr       char(1)
+    imptr       char(1),
+    base        varchar(255)
 );
 
 -- Currencies (tipocambio: the currency's code for exchange rates) and their rates per date.
@@ -702,14 +720,6 @@ CREATE TABLE facturas_autoriza (
     usuario     varchar(60) DEFAULT ''
 );
 
-ALTER TABLE facturas_enlaces ADD COLUMN fila integer;
-
-ALTER TABLE facturas_cabezal ADD COLUMN terminal varchar(10) DEFAULT '',
-    ADD COLUMN operadormodi varchar(6), ADD COLUMN fechamodi date, ADD COLUMN horamodi integer,
-    ADD COLUMN operadorreimp varchar(6), ADD COLUMN fechareimp date, ADD COLUMN horareimp integer,
-    ADD COLUMN operadoranula varchar(6), ADD COLUMN fechaanula date, ADD COLUMN horaanula integer,
-    ADD COLUMN operadordesanula varchar(6), ADD COLUMN fechadesanula date, ADD COLUMN horadesanula integer,
-    ADD COLUMN operadorelimina varchar(6), ADD COLUMN fechaelimina date, ADD COLUMN horaelimina integer;
 
 -- StockFisico.cs, StockValorado.cs (and parstk.fulcpstk, the date of the last stock cost
 -- calculation): states, lots, the monthly closed stock (each month's movement, mes = the month's
@@ -833,5 +843,3 @@ CREATE TABLE analisis_orden (
     tipo3       varchar(2) DEFAULT '',
     tipo4       varchar(2) DEFAULT ''
 );
-
-ALTER TABLE analisis_estad ADD COLUMN base varchar(255);
