@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data.Odbc;
 using System.IO;
 using ConnectionUtils;
@@ -16,6 +17,8 @@ namespace DotNet.Tests
     {
         public static readonly string Raiz = BuscarRaiz();
         public static readonly string ArchivoConfiguracion = CopiarConfiguracion();
+
+        private readonly HashSet<string> mCargados = new HashSet<string>();
 
         public string Nombre { get; private set; }
         public string ConnectionString { get; private set; }
@@ -49,6 +52,16 @@ namespace DotNet.Tests
         public int Ejecutar(string pSql, params object[] pValores)
         {
             return UtilDAL.Comando(this.Conexion, pSql, pValores).ExecuteNonQuery();
+        }
+
+        /// <summary>Runs a data file of tests/DotNet.Tests once on this database.</summary>
+        public void Cargar(string pArchivo)
+        {
+            lock (this.mCargados)
+            {
+                if (this.mCargados.Add(pArchivo))
+                    this.Ejecutar(File.ReadAllText(Path.Combine(Raiz, "tests", "DotNet.Tests", pArchivo)));
+            }
         }
 
         public object Escalar(string pSql, params object[] pValores)

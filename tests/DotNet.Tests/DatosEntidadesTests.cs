@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Data.Odbc;
-using System.IO;
 using System.Linq;
 using DALDataObject;
 using PSIGContracts;
@@ -20,8 +18,7 @@ namespace DotNet.Tests
         public DatosEntidadesTests(BaseDatos pBD)
         {
             this.mBD = pBD;
-            if (Convert.ToInt64(pBD.Escalar("SELECT COUNT(*) FROM param_sistema")) == 0)
-                new OdbcCommand(File.ReadAllText(Path.Combine(BaseDatos.Raiz, "tests", "DotNet.Tests", "DatosEntidades.sql")), pBD.Conexion.OdbcConn).ExecuteNonQuery();
+            pBD.Cargar("DatosEntidades.sql");
             this.mAna = this.Llamada("ana");
         }
 

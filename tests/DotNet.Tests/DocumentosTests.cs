@@ -20,7 +20,7 @@ namespace DotNet.Tests
             this.mBD = pBD;
             this.c = pBD.Conexion;
             this.mDocumentos = new Documentos(pBD.ConnectionString, TipoBD.PostgreSQL);
-            SaldosContablesTests.Cargar(pBD);
+            pBD.Cargar("SaldosContables.sql");
         }
 
         private DatosLlamada Llamada(string pUsuario = "ana", bool pConLogIn = false)

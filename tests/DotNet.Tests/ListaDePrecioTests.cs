@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using DALDataObject;
 using PSIGContracts;
@@ -22,11 +21,7 @@ namespace DotNet.Tests
         public ListaDePrecioTests(BaseDatos pBD)
         {
             this.mBD = pBD;
-            lock (pBD)
-            {
-                if (Convert.ToInt32(pBD.Escalar("SELECT count(*) FROM lista_precios")) == 0)
-                    pBD.Ejecutar(File.ReadAllText(Path.Combine(BaseDatos.Raiz, "tests", "DotNet.Tests", "ListaDePrecio.sql")));
-            }
+            pBD.Cargar("ListaDePrecio.sql");
         }
 
         [Fact]

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Data.Odbc;
-using System.IO;
 using System.Linq;
 using ConnectionUtils;
 using DALDataObject;
@@ -21,13 +19,7 @@ namespace DotNet.Tests
         {
             this.mBD = pBD;
             this.c = pBD.Conexion;
-            Cargar(pBD);
-        }
-
-        internal static void Cargar(BaseDatos pBD)
-        {
-            if (Convert.ToInt64(pBD.Escalar("SELECT COUNT(*) FROM param_sistema")) == 0)
-                new OdbcCommand(File.ReadAllText(Path.Combine(BaseDatos.Raiz, "tests", "DotNet.Tests", "SaldosContables.sql")), pBD.Conexion.OdbcConn).ExecuteNonQuery();
+            pBD.Cargar("SaldosContables.sql");
         }
 
         private DatosLlamada Llamada(string pUsuario = "ana", bool pConLogIn = false)

@@ -25,11 +25,7 @@ namespace DotNet.Tests
         public StockTests(BaseDatos pBD)
         {
             this.mBD = pBD;
-            lock (pBD)
-            {
-                if (Convert.ToInt32(pBD.Escalar("SELECT count(*) FROM parstk")) == 0)
-                    pBD.Ejecutar(File.ReadAllText(Path.Combine(BaseDatos.Raiz, "tests", "DotNet.Tests", "Stock.sql")));
-            }
+            pBD.Cargar("Stock.sql");
         }
 
         private static DatoStockFisicoSaldoProyeccion Proyeccion(bool pDeposito)
