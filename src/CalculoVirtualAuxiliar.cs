@@ -832,12 +832,6 @@ namespace DotNet
                     lVarIva = Convert.ToInt32(pLinea.Iva);
                     pSuma_Neto_I[lVarIva] = this.Redondeo((pSuma_Neto_I[lVarIva] + pLinea.ImponibleIVA), lMonedaAredondear);
                     pTotal_IVA[lVarIva] = this.Redondeo((pTotal_IVA[lVarIva] + pLinea.Iva), lMonedaAredondear);
-                    // Rate slots above 2 add IvaIndice to TotIva a second time here, on top of the
-                    // per-slot block above.
-                    if (lVarIva > 2)
-                    {
-                        fact.TotIva = this.Redondeo((fact.TotIva + pLinea.IvaIndice), lMonedaAredondear);
-                    }
                 }
             }
 
@@ -926,12 +920,6 @@ namespace DotNet
                     lVarBrom = pLinea.AdicionalIndice;
                     pSuma_Neto_B[lVarBrom] = this.Redondeo((pSuma_Neto_B[lVarBrom] + pLinea.ImponibleAdicional), lMonedaAredondear);
                     pTotal_Brom[lVarBrom] = this.Redondeo((pTotal_Brom[lVarBrom] + pLinea.Adicional), lMonedaAredondear);
-                    // Additional tax slots above 3 add the amount to TotAdic a second time,
-                    // mirroring the VAT rule at 755.
-                    if (pLinea.AdicionalIndice > 3)
-                    {
-                        fact.TotAdic = this.Redondeo((fact.TotAdic + pLinea.Adicional), lMonedaAredondear);
-                    }
                 }
             }
 

@@ -47,6 +47,10 @@ namespace DotNet.Tests
             this.Documento("FI", 1002, "$", 122, 55);
             this.Documento("FC", 1003, "U$S", 100, 50);
             this.Documento("FC", 1004, "EUR", 100, 50);
+            pBD.Ejecutar("INSERT INTO facturas_cabezal (fecha, tipodoc, numero, serie, moneda, tipocambio, iva1, iva2, iva3, bromatolog4, dtoglobal, redondeo, lineas, impunuevo) " +
+                "VALUES (?, 'FC', 1005, 'A', 'U$S', 40, 22, 10, 5, 6, 0, 0.01, 2, 'N')", Fecha);
+            pBD.Ejecutar("INSERT INTO facturas_linea (fecha, tipodoc, numero, posicion, codlinea, articulo, precio, cantidad, cantidadini, dtolinea, aplicadtog, iva, bromatolog) " +
+                "VALUES (?, 'FC', 1005, 1, 11, 'ART1', 100, 1, 1, 0, 'N', 3, 4), (?, 'FC', 1005, 2, 12, 'ART2', 50, 2, 2, 0, 'N', 1, 0)", Fecha, Fecha);
         }
 
         private void Documento(string pTipoDoc, int pNumero, string pMoneda, double pPrecio1, double pPrecio2)
@@ -171,6 +175,19 @@ namespace DotNet.Tests
             Assert.Equal("Efectivo", Assert.Single(wT.MediosDePago).TipoMovDescripcion);
             Assert.Equal(55, Assert.Single(wT.Enlaces).Numero);
             Assert.Equal(7, Assert.Single(wT.Enlazados).Numero);
+        }
+
+        [Fact]
+        public void CountsVatSlot3AndAdditionalSlot4OnceInTheTransaction()
+        {
+            FacturaContract wF = this.Factura("FC", 1005);
+            TransaccionContract wT = this.Transaccion("FC", 1005);
+
+            Assert.Equal(27, wF.TotIva, 2);
+            Assert.Equal(5, wT.TotalesIva[3].TotIva, 2);
+            Assert.Equal(wF.TotIva, wT.TotIva, 2);
+            Assert.Equal(6, wT.TotAdic, 2);
+            Assert.Equal(233, wT.TotalAPagar, 2);
         }
 
         [Fact]
