@@ -11,7 +11,7 @@ CREATE TABLE tipo_numerador (
 CREATE TABLE numerador (
     docnumera   varchar(10),
     local       varchar(10),
-    ultnro      integer,
+    ultnro      integer NOT NULL DEFAULT 0,
     ultfecha    date
 );
 

@@ -34,7 +34,7 @@ Console.WriteLine("Numerador " + respuesta.Numerador + " (" + respuesta.Descripc
 
 string repositorio = Directory.CreateTempSubdirectory("repositorio").FullName;
 Util.SetParametroFromConfig("", "RepositorioWS", repositorio, false);
-File.WriteAllText(repositorio + "\\" + empresa + "\\20240315_FAC_42.jpg", "imagen");
+File.WriteAllText(Path.Combine(Directory.CreateDirectory(Path.Combine(repositorio, empresa)).FullName, "20240315_FAC_42.jpg"), "imagen");
 using (new ProgramaAcciones(conexion.ConnectionString))
 {
     Transaccion documento = new Transaccion { Fecha = new DateTime(2024, 3, 15), TipoDoc = "FAC", Numero = "42" };

@@ -23,21 +23,21 @@ namespace DotNet
         }  
 
         /// <summary>
-        /// Builds the repository root from the RepositorioWS setting, adds a backslash if missing,
-        /// then adds a folder named from the connection's DSN and the company. An empty setting
-        /// makes the last-character check throw.
+        /// Builds the repository root from the RepositorioWS setting, adds the platform's directory
+        /// separator if missing, then adds a folder named from the connection's DSN and the company.
+        /// An empty setting makes the last-character check throw.
         /// </summary>
         private string GetPathCarpeta(ConnectionClass pConnectionClass, string pEmpresa)
         {
             Utils.Util _util = new Utils.Util();
             string path = Utils.Util.GetParametroFromWebConfig("RepositorioWS");
 
-            if (path[path.Length - 1] != '\\')
+            if (path[path.Length - 1] != Path.DirectorySeparatorChar)
             {
-                path += "\\";
+                path += Path.DirectorySeparatorChar;
             }
 
-            path += Utils.Util.GetDNSFromConnectionString(pConnectionClass.OdbcConn.ConnectionString, pConnectionClass.TipoBaseDatos, pEmpresa) + "\\";
+            path += Utils.Util.GetDNSFromConnectionString(pConnectionClass.OdbcConn.ConnectionString, pConnectionClass.TipoBaseDatos, pEmpresa) + Path.DirectorySeparatorChar;
             return path;
         }
 

@@ -482,10 +482,12 @@ namespace DotNet
             if (pAtributo.ToLowerInvariant().Equals("cuentaauxiliar"))
             {
                 wValue = wRubro.Tipo.Value;
+                wType = typeof(System.String).Name;
             }
             else if (pAtributo.ToLowerInvariant().Equals("tieneapertura"))
             {
                 wValue = wRubro.Apertura.Value;
+                wType = typeof(System.String).Name;
             }
             else
             {

@@ -63,18 +63,17 @@ namespace Stubs
                 return;
             }
 
-            // The files are those whose path starts with the folder and the document's name; the
-            // folder may be written with backslashes, so it is matched as text.
-            string wDireccion = wVariables["Direccion"];
-            string wPrefijo = wDireccion + wDocumento;
-            string wCarpeta = Path.GetDirectoryName(wPrefijo);
+            // A file belongs to the document when its name is the document's name followed by the
+            // extension or by "_".
+            string wCarpeta = wVariables["Direccion"];
             List<string> wArchivos = new List<string>();
             if (Directory.Exists(wCarpeta))
             {
                 foreach (string wArchivo in Directory.GetFiles(wCarpeta))
                 {
-                    if (wArchivo.StartsWith(wPrefijo) && Array.IndexOf(Imagenes, Path.GetExtension(wArchivo).ToLowerInvariant()) >= 0)
-                        wArchivos.Add(wArchivo.Substring(wDireccion.Length));
+                    string wNombre = Path.GetFileName(wArchivo);
+                    if ((Path.GetFileNameWithoutExtension(wNombre) == wDocumento || wNombre.StartsWith(wDocumento + "_")) && Array.IndexOf(Imagenes, Path.GetExtension(wNombre).ToLowerInvariant()) >= 0)
+                        wArchivos.Add(wNombre);
                 }
             }
             wArchivos.Sort();

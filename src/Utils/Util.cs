@@ -102,8 +102,9 @@ namespace Utils
                 string wTexto = wLinea.Trim();
                 if (wTexto.StartsWith("[") && wTexto.EndsWith("]"))
                 {
+                    string wSeccion = wTexto.Substring(1, wTexto.Length - 2).Trim();
                     wEntradas = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-                    wFuentes[wTexto.Substring(1, wTexto.Length - 2).Trim()] = wEntradas;
+                    if (!wSeccion.Equals("ODBC Data Sources", StringComparison.OrdinalIgnoreCase)) wFuentes[wSeccion] = wEntradas;
                 }
                 else if (wEntradas != null && wTexto.Contains("="))
                     wEntradas[wTexto.Substring(0, wTexto.IndexOf('=')).Trim()] = wTexto.Substring(wTexto.IndexOf('=') + 1).Trim();

@@ -20,11 +20,10 @@ namespace DotNet.Tests
             this.mBD = pBD;
             this.mPrograma = new ProgramaAcciones(pBD.ConnectionString);
             this.mAcciones = new Acciones(pBD.ConnectionString);
-            // The library adds "\" and the company's name to the repository; the files go where that names.
+            // The library looks in the company's folder inside the repository.
             string wRepositorio = Path.Combine(Path.GetTempPath(), "repo" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(wRepositorio);
             Util.SetParametroFromConfig("", "RepositorioWS", wRepositorio, false);
-            this.mCarpeta = wRepositorio + "\\" + pBD.Nombre + "\\";
+            this.mCarpeta = Directory.CreateDirectory(Path.Combine(wRepositorio, pBD.Nombre)).FullName + Path.DirectorySeparatorChar;
         }
 
         [Fact]
@@ -62,6 +61,7 @@ namespace DotNet.Tests
             File.WriteAllBytes(this.mCarpeta + "20240315_FC_12.jpg", new byte[] { 1, 2, 3 });
             File.WriteAllBytes(this.mCarpeta + "20240315_FC_12_2.png", new byte[] { 4 });
             File.WriteAllBytes(this.mCarpeta + "20240316_L1_7.pdf", new byte[] { 5, 6 });
+            File.WriteAllBytes(this.mCarpeta + "20240315_FC_1.jpg", new byte[] { 7 });
 
             List<Media> wDocumento = this.mAcciones.GetIMGTransaccion(new Transaccion { Fecha = new DateTime(2024, 3, 15), TipoDoc = "FC", Numero = "12" }, this.mBD.Conexion, "EMP");
             List<Media> wAsiento = this.mAcciones.GetIMGAsiento(new Asiento { Fecha = new DateTime(2024, 3, 16), Lote = "L1", Numero = 7 }, this.mBD.Conexion, "EMP");
@@ -71,6 +71,7 @@ namespace DotNet.Tests
             Assert.Equal("20240315_FC_12_2.png", wDocumento.Find(m => m.Tipo == "png").Nombre);
             Assert.Equal(new byte[] { 5, 6 }, Assert.Single(wAsiento).Archivo);
             Assert.Equal("pdf", wAsiento[0].Tipo);
+            Assert.Equal(new byte[] { 7 }, Assert.Single(this.mAcciones.GetIMGTransaccion(new Transaccion { Fecha = new DateTime(2024, 3, 15), TipoDoc = "FC", Numero = "1" }, this.mBD.Conexion, "EMP")).Archivo);
         }
 
         [Fact]

@@ -49,8 +49,8 @@ namespace DotNet.Tests
             Assert.Equal("Mayorista", this.mDatos.DatoLisPre("L1", "nombre", c, this.mAna).ResponseValue);
             ResponseDatoEntidad wRubro = this.mDatos.DatoRubro("1101", "Nombre", c, this.mAna);
             Assert.Equal(("Caja", "String"), (wRubro.ResponseValue, wRubro.ResponseType));
-            Assert.Equal("CLI", this.mDatos.DatoRubro("1101", "cuentaauxiliar", c, this.mAna).ResponseValue);
-            Assert.Equal("S", this.mDatos.DatoRubro("1102", "tieneapertura", c, this.mAna).ResponseValue);
+            ResponseDatoEntidad wAuxiliar = this.mDatos.DatoRubro("1101", "cuentaauxiliar", c, this.mAna), wApertura = this.mDatos.DatoRubro("1102", "tieneapertura", c, this.mAna);
+            Assert.Equal(new[] { "CLI", "String", "S", "String" }, new[] { wAuxiliar.ResponseValue, wAuxiliar.ResponseType, wApertura.ResponseValue, wApertura.ResponseType });
             Assert.Equal("S", this.mDatos.DatoRubro("1101", "tienefechavalor", c, this.mAna).ResponseValue);
             Assert.Equal("Vista gerencial", this.mDatos.DatoRubroVista("1101", "nombrevista", c, this.mAna).ResponseValue);
             Assert.Equal("1101+1102", this.mDatos.DatoBase("ACT", "formula", c, this.mAna).ResponseValue);

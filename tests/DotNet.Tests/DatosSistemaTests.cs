@@ -64,7 +64,7 @@ namespace DotNet.Tests
 
             string wDir = Directory.CreateTempSubdirectory().FullName;
             File.WriteAllText(Path.Combine(wDir, "odbc.ini"), "[Sistema]\nDriver=PostgreSQL Unicode\n");
-            File.WriteAllText(Path.Combine(wDir, "usuario.ini"), "[Ventas]\nDriver=PostgreSQL Unicode\nDatabase=v\n\n[ Compras ]\nDriver=X\n");
+            File.WriteAllText(Path.Combine(wDir, "usuario.ini"), "[ODBC Data Sources]\nVentas=PostgreSQL Unicode\n\n[Ventas]\nDriver=PostgreSQL Unicode\nDatabase=v\n\n[ Compras ]\nDriver=X\n");
             string wSysIni = Environment.GetEnvironmentVariable("ODBCSYSINI"), wIni = Environment.GetEnvironmentVariable("ODBCINI");
             try
             {

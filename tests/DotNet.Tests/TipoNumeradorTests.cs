@@ -55,6 +55,9 @@ namespace DotNet.Tests
             Assert.Equal(8, this.Ultimo(wId, "L2"));
             Assert.Equal(41, this.Ultimo(wId, "L1"));
             Assert.Equal(DateTime.Today, Convert.ToDateTime(this.mBD.Escalar("SELECT ultfecha FROM numerador WHERE docnumera = ? AND local = 'L2'", wId)));
+
+            this.mBD.Ejecutar("INSERT INTO numerador (docnumera, local) VALUES (?, 'L3')", wId);
+            Assert.Equal(1, this.mNumerador.ObtenerNumeradoraUtilizar(wId, "L3", true, -1, this.mBD.Conexion).Locales[0].Numero);
         }
 
         [Fact]
