@@ -274,6 +274,7 @@ namespace DotNet
                 fechaDesde = DateTime.MinValue;
             else
                 fechaDesde = pFechaDesde.Value;
+            DateTime mesSiguienteDesde = new DateTime(fechaDesde.Year, fechaDesde.Month, 1).AddMonths(1);
             dalStock = new DALStock(pConnectionClass.TipoBaseDatos);
             double sFF = 0;
 
@@ -282,32 +283,33 @@ namespace DotNet
 
             if (pAl_dia)
             {
-                // With pAl_dia, the monthly summaries cover whole months up to the month before
-                // fechaHasta. The partial months at both ends are then added from daily movements.
+                // With pAl_dia, the monthly summaries cover the whole months after fechaDesde's month
+                // up to the month before fechaHasta. The months at both ends are then added from
+                // daily movements; a range within one month is read from daily movements only.
                 sFF = dalStock.GetStockFisicoMesResumido_tipoSaldo(
                     pTipoSaldo,
                     pEstado,
                     pArticulo,
-                    fechaDesde,
+                    mesSiguienteDesde,
                     new DateTime(fechaHasta.AddMonths(-1).Year, fechaHasta.AddMonths(-1).Month, 1),
                         pConnectionClass, pDatosLlamada, ref dalErrores);
 
                 // Movements from the first day of fechaHasta's month up to pFechaHasta, covering
-                // the part of the last month that has no summary.
+                // the part of the last month that has no summary (none when it is fechaDesde's month).
                 sFF += dalStock.GetStockAcumuladoResumido_DesdeHasta(
                                         pTipoSaldo,
                                         true,
                                         "",
                                         pEstado,
                                         pArticulo,
-                                        new DateTime(fechaHasta.Year, fechaHasta.Month, 1),
+                                        mesSiguienteDesde > fechaHasta ? mesSiguienteDesde : new DateTime(fechaHasta.Year, fechaHasta.Month, 1),
                                         pFechaHasta,
                                         pConnectionClass, pDatosLlamada);
 
 
 
-                // Movements from pFechaDesde to the end of its month, covering the first month's
-                // partial span.
+                // Movements from pFechaDesde to the end of its month (or to fechaHasta within one
+                // month), covering the first month.
                 sFF += dalStock.GetStockAcumuladoResumido_DesdeHasta(
                                     pTipoSaldo,
                                     true,
@@ -315,7 +317,7 @@ namespace DotNet
                                     pEstado,
                                     pArticulo,
                                     pFechaDesde,
-                                    new DateTime(fechaDesde.Year, fechaDesde.Month, DateTime.DaysInMonth(fechaDesde.Year, fechaDesde.Month)),
+                                    fechaHasta < mesSiguienteDesde ? fechaHasta : mesSiguienteDesde.AddDays(-1),
                                     pConnectionClass, pDatosLlamada);
             }
             else

@@ -72,7 +72,7 @@ namespace  DotNet
 
                     // The current month is added from day-level movements, from the 1st to
                     // fechaHasta, so the two parts meet without overlap or gap.
-                    resultado += Convert.ToDouble(this.dalStock.GetSaldoStockAlDia(0, false, pContabilidad.Substring(0, 2), pEstado, pArticulo, pDeposito, "", new DateTime(fechaHasta.Year, fechaHasta.Month, 1), fechaHasta, dummySaldoStockFisicoAlDia, pConnectionClass.OdbcConn, pDatosLlamada).Saldo);
+                    resultado += Convert.ToDouble(this.dalStock.GetSaldoStockAlDia(0, false, pContabilidad.Substring(0, 2), pEstado, pArticulo, pDeposito, "", new DateTime(fechaHasta.Year, fechaHasta.Month, 1), fechaHasta, dummySaldoStockFisicoAlDia, pConnectionClass, pDatosLlamada).Saldo);
                 }
                 else
                 {
@@ -173,21 +173,23 @@ namespace  DotNet
                 if (pAl_dia)
                 {
                     // When start and end fall in different months, full months come from the
-                    // monthly table and the end month from day-level data; within one month only
-                    // day-level data is read, from start to end.
+                    // monthly table and the start and end months from day-level data; within one
+                    // month only day-level data is read, from start to end.
                     if (pFechaDesde.Value.Year != fechaHasta.Year || pFechaDesde.Value.Month != fechaHasta.Month)
                     {
                         // Here the monthly range ends on the first day of the previous month, not
                         // its last day as in GetSaldoFinalStockValorado. Example: end 2024-03-15
                         // gives 2024-02-01.
-                        resultado = this.dalStock.GetStockValoradoMes_TipoSaldo(pTipoSaldo, pEstado, pArticulo, pDeposito, pContabilidad.Substring(0, 2), pFechaDesde.Value,
+                        resultado = this.dalStock.GetStockValoradoMes_TipoSaldo(pTipoSaldo, pEstado, pArticulo, pDeposito, pContabilidad.Substring(0, 2), new DateTime(pFechaDesde.Value.Year, pFechaDesde.Value.Month, 1).AddMonths(1),
                                                                                             new DateTime(fechaHasta.AddMonths(-1).Year, fechaHasta.AddMonths(-1).Month, 1), pConnectionClass, pDatosLlamada, ref columnaFechaStock);
 
-                        resultado += Convert.ToDouble(this.dalStock.GetSaldoStockAlDia(pTipoSaldo, false, pContabilidad.Substring(0, 2), pEstado, pArticulo, pDeposito, "", new DateTime(fechaHasta.Year, fechaHasta.Month, 1), fechaHasta, dummySaldoStockFisicoAlDia, pConnectionClass.OdbcConn, pDatosLlamada).Saldo);
+                        resultado += Convert.ToDouble(this.dalStock.GetSaldoStockAlDia(pTipoSaldo, false, pContabilidad.Substring(0, 2), pEstado, pArticulo, pDeposito, "", pFechaDesde.Value, new DateTime(pFechaDesde.Value.Year, pFechaDesde.Value.Month, DateTime.DaysInMonth(pFechaDesde.Value.Year, pFechaDesde.Value.Month)), dummySaldoStockFisicoAlDia, pConnectionClass, pDatosLlamada).Saldo);
+
+                        resultado += Convert.ToDouble(this.dalStock.GetSaldoStockAlDia(pTipoSaldo, false, pContabilidad.Substring(0, 2), pEstado, pArticulo, pDeposito, "", new DateTime(fechaHasta.Year, fechaHasta.Month, 1), fechaHasta, dummySaldoStockFisicoAlDia, pConnectionClass, pDatosLlamada).Saldo);
                     }
                     else
                     {
-                        resultado += Convert.ToDouble(this.dalStock.GetSaldoStockAlDia(pTipoSaldo, false, pContabilidad.Substring(0, 2), pEstado, pArticulo, pDeposito, "", pFechaDesde.Value, fechaHasta, dummySaldoStockFisicoAlDia, pConnectionClass.OdbcConn, pDatosLlamada).Saldo);
+                        resultado += Convert.ToDouble(this.dalStock.GetSaldoStockAlDia(pTipoSaldo, false, pContabilidad.Substring(0, 2), pEstado, pArticulo, pDeposito, "", pFechaDesde.Value, fechaHasta, dummySaldoStockFisicoAlDia, pConnectionClass, pDatosLlamada).Saldo);
                     }
                 }
                 else

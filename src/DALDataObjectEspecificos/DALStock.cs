@@ -28,7 +28,8 @@ namespace DALDataObjectEspecificos
         /// The state's stock grouped by the projected columns: the movement between pFechaDesde and
         /// pFechaHasta, or the balance at pFechaHasta without pFechaDesde. With pAl_dia the months
         /// wholly inside the range come from the monthly close and the other days from the day
-        /// movements; without it whole months of the monthly close.
+        /// movements; without it whole months of the monthly close. FechaUltMov is the date of the
+        /// article's last day movement in the deposit up to pFechaHasta, the same for every state.
         /// </summary>
         public Dictionary<DepositoPartidaArticulo, DatoStockFisicoSaldo> GetDatoStockFisicoSaldo(bool pAl_dia, int pTipoStock, string pEstado, string pArticulo, List<ListaDepositos> pDepositos, string pPartida, DateTime? pFechaDesde, DateTime pFechaHasta, DatoStockFisicoSaldoProyeccion pProyeccion, ConnectionClass pConnectionClass, DatosLlamada pDatosLlamada, ref Tuple<string, bool> pErrores)
         {
@@ -52,12 +53,13 @@ namespace DALDataObjectEspecificos
 
             List<object> wValores = new List<object>(wFiltro) { wMesDesde, wMesHasta };
             wValores.AddRange(wFiltro);
-            wValores.AddRange(new object[] { wDesde, pFechaHasta, wMesDesde, wMesHasta });
+            wValores.AddRange(new object[] { wDesde, pFechaHasta, wMesDesde, wMesHasta, pTipoStock, pFechaHasta });
             string wSql = "SELECT " + string.Join(", ", wGrupo) + (wGrupo.Count > 0 ? ", " : "") +
-                "SUM(s.cantidad) AS saldo, MAX(s.fecha) AS fechaultmov, MAX(p.descripcion) AS descripcionpartida, MAX(p.vencimiento) AS vtopartida " +
+                "SUM(s.cantidad) AS saldo, MAX(u.fecha) AS fechaultmov, MAX(p.descripcion) AS descripcionpartida, MAX(p.vencimiento) AS vtopartida " +
                 "FROM (SELECT articulo, deposito, partida, cantidad, CAST(NULL AS date) AS fecha FROM stock_mes WHERE " + wWhere + " AND mes >= ? AND mes < ? " +
                 "UNION ALL SELECT articulo, deposito, partida, cantidad, fecha FROM stock_mov WHERE " + wWhere + " AND fecha >= ? AND fecha <= ? AND (fecha < ? OR fecha >= ?)) s " +
                 "LEFT JOIN partidas p ON p.articulo = s.articulo AND p.partida = s.partida" +
+                " LEFT JOIN (SELECT articulo, deposito, MAX(fecha) AS fecha FROM stock_mov WHERE tiposaldo = ? AND fecha <= ? GROUP BY articulo, deposito) u ON u.articulo = s.articulo AND u.deposito = s.deposito" +
                 (wGrupo.Count > 0 ? " GROUP BY " + string.Join(", ", wGrupo) : " HAVING COUNT(*) > 0");
 
             foreach (DBSaldoStock wFila in UtilDAL.Leer<DBSaldoStock>(pConnectionClass, wSql, wValores.ToArray()))
@@ -121,14 +123,15 @@ namespace DALDataObjectEspecificos
         }
 
         /// <summary>The day movements between the dates, in units or valued in pContabilidad, as one row.</summary>
-        public DatoStockFisicoSaldo GetSaldoStockAlDia(int pTipoSaldo, bool pFisico, string pContabilidad, string pEstado, string pArticulo, string pDeposito, string pPartida, DateTime pFechaDesde, DateTime pFechaHasta, DatoStockFisicoSaldoProyeccion pProyeccion, OdbcConnection pOdbcConn, DatosLlamada pDatosLlamada)
+        public DatoStockFisicoSaldo GetSaldoStockAlDia(int pTipoSaldo, bool pFisico, string pContabilidad, string pEstado, string pArticulo, string pDeposito, string pPartida, DateTime pFechaDesde, DateTime pFechaHasta, DatoStockFisicoSaldoProyeccion pProyeccion, ConnectionClass pConnectionClass, DatosLlamada pDatosLlamada)
         {
-            ConnectionClass wConexion = new ConnectionClass(pOdbcConn, this.mTipoBD);
+            Tuple<string, bool> wErrores = new Tuple<string, bool>("ESTASTK", true);
+            if (!Permitido(pEstado, ref wErrores, pConnectionClass, pDatosLlamada)) return new DatoStockFisicoSaldo { Articulo = pArticulo, Deposito = pDeposito, Partida = pPartida, Saldo = 0 };
             List<object> wValores = new List<object>();
             string wWhere = Filtro(wValores, pTipoSaldo, pEstado, pArticulo, UtilStr.CrearListaDepositos(pDeposito), pPartida);
             wValores.Add(pFechaDesde);
             wValores.Add(pFechaHasta);
-            object wSaldo = UtilDAL.Comando(wConexion, "SELECT COALESCE(SUM(" + (pFisico ? "cantidad" : ColumnaImporte(pContabilidad)) + "), 0) FROM stock_mov WHERE " + wWhere +
+            object wSaldo = UtilDAL.Comando(pConnectionClass, "SELECT COALESCE(SUM(" + (pFisico ? "cantidad" : ColumnaImporte(pContabilidad)) + "), 0) FROM stock_mov WHERE " + wWhere +
                 " AND fecha >= ? AND fecha <= ?", wValores.ToArray()).ExecuteScalar();
             return new DatoStockFisicoSaldo { Articulo = pArticulo, Deposito = pDeposito, Partida = pPartida, Saldo = Convert.ToDecimal(wSaldo) };
         }

@@ -76,6 +76,19 @@ namespace DotNet.Tests
         }
 
         [Fact]
+        public void SummarisedStockOfABalanceTypeFromTheFirstOrWithinAMonth()
+        {
+            // Closed February (6) once, March 12 (2).
+            Assert.Equal(8, this.mFisico.GetStockFisicoResumido_TipoSaldo((int)TipoSaldosStock.StockDisponible, true, "DISP", "A1", "MN",
+                new DateTime(2024, 2, 1), Dia, this.mBD.Conexion, this.mLlamada));
+            // Within one month: January 20 (10); March 12 (2).
+            Assert.Equal(10, this.mFisico.GetStockFisicoResumido_TipoSaldo((int)TipoSaldosStock.StockDisponible, true, "DISP", "A1", "MN",
+                new DateTime(2024, 1, 15), new DateTime(2024, 1, 25), this.mBD.Conexion, this.mLlamada));
+            Assert.Equal(2, this.mFisico.GetStockFisicoResumido_TipoSaldo((int)TipoSaldosStock.StockDisponible, true, "DISP", "A1", "MN",
+                new DateTime(2024, 3, 1), Dia, this.mBD.Conexion, this.mLlamada));
+        }
+
+        [Fact]
         public void StockOfOneLot()
         {
             Assert.Equal(110, this.mFisico.GetSaldoFinalFisicoPartidas("DISP", "A1", "D1", "P1", "MN", Dia, this.mBD.Conexion, this.mLlamada));
@@ -95,6 +108,15 @@ namespace DotNet.Tests
             Assert.Equal(2, wSaldos.Count);
             Assert.Equal(108, wSaldos.Single(s => s.Deposito == "D1").Saldo);
             Assert.Equal(55, wSaldos.Single(s => s.Deposito == "D2").Saldo);
+        }
+
+        [Fact]
+        public void LastMovementDateOfADepositMovedInAClosedMonth()
+        {
+            // A2 moved in D1 only on January 25, a closed month.
+            List<ListaDepositos> wDepositos = new List<ListaDepositos> { new ListaDepositos { Deposito = "D1" } };
+            Assert.Equal(new DateTime(2024, 1, 25), this.mFisico.GetDepositosSaldos("DISP", "A2", wDepositos, "", Dia, this.mBD.Conexion, this.mLlamada).Single().FechaUltMov);
+            Assert.Equal(new DateTime(2024, 1, 25), this.mFisico.DepositosSaldos_SumaEstadosArticuloFecha("DISP-RES", "A2", wDepositos, "", Dia, this.mBD.Conexion, this.mLlamada).Single().FechaUltMov);
         }
 
         [Fact]
@@ -159,6 +181,25 @@ namespace DotNet.Tests
                 new DateTime(2024, 3, 1), new DateTime(2024, 3, 31), this.mBD.Conexion, this.mLlamada));
             Assert.Equal(1200, this.mValorado.GetStockValorado_TipoSaldo(0, false, "DISP", "A1", "D1", "MN",
                 new DateTime(2024, 1, 1), new DateTime(2024, 2, 29), this.mBD.Conexion, this.mLlamada));
+        }
+
+        [Fact]
+        public void ValuedStockOfABalanceTypeFromMidMonthAcrossMonths()
+        {
+            // January 20 (+100), closed February (60), March 12 (+20).
+            Assert.Equal(180, this.mValorado.GetStockValorado_TipoSaldo((int)TipoSaldosStock.StockDisponible, true, "DISP", "A1", "D1", "MN",
+                new DateTime(2024, 1, 15), new DateTime(2024, 3, 31), this.mBD.Conexion, this.mLlamada));
+            // From the 1st, February once.
+            Assert.Equal(80, this.mValorado.GetStockValorado_TipoSaldo((int)TipoSaldosStock.StockDisponible, true, "DISP", "A1", "D1", "MN",
+                new DateTime(2024, 2, 1), new DateTime(2024, 3, 31), this.mBD.Conexion, this.mLlamada));
+        }
+
+        [Fact]
+        public void ValuedStockOfAStateTheUserMayNotSee()
+        {
+            Assert.Equal(0, this.mValorado.GetSaldoFinalStockValorado(true, "BLOQ", "A1", "D1", "MN", new DateTime(2024, 3, 4), this.mBD.Conexion, this.mLlamada));
+            Assert.Equal(0, this.mValorado.GetStockValorado_TipoSaldo(0, true, "BLOQ", "A1", "D1", "MN",
+                new DateTime(2024, 3, 1), new DateTime(2024, 3, 31), this.mBD.Conexion, this.mLlamada));
         }
     }
 }
