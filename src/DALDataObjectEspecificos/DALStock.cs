@@ -56,8 +56,8 @@ namespace DALDataObjectEspecificos
             wValores.AddRange(new object[] { wDesde, pFechaHasta, wMesDesde, wMesHasta, pTipoStock, pFechaHasta });
             string wSql = "SELECT " + string.Join(", ", wGrupo) + (wGrupo.Count > 0 ? ", " : "") +
                 "SUM(s.cantidad) AS saldo, MAX(u.fecha) AS fechaultmov, MAX(p.descripcion) AS descripcionpartida, MAX(p.vencimiento) AS vtopartida " +
-                "FROM (SELECT articulo, deposito, partida, cantidad, CAST(NULL AS date) AS fecha FROM stock_mes WHERE " + wWhere + " AND mes >= ? AND mes < ? " +
-                "UNION ALL SELECT articulo, deposito, partida, cantidad, fecha FROM stock_mov WHERE " + wWhere + " AND fecha >= ? AND fecha <= ? AND (fecha < ? OR fecha >= ?)) s " +
+                "FROM (SELECT articulo, deposito, partida, cantidad FROM stock_mes WHERE " + wWhere + " AND mes >= ? AND mes < ? " +
+                "UNION ALL SELECT articulo, deposito, partida, cantidad FROM stock_mov WHERE " + wWhere + " AND fecha >= ? AND fecha <= ? AND (fecha < ? OR fecha >= ?)) s " +
                 "LEFT JOIN partidas p ON p.articulo = s.articulo AND p.partida = s.partida" +
                 " LEFT JOIN (SELECT articulo, deposito, MAX(fecha) AS fecha FROM stock_mov WHERE tiposaldo = ? AND fecha <= ? GROUP BY articulo, deposito) u ON u.articulo = s.articulo AND u.deposito = s.deposito" +
                 (wGrupo.Count > 0 ? " GROUP BY " + string.Join(", ", wGrupo) : " HAVING COUNT(*) > 0");
