@@ -33,7 +33,8 @@ namespace DotNet
             ref OdbcCommand commandFacturas,
             string query,
             ConnectionClass pConnectionClass, 
-            string psFiltrosXML
+            string psFiltrosXML,
+            List<string> pProyeccionQuery
         )
         {
             var oUSql = new UtilQuery.UtilQueries();
@@ -1184,21 +1185,20 @@ namespace DotNet
                 // Tipo de documento de enlace
                 if (tipoEnlaceDesde.TrimEnd().Replace("a", "").Length == 0)
                 {
-                    // The join is added when the bound is the "a" marker or empty, which is the
-                    // open case; a filled bound relies on the join already being in place.
-                    if (!query.Contains("facturas_enlaces"))
-                    {
-                        query += " LEFT JOIN facturas_enlaces ON facturas_enlaces.fecha = facturas_cabezal.fecha AND facturas_enlaces.tipodoc = facturas_cabezal.tipodoc AND facturas_enlaces.numero = facturas_cabezal.numero";
-                    }
                     tipoEnlaceDesde = "";
                 }
                 if (tipoEnlaceHasta.TrimEnd().Replace("z", "").Length == 0)
                 {
-                    if (!query.Contains("facturas_enlaces"))
+                    tipoEnlaceHasta = "";
+                }
+                // The join is added only when a bound is set: the "a" marker, the "z" marker or
+                // empty leave the range open.
+                if (!query.Contains("facturas_enlaces"))
+                {
+                    if (tipoEnlaceDesde != "" || tipoEnlaceHasta != "")
                     {
                         query += " LEFT JOIN facturas_enlaces ON facturas_enlaces.fecha = facturas_cabezal.fecha AND facturas_enlaces.tipodoc = facturas_cabezal.tipodoc AND facturas_enlaces.numero = facturas_cabezal.numero";
                     }
-                    tipoEnlaceHasta = "";
                 }
                 var tipoEnlaceDesdeParam = new UtilQuery.ParamValue { Name = "tipodocenlace", StrValue = tipoEnlaceDesde, Tipo = typeof(string), Value = tipoEnlaceDesde };
                 var tipoEnlaceHastaParam = new UtilQuery.ParamValue { Name = "tipodocenlace", StrValue = tipoEnlaceHasta, Tipo = typeof(string), Value = tipoEnlaceHasta };
@@ -1475,10 +1475,10 @@ namespace DotNet
                 }
                 var artiDesdeParam = new UtilQuery.ParamValue { Name = "articulo", StrValue = artiDesde, Tipo = typeof(string), Value = artiDesde };
                 var artiHastaParam = new UtilQuery.ParamValue { Name = "articulo", StrValue = artiHasta, Tipo = typeof(string), Value = artiHasta };
-                // The article condition waits in qOut and is merged with the branch range.
+                // The article condition waits in qOut and is merged with the family range.
                 qOut = oUSql.ConcatDesdeHastaWithAnd("facLinA", artiDesdeParam, artiHastaParam);
 
-                // Filiales
+                // Familias
                 if (filTraDesde.TrimEnd().Replace("a", "").Length == 0)
                 {
                     filTraDesde = "";
@@ -1494,8 +1494,8 @@ namespace DotNet
                         query += " LEFT JOIN facturas_linea facLinA ON facLinA.fecha = facturas_cabezal.fecha AND facLinA.tipodoc = facturas_cabezal.tipodoc AND facLinA.numero = facturas_cabezal.numero";
                     }
                 }
-                var filTraDesdeParam = new UtilQuery.ParamValue { Name = "filial", StrValue = filTraDesde, Tipo = typeof(string), Value = filTraDesde };
-                var filTraHastaParam = new UtilQuery.ParamValue { Name = "filial", StrValue = filTraHasta, Tipo = typeof(string), Value = filTraHasta };
+                var filTraDesdeParam = new UtilQuery.ParamValue { Name = "familia", StrValue = filTraDesde, Tipo = typeof(string), Value = filTraDesde };
+                var filTraHastaParam = new UtilQuery.ParamValue { Name = "familia", StrValue = filTraHasta, Tipo = typeof(string), Value = filTraHasta };
                 qOut2 = oUSql.ConcatDesdeHastaWithAnd("facLinA", filTraDesdeParam, filTraHastaParam);
                 q2 = oUSql.ConcatStrWithAnd(q2, oUSql.ConcatStrWithAnd(qOut, qOut2));
 
@@ -1539,6 +1539,7 @@ namespace DotNet
                         }
                     }
                 }
+                q2 = oUSql.ConcatStrWithAnd(q2, qOut);
                 } else
                 {
                     dr.Dispose();
@@ -1548,7 +1549,7 @@ namespace DotNet
 
                 // The ordering is read while the param_monitor reader is still open, since it
                 // takes the reader as input; the reader is disposed right after.
-                var order = GetOrderByMonitor(dr, pConnectionClass.OdbcConn);
+                var order = GetOrderByMonitor(dr, pConnectionClass.OdbcConn, pProyeccionQuery);
 
                 dr.Dispose();
                 cmd.Dispose();

@@ -406,6 +406,7 @@ namespace DotNet
             string numero = Convert.ToString(reader["numero"]).TrimEnd();
 
             PSIGContracts.Campo campo = InicializoCampo();
+            List<string> proyeccion = new List<string>(), enRutina = new List<string>();
             tipo = typeof(String).Name;
             if (columna == "estadoMAX")
             {
@@ -566,6 +567,12 @@ namespace DotNet
                     string pTipoAux;
                     campo = ConsultoTipoDocEnFacturasEnlaces(odbcConn, "facturas_enlaces", fecha, tipodoc, numero, 1, out pTipoAux);
                 }
+            }
+            else if (Enumerable.Range(76, 17).Any(codigo => this.FromCodigoToString(codigo, ref proyeccion, ref enRutina) == columna))
+            {
+                // Codes 76 to 92 are shown under a label. The value is that of the column the code
+                // projects (the last one added), read from the reader with or without a factura.
+                campo = CargoCampo(reader, proyeccion.Last().Replace("facturas_cabezal.", ""), out tipo);
             }
             else
             {
@@ -833,7 +840,7 @@ namespace DotNet
         /// </summary>
         private void RemoveColumnasANoMostrar()
         {
-            for (int i = 0; i < res.Cabezal.Count; i++)
+            for (int i = res.Cabezal.Count - 1; i >= 0; i--)
             {
                 PSIGContracts.Header fh = res.Cabezal[i];
                 /* veo si se puede devolver, sino la saco del resultado (cabezal y los datos de las filas) */

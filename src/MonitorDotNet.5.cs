@@ -449,6 +449,14 @@ namespace DotNet
             // the order of these calls has to match the order of the fragments in the final WHERE.
             string strCliente = Utils.Util.ParseStrToStrFiltro(pCliente, "facturas_cabezal", "cliente", typeof(string), pCommand, pTipoBaseDatos);
             string strVendedor = Utils.Util.ParseStrToStrFiltro(pVendedor, "facturas_cabezal", "vendedor", typeof(string), pCommand, pTipoBaseDatos);
+            string strDatoAux = "";
+            if (!String.IsNullOrEmpty(pDatoAux))
+            {
+                strDatoAux = Utils.Util.ParseStrToStrFiltro(pDatoAux, "facturas_cabezal", pNumDatoAux, typeof(string), pCommand, pTipoBaseDatos);
+            }
+
+            string strMoneda = Utils.Util.ParseStrToStrFiltro(pMoneda, "facturas_cabezal", "moneda", typeof(string), pCommand, pTipoBaseDatos);
+            string strFormaPago = Utils.Util.ParseStrToStrFiltro(pFormapago, "facturas_cabezal", "formapago", typeof(string), pCommand, pTipoBaseDatos);
             string strCumplido = "";
             if (pCumplido != null)
             {
@@ -470,15 +478,6 @@ namespace DotNet
             {
                 strCumplido = "(" + strCumplido + ")";
             }
-
-            string strDatoAux = "";
-            if (!String.IsNullOrEmpty(pDatoAux))
-            {
-                strDatoAux = Utils.Util.ParseStrToStrFiltro(pDatoAux, "facturas_cabezal", pNumDatoAux, typeof(string), pCommand, pTipoBaseDatos);
-            }
-
-            string strMoneda = Utils.Util.ParseStrToStrFiltro(pMoneda, "facturas_cabezal", "moneda", typeof(string), pCommand, pTipoBaseDatos);
-            string strFormaPago = Utils.Util.ParseStrToStrFiltro(pFormapago, "facturas_cabezal", "formapago", typeof(string), pCommand, pTipoBaseDatos);
 
 
             ParamValue desde = null;
@@ -575,6 +574,9 @@ namespace DotNet
 
         private void GetColumnasAMostrar(string pCodMoni, ref List<String> pProyeccionQuery, ref List<string> pNombresColumnas, ConnectionUtils.ConnectionClass pConnectionClass)
         {   
+            // Each monitor starts with no sort after loading and no calculated column.
+            gOrden.Clear();
+            requiereCampoCalculado = false;
             List<string> camposCalcEnRutina = new List<string>();
             List<string> resOrdenado = new List<string>();
 
@@ -614,7 +616,7 @@ namespace DotNet
                 query = "SELECT DISTINCT * FROM facturas_cabezal";
             }
             
-            query = this.GetWhereParamMonitor(pCodMoni, ref pCommand, query, pConnectionClass, pFiltrosXML);
+            query = this.GetWhereParamMonitor(pCodMoni, ref pCommand, query, pConnectionClass, pFiltrosXML, pProyeccionQuery);
             return query;
         }
 

@@ -53,7 +53,7 @@ namespace DotNet
 	    			retorno="fecha";
 	    			// The returned name and the projected column must stay identical for SQL
 	    			// ordering to work. GetOrderByMonitor compares "facturas_cabezal." + name
-	    			// against this list.
+	    			// against the query's projection, the list this method fills for the items.
 	    			camposProyeccion.Add("facturas_cabezal.fecha");
 	    			break;
 	    		case 2:
@@ -175,7 +175,7 @@ namespace DotNet
 	    		case 29:
 	    			retorno="TotIva";
 	    			// Calculated totals add no column. They only raise requiereCampoCalculado,
-	    			// which nothing in this method ever resets to false.
+	    			// which GetColumnasAMostrar clears for each monitor.
 	    			requiereCampoCalculado = true;
 	    			break;
 	    		case 30:
@@ -597,7 +597,7 @@ namespace DotNet
         /// without moving the reader. When a level cannot be sorted in SQL, the levels are also
         /// added to res.Cabezal and gOrden so the sort can be done after loading.
         /// </summary>
-        private string GetOrderByMonitor(OdbcDataReader reader, OdbcConnection odbcConn)
+        private string GetOrderByMonitor(OdbcDataReader reader, OdbcConnection odbcConn, List<string> pProyeccionQuery)
 		{
 			string retorno=" order by facturas_cabezal.fecha, facturas_cabezal.tipodoc, facturas_cabezal.numero ";
 			string orderBy="";
@@ -634,12 +634,13 @@ namespace DotNet
 						// and "a" also gives desc.
 						ascdespadre=(!string.IsNullOrEmpty(columnaAscDesPadre)&&!columnaAscDesPadre.Contains("A"))?"desc":"asc";
 						
-						// A level is sorted in SQL only when the returned name is itself a
-						// projected header column. For example, code 1 returns "fecha" and
+						// A level is sorted in SQL only when the returned name is a column the
+						// query projects. For example, code 1 returns "fecha" and the query
 						// projects facturas_cabezal.fecha, so it is sorted in SQL. Code 5 returns
 						// "estadoMAX" and code 76 returns "Fecha de grabada"; neither matches a
-						// projected column, so both go to the header path.
-						if(camposProyeccion.Contains("facturas_cabezal."+padre))
+						// projected column, so both go to the header path, as does a column the
+						// monitor does not show.
+						if(pProyeccionQuery.Contains("facturas_cabezal."+padre))
 						{
 							orderBy+= " facturas_cabezal." + padre + " " + ascdespadre;
 						}
@@ -657,7 +658,7 @@ namespace DotNet
 	                	
 	                	string columnaAscDesHijo=!(reader["ascdes1"] is System.DBNull)?reader["ascdes1"].ToString():"";
 						ascdeshijo=(!string.IsNullOrEmpty(columnaAscDesHijo)&&!columnaAscDesHijo.Contains("A"))?"desc":"asc";
-						if(camposProyeccion.Contains("facturas_cabezal."+hijo))
+						if(pProyeccionQuery.Contains("facturas_cabezal."+hijo))
 						{
 							// The check for an empty orderBy stops a leading comma when an earlier
 							// level went to the header path and left orderBy empty.
@@ -679,7 +680,7 @@ namespace DotNet
 	                	
 	                	string columnaAscDesNieto=!(reader["ascdes1"] is System.DBNull)?reader["ascdes1"].ToString():"";
 						ascdesnieto=(!string.IsNullOrEmpty(columnaAscDesNieto)&&!columnaAscDesNieto.Contains("A"))?"desc":"asc";
-						if(camposProyeccion.Contains("facturas_cabezal."+nieto))
+						if(pProyeccionQuery.Contains("facturas_cabezal."+nieto))
 						{
 							// Same guard as for the second level. A comma is added only if some
 							// earlier level really wrote to orderBy.
@@ -705,6 +706,12 @@ namespace DotNet
 					// " facturas_cabezal.fecha asc", two headers, and two gOrden entries.
 					if(flagAgregarAHeader)
 					{
+						// Cells of columns the query does not project are read through the
+						// calculator, as those of a calculated total are.
+						if(camposProyeccion.Except(pProyeccionQuery).Any())
+						{
+							requiereCampoCalculado = true;
+						}
 						// Headers whose name already exists in res.Cabezal are not added again.
 						// New ids continue from the current count, so with 12 headers the next one
 						// gets idColumna 12, then 13.

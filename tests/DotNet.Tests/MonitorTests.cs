@@ -18,7 +18,7 @@ namespace DotNet.Tests
     /// client's column titled "Cliente"; M2 shows the total to pay of the FC; M3 shows March's FC
     /// by total descending without showing it; M4 shows every document with a routine column.
     /// The calculation keeps the first invoicing parameters it reads for the process: they are the
-    /// same as CalculoVirtualTests'.
+    /// same as CalculoVirtualTests'. Monitor.sql adds five May documents and the monitors N0 to N6.
     /// </summary>
     [Collection("CalculoVirtual")]
     public class MonitorTests : IClassFixture<BaseDatos>
@@ -46,6 +46,7 @@ namespace DotNet.Tests
             pBD.Ejecutar("INSERT INTO param_monitor_items (codmoni, item, posicion) VALUES ('M1', 1, 1), ('M1', 2, 2), ('M1', 3, 3), ('M1', 4, 10), " +
                 "('M2', 1, 1), ('M2', 2, 2), ('M2', 3, 3), ('M2', 4, 44), ('M3', 1, 1), ('M3', 2, 2), ('M3', 3, 3), ('M4', 1, 1), ('M4', 2, 2), ('M4', 3, 3), ('M4', 4, 53)");
             pBD.Ejecutar("INSERT INTO param_monitor_titulos (codmoni, posicion, titulo) VALUES ('M1', 4, 'Cliente')");
+            pBD.Cargar("Monitor.sql");
         }
 
         private void Documento(DateTime pFecha, string pTipoDoc, int pNumero, string pCliente, string pVendedor, double pPrecio, string pCumplido)
@@ -59,6 +60,11 @@ namespace DotNet.Tests
         private MonitorDotNet Monitor()
         {
             return new MonitorDotNet(this.mBD.ConnectionString);
+        }
+
+        private MonitorContract Mostrar(string pCodMoni, string pFiltrosXML = "", MonitorDotNet pMonitor = null)
+        {
+            return (pMonitor ?? this.Monitor()).GetFacturas_Monitor(pCodMoni, this.mBD.Conexion, this.mBD.Nombre, false, pFiltrosXML);
         }
 
         private static string[] Columnas(MonitorContract pMonitor)
@@ -76,7 +82,7 @@ namespace DotNet.Tests
         {
             List<string> wMonitores = this.Monitor().GetMonitoresOrigen(this.mBD.Conexion);
 
-            Assert.Equal(new[] { "M1 | Ventas de marzo", "M2 | Totales", "M3 | Por total", "M4 | Rutina" }, wMonitores.OrderBy(m => m));
+            Assert.Equal(new[] { "M1 | Ventas de marzo", "M2 | Totales", "M3 | Por total", "M4 | Rutina" }, wMonitores.OrderBy(m => m).Take(4));
         }
 
         [Fact]
@@ -157,6 +163,60 @@ namespace DotNet.Tests
 
             FacturaContract wFactura = Assert.Single(wFacturas);
             Assert.Equal((3, "C1", 244.0), (wFactura.Numero, wFactura.Cliente, Math.Round(wFactura.TotalAPagar, 2)));
+        }
+
+        [Fact]
+        public void NarrowsTheMonitorToTheLinesFamilyAndDiscount()
+        {
+            Assert.Equal(new[] { 10.0, 12.0 }, this.Mostrar("N1").Filas.Select(f => f.Numero));
+            Assert.Empty(this.Mostrar("N6").Filas);
+        }
+
+        [Fact]
+        public void ShowsTheWriteDateOfEachDocument()
+        {
+            DateTime?[] wFechas = { new DateTime(2024, 4, 29), new DateTime(2024, 5, 9), new DateTime(2024, 5, 14), new DateTime(2024, 5, 31) };
+            Assert.Equal(wFechas, this.Mostrar("N2").Filas.Select(f => f.Datos[3].ValorDateTime));
+            Assert.Equal(wFechas, this.Mostrar("N3").Filas.Select(f => f.Datos[4].ValorDateTime));
+        }
+
+        [Fact]
+        public void SortsBySellerAndClientNameWithoutShowingThem()
+        {
+            MonitorContract wMonitor = this.Mostrar("N4");
+
+            Assert.Equal(new[] { "fecha", "tipodoc", "numero" }, Columnas(wMonitor));
+            Assert.Equal(new[] { 13.0, 10.0, 9.0, 11.0 }, wMonitor.Filas.Select(f => f.Numero));
+            Assert.All(wMonitor.Filas, f => Assert.Equal(3, f.Datos.Count));
+        }
+
+        [Fact]
+        public void ShowsADocumentWithTwoLinksOnce()
+        {
+            Assert.Equal(new[] { 9.0, 10.0, 11.0, 12.0, 13.0 }, this.Mostrar("N5").Filas.Select(f => f.Numero));
+        }
+
+        [Fact]
+        public void FindsTheNotFulfilledOfACurrencyAnExtraDatumOrPaymentTerms()
+        {
+            string wRango = "<RangoTransacciones><Fecha>2024-04-30:2024-06-01</Fecha>{0}<Cumplimiento><nocumplido>true</nocumplido></Cumplimiento></RangoTransacciones>";
+            Func<string, IEnumerable<int>> wNumeros = pFiltro => this.Monitor().GetMonitorTransacciones(string.Format(wRango, pFiltro), this.mBD.Conexion, this.mBD.Nombre, false).Select(t => t.Numero);
+
+            Assert.Equal(new[] { 10, 13 }, wNumeros("<Moneda>$</Moneda>"));
+            Assert.Equal(new[] { 10 }, wNumeros("<DatoAux1>X1</DatoAux1>"));
+            Assert.Equal(new[] { 13 }, wNumeros("<FormaPago>CR</FormaPago>"));
+            Assert.Equal(new[] { 10.0, 13.0 }, this.Mostrar("N0", string.Format(wRango, "<Moneda>$</Moneda>")).Filas.Select(f => f.Numero));
+        }
+
+        [Fact]
+        public void ShowsOneMonitorAfterAnotherOnOneInstance()
+        {
+            MonitorDotNet wMonitor = this.Monitor();
+            this.Mostrar("M3", "", wMonitor);
+            MonitorContract wSegundo = this.Mostrar("N0", "", wMonitor);
+
+            Assert.Equal(new[] { 9.0, 10.0, 11.0, 12.0, 13.0 }, wSegundo.Filas.Select(f => f.Numero));
+            Assert.Equal(new[] { "--- TC", "--- NC", "--- PC", "--- TC", "--- NC" }, Celdas(wSegundo, 3));
         }
     }
 }
