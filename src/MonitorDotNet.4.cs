@@ -406,7 +406,7 @@ namespace DotNet
             string numero = Convert.ToString(reader["numero"]).TrimEnd();
 
             PSIGContracts.Campo campo = InicializoCampo();
-            List<string> proyeccion = new List<string>(), enRutina = new List<string>();
+            string columnaGrabacion;
             tipo = typeof(String).Name;
             if (columna == "estadoMAX")
             {
@@ -568,11 +568,11 @@ namespace DotNet
                     campo = ConsultoTipoDocEnFacturasEnlaces(odbcConn, "facturas_enlaces", fecha, tipodoc, numero, 1, out pTipoAux);
                 }
             }
-            else if (Enumerable.Range(76, 17).Any(codigo => this.FromCodigoToString(codigo, ref proyeccion, ref enRutina) == columna))
+            else if (this.GetColumnasGrabacion().TryGetValue(columna, out columnaGrabacion))
             {
                 // Codes 76 to 92 are shown under a label. The value is that of the column the code
-                // projects (the last one added), read from the reader with or without a factura.
-                campo = CargoCampo(reader, proyeccion.Last().Replace("facturas_cabezal.", ""), out tipo);
+                // projects, read from the reader with or without a factura.
+                campo = CargoCampo(reader, columnaGrabacion, out tipo);
             }
             else
             {
@@ -786,6 +786,24 @@ namespace DotNet
             comm.Dispose();
 
             return campo;
+        }
+
+        /// <summary>
+        /// The label of each code 76 to 92 with the column it projects, worked out once per
+        /// instance from FromCodigoToString.
+        /// </summary>
+        private Dictionary<string, string> GetColumnasGrabacion()
+        {
+            if (columnasGrabacion == null)
+            {
+                columnasGrabacion = new Dictionary<string, string>();
+                List<string> proyeccion = new List<string>(), enRutina = new List<string>();
+                for (int codigo = 76; codigo <= 92; codigo++)
+                {
+                    columnasGrabacion[this.FromCodigoToString(codigo, ref proyeccion, ref enRutina)] = proyeccion.Last().Replace("facturas_cabezal.", "");
+                }
+            }
+            return columnasGrabacion;
         }
 
         /// <summary>

@@ -19,6 +19,7 @@ namespace DotNet
         
         private Hashtable descripcionesConocidas = new Hashtable();
       	private readonly List<OrderClass> gOrden = new List<OrderClass>();
+        private Dictionary<string, string> columnasGrabacion;
         
       	private static DBClases.DBParamDoc gParamDoc = null;
   		private static Hashtable gTablaParamDoc; 
