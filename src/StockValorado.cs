@@ -177,13 +177,14 @@ namespace  DotNet
                     // month only day-level data is read, from start to end.
                     if (pFechaDesde.Value.Year != fechaHasta.Year || pFechaDesde.Value.Month != fechaHasta.Month)
                     {
+                        DateTime mesSiguienteDesde = new DateTime(pFechaDesde.Value.Year, pFechaDesde.Value.Month, 1).AddMonths(1);
                         // Here the monthly range ends on the first day of the previous month, not
                         // its last day as in GetSaldoFinalStockValorado. Example: end 2024-03-15
                         // gives 2024-02-01.
-                        resultado = this.dalStock.GetStockValoradoMes_TipoSaldo(pTipoSaldo, pEstado, pArticulo, pDeposito, pContabilidad.Substring(0, 2), new DateTime(pFechaDesde.Value.Year, pFechaDesde.Value.Month, 1).AddMonths(1),
+                        resultado = this.dalStock.GetStockValoradoMes_TipoSaldo(pTipoSaldo, pEstado, pArticulo, pDeposito, pContabilidad.Substring(0, 2), mesSiguienteDesde,
                                                                                             new DateTime(fechaHasta.AddMonths(-1).Year, fechaHasta.AddMonths(-1).Month, 1), pConnectionClass, pDatosLlamada, ref columnaFechaStock);
 
-                        resultado += Convert.ToDouble(this.dalStock.GetSaldoStockAlDia(pTipoSaldo, false, pContabilidad.Substring(0, 2), pEstado, pArticulo, pDeposito, "", pFechaDesde.Value, new DateTime(pFechaDesde.Value.Year, pFechaDesde.Value.Month, DateTime.DaysInMonth(pFechaDesde.Value.Year, pFechaDesde.Value.Month)), dummySaldoStockFisicoAlDia, pConnectionClass, pDatosLlamada).Saldo);
+                        resultado += Convert.ToDouble(this.dalStock.GetSaldoStockAlDia(pTipoSaldo, false, pContabilidad.Substring(0, 2), pEstado, pArticulo, pDeposito, "", pFechaDesde.Value, mesSiguienteDesde.AddDays(-1), dummySaldoStockFisicoAlDia, pConnectionClass, pDatosLlamada).Saldo);
 
                         resultado += Convert.ToDouble(this.dalStock.GetSaldoStockAlDia(pTipoSaldo, false, pContabilidad.Substring(0, 2), pEstado, pArticulo, pDeposito, "", new DateTime(fechaHasta.Year, fechaHasta.Month, 1), fechaHasta, dummySaldoStockFisicoAlDia, pConnectionClass, pDatosLlamada).Saldo);
                     }
