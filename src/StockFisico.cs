@@ -294,7 +294,7 @@ namespace DotNet
                     new DateTime(fechaHasta.AddMonths(-1).Year, fechaHasta.AddMonths(-1).Month, 1),
                         pConnectionClass, pDatosLlamada, ref dalErrores);
 
-                // Movements from the first day of fechaHasta's month up to pFechaHasta, covering
+                // Movements from the first day of fechaHasta's month up to fechaHasta, covering
                 // the part of the last month that has no summary (none when it is fechaDesde's month).
                 sFF += dalStock.GetStockAcumuladoResumido_DesdeHasta(
                                         pTipoSaldo,
@@ -303,7 +303,7 @@ namespace DotNet
                                         pEstado,
                                         pArticulo,
                                         mesSiguienteDesde > fechaHasta ? mesSiguienteDesde : new DateTime(fechaHasta.Year, fechaHasta.Month, 1),
-                                        pFechaHasta,
+                                        fechaHasta,
                                         pConnectionClass, pDatosLlamada);
 
 

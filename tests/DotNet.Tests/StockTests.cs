@@ -89,6 +89,18 @@ namespace DotNet.Tests
         }
 
         [Fact]
+        public void SummarisedStockWithNoEndDateStopsAtToday()
+        {
+            DateTime wFutura = DateTime.Today.AddDays(40);
+            this.mBD.Ejecutar("INSERT INTO stock_mes (estado, tiposaldo, articulo, deposito, partida, mes, cantidad, importemn) VALUES ('PEND', 1, 'B1', 'D1', '', '2024-06-01', 5, 50), ('PEND', 1, 'B1', 'D1', '', ?, 7, 70)",
+                new DateTime(wFutura.Year, wFutura.Month, 1));
+            this.mBD.Ejecutar("INSERT INTO stock_mov (estado, tiposaldo, articulo, deposito, partida, fecha, cantidad, importemn) VALUES ('PEND', 1, 'B1', 'D1', '', '2024-06-10', 5, 50), ('PEND', 1, 'B1', 'D1', '', ?, 7, 70)", wFutura);
+
+            Assert.Equal(5, this.mFisico.GetStockFisicoResumido_TipoSaldo((int)TipoSaldosStock.StockDisponible, true, "PEND", "B1", "MN",
+                new DateTime(2024, 5, 15), null, this.mBD.Conexion, this.mLlamada));
+        }
+
+        [Fact]
         public void StockOfOneLot()
         {
             Assert.Equal(110, this.mFisico.GetSaldoFinalFisicoPartidas("DISP", "A1", "D1", "P1", "MN", Dia, this.mBD.Conexion, this.mLlamada));
