@@ -605,9 +605,10 @@ namespace DotNet
         private string GetQueryMonitor(string pCodMoni, List<string> pNombresColumnas, List<string> pProyeccionQuery, ref OdbcCommand pCommand, ConnectionUtils.ConnectionClass pConnectionClass, string pFiltrosXML)
         {
             string query = "";
+            bool rapida = !this.requiereCampoCalculado;
             // Without computed fields, only the projected columns are joined and selected. With
             // them, every column of the header table is read, so the calculator can use any field.
-            if (!this.requiereCampoCalculado) //Fastest
+            if (rapida) //Fastest
             {
                 query = this.AgregarJoinQuery(pNombresColumnas, pProyeccionQuery);
             }
@@ -617,6 +618,12 @@ namespace DotNet
             }
             
             query = this.GetWhereParamMonitor(pCodMoni, ref pCommand, query, pConnectionClass, pFiltrosXML, pProyeccionQuery);
+            // A sort level that the projection lacks is known only once the sort is read. Its
+            // column is then read from the header's own columns, added to the projected ones.
+            if (rapida && this.requiereCampoCalculado)
+            {
+                query = query.Insert(query.IndexOf(" from facturas_cabezal"), ", facturas_cabezal.*");
+            }
             return query;
         }
 

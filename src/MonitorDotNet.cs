@@ -708,7 +708,8 @@ namespace DotNet
 					if(flagAgregarAHeader)
 					{
 						// Cells of columns the query does not project are read through the
-						// calculator, as those of a calculated total are.
+						// calculator, as those of a calculated total are, and the query then
+						// also selects every header column (GetQueryMonitor).
 						if(camposProyeccion.Except(pProyeccionQuery).Any())
 						{
 							requiereCampoCalculado = true;

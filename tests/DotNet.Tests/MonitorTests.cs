@@ -181,13 +181,16 @@ namespace DotNet.Tests
         }
 
         [Fact]
-        public void SortsBySellerAndClientNameWithoutShowingThem()
+        public void SortsBySellerAndClientNameOrByWriteDateWithoutShowingThem()
         {
-            MonitorContract wMonitor = this.Mostrar("N4");
+            foreach ((string wCodMoni, double[] wNumeros) in new[] { ("N4", new[] { 13.0, 10.0, 9.0, 11.0 }), ("N7", new[] { 13.0, 11.0, 10.0, 9.0 }) })
+            {
+                MonitorContract wMonitor = this.Mostrar(wCodMoni);
 
-            Assert.Equal(new[] { "fecha", "tipodoc", "numero" }, Columnas(wMonitor));
-            Assert.Equal(new[] { 13.0, 10.0, 9.0, 11.0 }, wMonitor.Filas.Select(f => f.Numero));
-            Assert.All(wMonitor.Filas, f => Assert.Equal(3, f.Datos.Count));
+                Assert.Equal(new[] { "fecha", "tipodoc", "numero" }, Columnas(wMonitor));
+                Assert.Equal(wNumeros, wMonitor.Filas.Select(f => f.Numero));
+                Assert.All(wMonitor.Filas, f => Assert.Equal(3, f.Datos.Count));
+            }
         }
 
         [Fact]
