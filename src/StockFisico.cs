@@ -495,9 +495,13 @@ namespace DotNet
             List<Thread> workers = new List<Thread>();
             while (enumResSigno.MoveNext())
             {
+                // Each worker keeps its own state, and one at a time reads on the shared connection
+                // and adds to res.
+                object estado = enumResSigno.Key;
                 Thread worker = new System.Threading.Thread(delegate ()
                 {
-                    res.Add(enumResSigno.Key, GetDepositosSaldos(enumResSigno.Key.ToString(), pArticulo, pDepositos, pPartida, pFecha, pConnectionClass, pDatosLlamada));
+                    lock (res)
+                        res.Add(estado, GetDepositosSaldos(estado.ToString(), pArticulo, pDepositos, pPartida, pFecha, pConnectionClass, pDatosLlamada));
                 });
 
                 worker.Name = "Main";
@@ -560,6 +564,9 @@ namespace DotNet
         /// </summary>
         public List<DepositoArticuloPartida> GetPartidasSaldos(DatosPartida pDatosPartida, DateTime? pFecha, ConnectionClass pConnectionClass, DatosLlamada pDatosLlamada)
         {
+            if (!(pFecha != null))
+                pFecha = DateTime.Today;
+
             List<DepositoArticuloPartida> listaRetorno = new List<DepositoArticuloPartida>();
             var proyeccion = new DatoStockFisicoSaldoProyeccion
             {

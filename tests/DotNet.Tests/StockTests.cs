@@ -154,6 +154,8 @@ namespace DotNet.Tests
             Assert.Equal(new DateTime(2025, 6, 30), wLotes.Single(p => p.Partida == "P2").Vencimiento);
             Assert.Equal(30, wD1.ArticulosPartidas.Single(a => a.Aticulo == "A2").Partidas.Single().Saldo);
             Assert.Equal(55, wArbol.Single(d => d.Deposito == "D2").ArticulosPartidas.Single().Partidas.Single().Saldo);
+            // Without a date, today's balance.
+            Assert.Equal(55, this.mFisico.GetPartidasSaldos(new DatosPartida { Estado = "DISP", Deposito = "D2" }, null, this.mBD.Conexion, this.mLlamada).Single().ArticulosPartidas.Single().Partidas.Single().Saldo);
         }
 
         [Fact]
