@@ -384,9 +384,10 @@ namespace DotNet
 
                     MarcasSigno Marca = new MarcasSigno();
                     Marca.Rubro = true;
-                    
-                    // The accounts of a nested base keep the signs computed inside that base. The
-                    // Marca built above is not applied to them.
+                    // As for an account below, with the nested base's sign as its chapter sign;
+                    // MarcarConjuntos applies it to the signs computed inside that base.
+                    Marca.Signo = ((p_signo * Signo_Base * uTermino.Signo) > 0 ? (short)1 : (short)-1);
+
                     MarcarConjuntos(Marcas, Marcas_Base, Marca);
                 }
                 else //No es base entonces tengo un rubro
@@ -462,7 +463,7 @@ namespace DotNet
                 {
                     // Later bases overwrite the marks of earlier ones for the same account, so the
                     // last occurrence decides its sign.
-                    p_marcas[i] = p_marcasNuevas[i];
+                    p_marcas[i] = new MarcasSigno { Rubro = true, Signo = (short)(p_marcasNuevas[i].Signo * p_marca.Signo) };
                 }
             }
 

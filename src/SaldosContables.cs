@@ -132,13 +132,15 @@ namespace DotNet
             // cuando se expanden todos los terminos/bases que quedan son rubros hoja
             if (EsBase(lBase[0].Termino))
             {
-                // While the first term is still a base, it is replaced by that base's own formula.
-                // The other terms of each nested formula are prepended, so they are merged before
-                // the outer terms. Example: for "X+C" where X = "A+B", the seed becomes A and the
-                // pending terms become B, C.
+                // While the first term is still a base, it is replaced by that base's own formula,
+                // its terms' signs times the base's sign. The other terms of each nested formula
+                // are prepended, so they are merged before the outer terms. Example: for "X+C"
+                // where X = "A+B", the seed becomes A and the pending terms become B, C.
                 while (EsBase(lBase[0].Termino))
                 {
+                    short lSignoBase = lBase[0].Signo;
                     lBase = TerminosDeFormula.GetTerminos(lExpandir.GetFormulaDeBase(lBase[0].Termino, pConnectionClass, pDatosLlamada));
+                    lBase.ForEach(x => x.Signo = (short)(x.Signo * lSignoBase));
                     lTerminos.InsertRange(0, lBase.Skip(1)); // esta dando vuelta la base 
 
                 }
@@ -408,17 +410,16 @@ namespace DotNet
             {
                 pCodigo = "+" + pCodigo;
             }
-            // Example: "+A+B" splits into "", "A", "B". The leading empty entries are skipped,
-            // giving A and B. Only '+' separates codes, so "+A-B" stays as the single code "A-B".
-            string[] lCodigos = pCodigo.Split(new char[] { '+' }).SkipWhile(x => String.IsNullOrEmpty(x)).ToArray();
-            // Collects the character at each '+' position, one per code, so lSignos[i] lines up
-            // with lCodigos[i] for '+'-separated codes.
-            List<char> lSignos = pCodigo.SkipWhile(x => x != '+').ToList();
+            // Example: "+A-B" splits into "", "A", "B". The leading empty entries are skipped,
+            // giving A and B.
+            string[] lCodigos = pCodigo.Split(new char[] { '+', '-' }).SkipWhile(x => String.IsNullOrEmpty(x)).ToArray();
+            // Collects the sign before each code, so lSignos[i] lines up with lCodigos[i].
+            List<char> lSignos = pCodigo.SkipWhile(x => !TerminosDeFormula.CharEsSigno(x)).ToList();
             List<char> lSignosAux = new List<char>();
             while (lSignos.Count() > 0)
             {
                 lSignosAux.Add(lSignos[0]);
-                lSignos = lSignos.Skip(1).SkipWhile(x => x != '+').ToList();
+                lSignos = lSignos.Skip(1).SkipWhile(x => !TerminosDeFormula.CharEsSigno(x)).ToList();
             }
             lSignos = lSignosAux;
             int i = 0;
@@ -429,9 +430,7 @@ namespace DotNet
 
             foreach (string lCodigo in lCodigos)
             {
-                // The permission check uses the full signed code string rather than the current
-                // piece, and it runs once per piece.
-                PermisosRubroCodigo(pBase, pCodigo, pDatosLlamada, pConnectionClass);
+                PermisosRubroCodigo(pBase, lCodigo, pDatosLlamada, pConnectionClass);
 
                 RubrosSigno lBaseSigno = new RubrosSigno();
                 lBaseSigno.Rubro = pBase; // el signo está adelante del código en codigoConSigno, el signo lado al rubro/base (o el primer código si hay más de uno)
@@ -488,6 +487,11 @@ namespace DotNet
             lImportesRetorno.ImporteTR = 0;
             pUltimaFecha = DateTime.MinValue;
 
+            if (pCodigo == null)
+            {
+                pCodigo = "";
+            }
+
             //Se manejan las dobles condiciones porque al llamar desde el generador de informes si se carga un
             //casillero con un código manual, este no tiene el signo al comienzo. Is quiere obtener el saldo de ese
             //casillero pasa que el if entraba y el split se torna inválido. Para arreglar eso entramos a preguntar
@@ -496,13 +500,13 @@ namespace DotNet
             {
                 pCodigo = "+" + pCodigo;
             }
-            string[] lCodigos = pCodigo.Split(new char[] { '+' }).SkipWhile(x => String.IsNullOrEmpty(x)).ToArray();
-            List<char> lSignos = pCodigo.SkipWhile(x => x != '+').ToList();
+            string[] lCodigos = pCodigo.Split(new char[] { '+', '-' }).SkipWhile(x => String.IsNullOrEmpty(x)).ToArray();
+            List<char> lSignos = pCodigo.SkipWhile(x => !TerminosDeFormula.CharEsSigno(x)).ToList();
             List<char> lSignosAux = new List<char>();
             while (lSignos.Count() > 0)
             {
                 lSignosAux.Add(lSignos[0]);
-                lSignos = lSignos.Skip(1).SkipWhile(x => x != '+').ToList();
+                lSignos = lSignos.Skip(1).SkipWhile(x => !TerminosDeFormula.CharEsSigno(x)).ToList();
             }
             lSignos = lSignosAux;
             int i = 0;
@@ -512,7 +516,7 @@ namespace DotNet
 
             foreach (string lCodigo in lCodigos)
             {
-                PermisosRubroCodigo(pBase, pCodigo, pDatosLlamada, pConnectionClass);
+                PermisosRubroCodigo(pBase, lCodigo, pDatosLlamada, pConnectionClass);
                 RubrosSigno lBaseSigno = new RubrosSigno();
                 lBaseSigno.Rubro = pBase; // el signo está adelante del código en codigoConSigno, el signo lado al rubro/base (o el primer código si hay más de uno)
                 // pAnalizaApertura and pPkList are passed through only here. GetSaldoFinal passes
@@ -566,13 +570,13 @@ namespace DotNet
             }
             // Unlike the balance methods, a null code is tolerated here and leads to a single pass
             // with no code.
-            string[] lCodigos = pCodigo != null ? pCodigo.Split(new char[] { '+' }).SkipWhile(x => String.IsNullOrEmpty(x)).ToArray() : null;
-            List<char> lSignos = pCodigo != null ? pCodigo.SkipWhile(x => x != '+').ToList() : new List<char>();
+            string[] lCodigos = pCodigo != null ? pCodigo.Split(new char[] { '+', '-' }).SkipWhile(x => String.IsNullOrEmpty(x)).ToArray() : null;
+            List<char> lSignos = pCodigo != null ? pCodigo.SkipWhile(x => !TerminosDeFormula.CharEsSigno(x)).ToList() : new List<char>();
             List<char> lSignosAux = new List<char>();
             while (lSignos.Count() > 0)
             {
                 lSignosAux.Add(lSignos[0]);
-                lSignos = lSignos.Skip(1).SkipWhile(x => x != '+').ToList();
+                lSignos = lSignos.Skip(1).SkipWhile(x => !TerminosDeFormula.CharEsSigno(x)).ToList();
             }
             lSignos = lSignosAux;
             int i = 0;
@@ -585,7 +589,7 @@ namespace DotNet
                 RubrosSigno lBaseSigno = new RubrosSigno();
                 lBaseSigno.Rubro = pBase; // el signo está adelante del código en codigoConSigno, el signo lado al rubro/base (o el primer código si hay más de uno)
 
-                PermisosRubroCodigo(pBase, pCodigo, pDatosLlamada, pConnectionClass);
+                PermisosRubroCodigo(pBase, lCodigo, pDatosLlamada, pConnectionClass);
 
                 SaldosContablesImportes lSaldosContables = GetEvolucion_SaldosContImportes(pAl_dia, lBaseSigno, lCodigo, pEsGrupo, "", pFechaDesde, pFechaHasta, pConnectionClass, pDatosLlamada, null, null, pSoyEvolucion, pContabilidad);
 
@@ -1029,7 +1033,7 @@ namespace DotNet
                                 lSaldosContables.NombreCodigo = lDatosEntidades2.DatoCodigo(pCodigo, "nombre", pConnectionClass, pDatosLlamada).ResponseValue;
                             }
                         }
-                        foreach (RubrosSigno rubro in lBaseExpandida.Rubros)
+                        foreach (RubrosSigno rubro in lBaseExpandida.Rubros.Take(1))
                         {
                             GetEvolucionSaldosContables_AlDia(ref lSaldosContables, true, lBaseExpandida.Rubros.FirstOrDefault(), pCodigo, pFechaDesde, pFechaHasta, pConnectionClass, pDatosLlamada, pPkList, pSoyEvolucion);
                         }
@@ -1111,7 +1115,7 @@ namespace DotNet
                     {
                         lSaldosContables = dalSaldos.PosicionAlDia(rubro, pCodigo, pEsGrupo, new DateTime(((DateTime)pFechaDesde).Year, ((DateTime)pFechaDesde).Month, 1), (DateTime)pFechaDesde,
                                   pConnectionClass, pDatosLlamada);
-                        lRubroAnterior = Utils.Util.OperarSaldosContImportes(lSaldoRubro, lSaldosContables, "+");
+                        lRubroAnterior = Utils.Util.OperarSaldosContImportes(lRubroAnterior, lSaldosContables, "+");
                     }
                 }
                 if (pFechaHasta != null)
@@ -1122,7 +1126,7 @@ namespace DotNet
                     {
                         lSaldosContables = dalSaldos.PosicionAlDia(rubro, pCodigo, pEsGrupo, (DateTime)pFechaHasta, new DateTime(((DateTime)pFechaHasta).Year, ((DateTime)pFechaHasta).Month, DateTime.DaysInMonth(((DateTime)pFechaHasta).Year, ((DateTime)pFechaHasta).Month)),
                                    pConnectionClass, pDatosLlamada);
-                        lRubroFinal = Utils.Util.OperarSaldosContImportes(lSaldoRubro, lSaldosContables, "+");
+                        lRubroFinal = Utils.Util.OperarSaldosContImportes(lRubroFinal, lSaldosContables, "+");
                     }
                 }
             }
@@ -1425,7 +1429,7 @@ namespace DotNet
 
             List<EstadoCtaMovimiento> lEstadoCtaMovimientos = new List<EstadoCtaMovimiento>();
 
-            OdbcCommand lOdbcCommand = new OdbcCommand();
+            using OdbcCommand lOdbcCommand = new OdbcCommand();
             lOdbcCommand.Connection = pConnectionClass.OdbcConn;
 
             string lQuery = dalSaldos.GetQueryRubroBase(lRubros, pCodigo, EsGrupo, pDesde, pHasta, "", lOdbcCommand, pConnectionClass.OdbcConn);
@@ -1433,7 +1437,7 @@ namespace DotNet
             lOdbcCommand.CommandText = lQuery;
             // Consecutive rows with the same rubro form one statement. The query must return rows
             // grouped by rubro, or a rubro will appear in several statements.
-            OdbcDataReader lOdbcDataReader = lOdbcCommand.ExecuteReader();
+            using OdbcDataReader lOdbcDataReader = lOdbcCommand.ExecuteReader();
 
             string lRubroCC = "";
 

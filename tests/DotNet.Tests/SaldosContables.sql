@@ -1,9 +1,11 @@
 -- Rows for SaldosContablesTests and DocumentosTests: ana may see everything, luis not the account
--- 1102 nor the analysis VTA. Accounts (chapter 1 sign -1, 2 and 4 sign 1), bases, codes and groups;
--- the journal lines of January and February 2024 and the monthly totals of each pointer that they
--- give (pointer 3 is the whole account 1201, 4 and 5 its codes); two statistics analyses.
+-- 1102, the analysis VTA nor the code C002 in 1201. Accounts (chapter 1 sign -1, 2 and 4 sign 1),
+-- bases, codes and groups; the journal lines of January and February 2024 and the monthly totals
+-- of each pointer that they give (pointer 3 is the whole account 1201, 4 and 5 its codes); two
+-- statistics analyses.
 INSERT INTO usuarios VALUES ('ana', 'x'), ('luis', 'x');
-INSERT INTO usuario_denegados VALUES ('luis', 'PLACUE', 'Consulta', '1102'), ('luis', 'ESTADISTICA', 'Consulta', 'VTA');
+INSERT INTO usuario_denegados VALUES ('luis', 'PLACUE', 'Consulta', '1102'), ('luis', 'ESTADISTICA', 'Consulta', 'VTA'),
+    ('luis', 'RUBRO/CODIGO', 'Consulta', '1201C002');
 INSERT INTO param_sistema VALUES ('1', 'Empresa', 'UYU');
 INSERT INTO capitulos VALUES ('1', -1), ('2', 1), ('4', 1);
 INSERT INTO plan_de_cuentas VALUES ('11', 'Disponible', 'UYU', 'S', '', 'N'), ('1101', 'Caja', 'UYU', 'N', '', 'N'),

@@ -45,6 +45,8 @@ namespace DotNet.Tests
             Assert.Equal("11", wExpandir.GetFormulaDeBase("DISP", c, Llamada()));
             Assert.Equal("1101+1102", wExpandir.GetFormulaDeBase("11", c, Llamada()));
             Assert.Equal("1101:1 1102:-1 / -1", Rubros(wExpandir.ObtenerSuma("1101-1102", Llamada(), c)));
+            // A nested base takes its term's sign and the formula's chapter sign, as its account written out would.
+            Assert.Equal(new[] { "1101:1 1201:-1 / -1", "1201:-1 2101:1 / 1" }, new[] { "1101-CLIEN", "2101+CLIEN" }.Select(x => Rubros(wExpandir.ObtenerSuma(x, Llamada(), c))));
         }
 
         [Fact]
@@ -54,6 +56,9 @@ namespace DotNet.Tests
             DateTime f;
             Exception wEx = Assert.Throws<Exception>(() => this.mSaldos.GetSaldoFinal(true, "1102", "", false, new DateTime(2024, 2, 10), c, Llamada("luis"), out f, true, "MN"));
             Assert.Equal("No se tiene permiso sobre: 1102", wEx.Message);
+            // Each code of a sum is checked on its own.
+            wEx = Assert.Throws<Exception>(() => this.mSaldos.GetSaldoFinal(true, "1201", "C001+C002", false, new DateTime(2024, 2, 29), c, Llamada("luis"), out f, true, "MN"));
+            Assert.Equal("No se tiene permiso sobre: 1201, C002", wEx.Message);
             Assert.Throws<PermisoException>(() => this.mSaldos.GetEstadistica_Evolucion("VTA", "MN", "1", "A1", null, null, null, new DateTime(2024, 1, 1), new DateTime(2024, 2, 29), c, Llamada("luis")));
         }
 
@@ -80,6 +85,7 @@ namespace DotNet.Tests
             // 1101: 1000 in January; February 5 -300, 10 +1640, 12 +200.
             Assert.Equal(2340, this.mSaldos.GetSaldoFinal(true, "1101", "", false, new DateTime(2024, 2, 10), c, Llamada(), out f, true, "MN").ImporteMN);
             Assert.Equal(700, this.mSaldos.GetSaldoInicial(true, "1101", "", false, new DateTime(2024, 2, 10), c, Llamada(), out f, null, null, true, "MN").ImporteMN);
+            Assert.Equal(700, this.mSaldos.GetSaldoInicial(true, "1101", null, false, new DateTime(2024, 2, 10), c, Llamada(), out f, null, null, true, "MN").ImporteMN);
             // 1102 in US dollars: 100 in, 40 out.
             Importes wBanco = this.mSaldos.GetSaldoFinal(true, "1102", null, false, new DateTime(2024, 2, 29), c, Llamada(), out f, true, "ME");
             Assert.Equal((2360.0, 60.0, 60.0), (wBanco.ImporteMN, wBanco.ImporteMR, wBanco.ImporteTR));
@@ -87,6 +93,10 @@ namespace DotNet.Tests
             // C001 at February 20: 500 - 200; with C002: + 300.
             Assert.Equal(300, this.mSaldos.GetSaldoFinal(true, "1201", "C001", false, new DateTime(2024, 2, 20), c, Llamada(), out f, true, "MN").ImporteMN);
             Assert.Equal(550, this.mSaldos.GetSaldoFinal(true, "1201", "C001+C002", false, new DateTime(2024, 2, 29), c, Llamada(), out f, true, "MN").ImporteMN);
+            // A code after a minus is subtracted: 250 - 300, and - 300 alone.
+            Assert.Equal(new[] { -50.0, -300 }, new[] { "C001-C002", "-C002" }.Select(x => this.mSaldos.GetSaldoFinal(true, "1201", x, false, new DateTime(2024, 2, 29), c, Llamada(), out f, true, "MN").ImporteMN));
+            // A negated base first in the formula: C001's 300 at February 20 negated.
+            Assert.Equal(-300, this.mSaldos.GetSaldoFinal(true, "-CLIEN", "C001", false, new DateTime(2024, 2, 20), c, Llamada(), out f, true, "MN").ImporteMN);
             // NETO at February 14: debtors 600 minus suppliers 700.
             Assert.Equal(-100, this.mSaldos.GetSaldoFinal(true, "NETO", "", false, new DateTime(2024, 2, 14), c, Llamada(), out f, true, "MN").ImporteMN);
         }
@@ -110,6 +120,9 @@ namespace DotNet.Tests
             Assert.Equal(("Deudores", "UYU", "Juan Perez", "-1"), (s.NombreRubro, s.MonedaRubro, s.NombreCodigo, s.SignoRubro));
             s = this.mSaldos.GetEvolucion_SaldosContImportes(false, new RubrosSigno { Rubro = "1201" }, "G1", true, "", d, h, c, Llamada(), null, null, true, "MN");
             Assert.Equal((800.0, 250.0, 550.0), (s.Debitos.ImporteMN, s.Creditos.ImporteMN, s.SaldoFinal.ImporteMN));
+            // Forced apertura analysis of the opened account 11 from February 11: its first account's days are trimmed once.
+            s = this.mSaldos.GetEvolucion_SaldosContImportes(true, new RubrosSigno { Rubro = "11" }, "", false, "", new DateTime(2024, 2, 11), h, c, Llamada(), true, null, true, "MN");
+            Assert.Equal((200.0, 0.0), (s.Debitos.ImporteMN, s.Creditos.ImporteMN));
             // In the accounts' own currency every account must have the same one.
             Assert.Throws<PermisoException>(() => this.mSaldos.GetEvolucion_SaldosContImportes(false, new RubrosSigno { Rubro = "DISP" }, "", false, "", d, h, c, Llamada(), null, null, true, "ME"));
         }
