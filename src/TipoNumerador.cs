@@ -49,9 +49,9 @@ namespace  DotNet
                 condiciones_sql += tmpUtilQueries.ConcatStrWithAnd(subSentencia);
 
                 if (!String.IsNullOrEmpty(condiciones_sql)) selectTrat_sql += " WHERE " + condiciones_sql;
-                OdbcCommand cmd = new OdbcCommand(selectTrat_sql, pConnectionClass.OdbcConn);
+                using OdbcCommand cmd = new OdbcCommand(selectTrat_sql, pConnectionClass.OdbcConn);
 
-                OdbcDataReader odbcDR = cmd.ExecuteReader();
+                using OdbcDataReader odbcDR = cmd.ExecuteReader();
 
                 string pLocalAsignar = "";
                 string descripcion = "";
@@ -290,6 +290,8 @@ namespace  DotNet
                             int coun = cmd.ExecuteNonQuery();
                             //Numerador actualizado en la tabla.//sigue el codigo en la parte inferior.
                             if (coun != 0) fin = true;
+                            // With no row, or a NULL ultnro, the guard never matches: no retry.
+                            else if (odbcDataSet.Tables[0].Rows.Count == 0 || valorTablaNumerador == -1) throw new Exception("No existe el último número del Numerador de identifiador: " + pNumerador + " " + pLocal);
                         }
                         else
                         {
@@ -301,6 +303,10 @@ namespace  DotNet
                     {
                         string mensajeEx = ex.Message;
                         throw ex;
+                    }
+                    finally
+                    {
+                        odbcDataAdapter.Dispose();
                     }
                 }
                 // After a successful update, the number assigned is returned as a single entry for

@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace DotNet.Tests
@@ -58,6 +59,9 @@ namespace DotNet.Tests
 
             this.mBD.Ejecutar("INSERT INTO numerador (docnumera, local) VALUES (?, 'L3')", wId);
             Assert.Equal(1, this.mNumerador.ObtenerNumeradoraUtilizar(wId, "L3", true, -1, this.mBD.Conexion).Locales[0].Numero);
+
+            // A store with no numerador row is an error, not an endless retry.
+            Assert.Contains(wId, Assert.Throws<AggregateException>(() => Task.Run(() => this.mNumerador.ObtenerNumeradoraUtilizar(wId, "L9", true, -1, this.mBD.Conexion)).Wait(20000)).InnerException.Message);
         }
 
         [Fact]
