@@ -16,6 +16,8 @@ namespace DotNet
     /// </summary>
     public class Acciones: TablasDotNet
     {
+        private static int _secuencia = new Random().Next(0, 99);
+
         public Acciones(string p_connectionString)
             : base(p_connectionString)
         {
@@ -64,14 +66,13 @@ namespace DotNet
             string _PAR = "accipar";
             string _sql;
 
-            OdbcCommand _cmd = new OdbcCommand();
+            using OdbcCommand _cmd = new OdbcCommand();
             _cmd.Connection = pConnectionClass.OdbcConn;
-            Random _rnd = new Random();
 
-            // The id is WS plus a timestamp to tenths of a second plus a random 0 to 98. Calls in
-            // the same tenth can collide, and a new Random made in the same tick repeats its
-            // number.
-            string _TRANS = "WS" + DateTime.Now.ToString("ddMMyyHHmmssf") + _rnd.Next(0, 99).ToString();
+            // The id is WS plus a timestamp to tenths of a second plus 0 to 98 from a sequence
+            // shared by the process, which starts at random: up to 99 calls in the same tenth get
+            // different ids.
+            string _TRANS = "WS" + DateTime.Now.ToString("ddMMyyHHmmssf") + ((uint)Interlocked.Increment(ref _secuencia) % 99).ToString();
             string _HORA;
 
             foreach (Variable _item in pVariables)
@@ -134,9 +135,9 @@ namespace DotNet
             if (_encontrado && string.IsNullOrEmpty(_error))
             {
 
-                OdbcCommand _cmd = new OdbcCommand("SELECT * FROM " + _PARS + " WHERE transaccion=?", pConnectionClass.OdbcConn);
+                using OdbcCommand _cmd = new OdbcCommand("SELECT * FROM " + _PARS + " WHERE transaccion=?", pConnectionClass.OdbcConn);
                 _cmd.Parameters.AddWithValue("@transaccion", (object)pNumeroTransaccion ?? string.Empty);
-                OdbcDataReader _data = _cmd.ExecuteReader();
+                using OdbcDataReader _data = _cmd.ExecuteReader();
                 while (_data.Read())
                 {
                     Variable _var = new Variable();
@@ -173,9 +174,9 @@ namespace DotNet
         {
             string _sqlERRS = "accierr";
 
-            OdbcCommand _cmdErr = new OdbcCommand("SELECT * FROM " + _sqlERRS + " WHERE transaccion=?", pConnectionClass.OdbcConn);
+            using OdbcCommand _cmdErr = new OdbcCommand("SELECT * FROM " + _sqlERRS + " WHERE transaccion=?", pConnectionClass.OdbcConn);
             _cmdErr.Parameters.AddWithValue("@transaccion", (object)pNumeroTransaccion ?? string.Empty);
-            OdbcDataReader _dataErr = _cmdErr.ExecuteReader();
+            using OdbcDataReader _dataErr = _cmdErr.ExecuteReader();
             string _ret = string.Empty;
             if (_dataErr.Read())
             {

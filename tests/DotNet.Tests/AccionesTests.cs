@@ -47,6 +47,14 @@ namespace DotNet.Tests
         }
 
         [Fact]
+        public void RequestsMadeInTheSameTenthOfASecondGetDifferentIds()
+        {
+            HashSet<string> wIds = new HashSet<string>();
+            for (int i = 0; i < 90; i++)
+                Assert.True(wIds.Add(this.mAcciones.SetAccionesAutomaticas("Otra", new List<Variable>(), this.mBD.Conexion)));
+        }
+
+        [Fact]
         public void AnActionThatAnswersWithAnErrorThrowsIt()
         {
             string wId = this.mAcciones.SetAccionesAutomaticas("Otra", new List<Variable>(), this.mBD.Conexion);
