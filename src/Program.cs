@@ -450,6 +450,8 @@ namespace DotNet
                 throw new PermisoException("El Usuario " + pDatosLlamada.Usuario + " no tiene permiso sobre " + pLista);
             }
             CCustomField wField = wLisPre.Properties.Find(p => p != null && p.FieldName.ToLowerInvariant().Equals(pAtributo.ToLowerInvariant()));
+            if (wField == null)
+                throw new System.Exception("No existe el campo " + pAtributo + ".");
 
             #region Con getProperty en vez de ToString
 
@@ -492,6 +494,8 @@ namespace DotNet
             else
             {
                 CCustomField wField = wRubro.Properties.Find(p => p != null && p.FieldName.ToLowerInvariant().Equals(pAtributo.ToLowerInvariant()));
+                if (wField == null)
+                    throw new System.Exception("No existe el campo " + pAtributo + ".");
 
                 #region Con getProperty en vez de ToString
 
@@ -523,6 +527,8 @@ namespace DotNet
                 throw new PermisoException("El Usuario " + pDatosLlamada.Usuario + " no tiene permiso sobre " + pRubro);
             }
             CCustomField wField = wRubro.Properties.Find(p => p != null && p.FieldName.ToLowerInvariant().Equals(pAtributo.ToLowerInvariant()));
+            if (wField == null)
+                throw new System.Exception("No existe el campo " + pAtributo + ".");
 
             #region Con getProperty en vez de ToString
 
@@ -660,6 +666,8 @@ namespace DotNet
                     throw new PermisoException("El Usuario " + pDatosLlamada.Usuario + " no tiene permiso sobre " + pBase);
                 }
                 CCustomField wField = wBase.Properties.Find(p => p != null && p.FieldName.ToLowerInvariant().Equals(pAtributo.ToLowerInvariant()));
+                if (wField == null)
+                    throw new System.Exception("No existe el campo " + pAtributo + ".");
                 #region Con getProperty en vez de ToString
 
                 Type propType = wField.PropertyType;
@@ -902,6 +910,8 @@ namespace DotNet
                 string wValue = "";
                 string wType = "";
                 CCustomField wField = wFamilia.Properties.Find(p => p != null && p.FieldName.ToLowerInvariant().Equals(pAtributo.ToLowerInvariant()));
+                if (wField == null)
+                    throw new System.Exception("No existe el campo " + pAtributo + ".");
 
                 #region Con getProperty en vez de ToString
 
@@ -937,6 +947,8 @@ namespace DotNet
                 string wValue = "";
                 string wType = "";
                 CCustomField wField = wParamDoc.Properties.Find(p => p != null && p.FieldName.ToLowerInvariant().Equals(pAtributo.ToLowerInvariant()));
+                if (wField == null)
+                    throw new System.Exception("No existe el campo " + pAtributo + ".");
 
                 #region Con getProperty en vez de ToString
 
@@ -972,6 +984,8 @@ namespace DotNet
                 string wValue = "";
                 string wType = "";
                 CCustomField wField = wCuentaAux.Properties.Find(p => p != null && p.FieldName.ToLowerInvariant().Equals(pAtributo.ToLowerInvariant()));
+                if (wField == null)
+                    throw new System.Exception("No existe el campo " + pAtributo + ".");
 
                 #region Con getProperty en vez de ToString
 
@@ -1007,6 +1021,8 @@ namespace DotNet
                 string wValue = "";
                 string wType = "";
                 CCustomField wField = wEstadistica.Properties.Find(p => p != null && p.FieldName.ToLowerInvariant().Equals(pAtributo.ToLowerInvariant().Replace("tienemn", "impmn").Replace("tienetr", "imptr").Replace("tienecantidad", "cantidad")));
+                if (wField == null)
+                    throw new System.Exception("No existe el campo " + pAtributo + ".");
 
                 #region Con getProperty en vez de ToString
 
@@ -1087,6 +1103,8 @@ namespace DotNet
             ResponseDatoEntidad wResponse = new ResponseDatoEntidad();
             DBParam_Sistema wClass = this.DALDatos.GetParamSistema(pConnectionClass, pEmpresa, pEsLocal);
             CCustomField wField = wClass.Properties.Find(p => p != null && p.FieldName.ToLowerInvariant().Equals(pAtributo.ToLowerInvariant()));
+            if (wField == null)
+                throw new System.Exception("No existe el campo " + pAtributo + ".");
             #region Con getProperty en vez de ToString
 
             Type propType = wField.PropertyType;
@@ -1192,6 +1210,8 @@ namespace DotNet
                     return wResponse;
                 }
                 CCustomField wField = wMoneda.Properties.Find(p => p != null && p.FieldName.ToLowerInvariant().Equals(pAtributo.ToLowerInvariant()));
+                if (wField == null)
+                    throw new System.Exception("No existe el campo " + pAtributo + ".");
 
                 #region Con getProperty en vez de ToString
 

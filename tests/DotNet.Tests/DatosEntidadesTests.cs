@@ -47,6 +47,7 @@ namespace DotNet.Tests
         {
             ConnectionUtils.ConnectionClass c = this.mBD.Conexion;
             Assert.Equal("Mayorista", this.mDatos.DatoLisPre("L1", "nombre", c, this.mAna).ResponseValue);
+            Assert.Equal("No existe el campo zona.", Assert.Throws<Exception>(() => this.mDatos.DatoLisPre("L1", "zona", c, this.mAna)).Message);
             ResponseDatoEntidad wRubro = this.mDatos.DatoRubro("1101", "Nombre", c, this.mAna);
             Assert.Equal(("Caja", "String"), (wRubro.ResponseValue, wRubro.ResponseType));
             ResponseDatoEntidad wAuxiliar = this.mDatos.DatoRubro("1101", "cuentaauxiliar", c, this.mAna), wApertura = this.mDatos.DatoRubro("1102", "tieneapertura", c, this.mAna);
