@@ -55,6 +55,7 @@ namespace DotNet
             // ODBC data source name on the chosen machine is offered as a company.
             if (pDatosLlamada.EsConLogIn)
             {
+                this.gComponenteValidacion = ComponenteValidacion.GetInstance(pTipoBD);
                 Empresas = this.gComponenteValidacion.GetEmpresasUsuarioExcel(pDatosLlamada, pTipoBD, pConnectionStringSistema, pNotificacion);
             }
             else
