@@ -302,13 +302,14 @@ namespace DotNet
         }
 
         /// <summary>
-        /// Loads the invoice lines when none are attached, then rebuilds pFact.Lineas from them and
-        /// adds every line into the invoice totals. The totals are reset first, so calling it again
-        /// recalculates from scratch rather than adding on.
+        /// Loads the invoice lines when none are attached and rebuilds pFact.Lineas from them, then
+        /// adds every line, loaded or attached, into the invoice totals. The totals are reset
+        /// first, so calling it again recalculates from scratch rather than adding on.
         /// </summary>
         public void CalcularVirtual(TransaccionContract pFact, string pEmpresa, string pTipomdlin, bool pVirtualInicial, short pCantLineas, bool pEsLocal, ConnectionClass pConnectionClass)
         {
             InitializeProperties(pFact);
+            mRedondeoAux = null;
 
             VirtualInicial = pVirtualInicial;
 
@@ -365,7 +366,7 @@ namespace DotNet
                 }
             }
 
-            if (lineasDeFactura != null && lineasDeFactura.Count() > 0)
+            if (lineasDeFactura == null || lineasDeFactura.Count() > 0)
             {
 
                 // The configured currency codes are right-trimmed before comparing, while the
@@ -434,7 +435,19 @@ namespace DotNet
                 }
             }
 
-            // The line list is always replaced, never appended to.
+            // Lines already attached are calculated as they are.
+            if (lineasDeFactura == null)
+            {
+                foreach (TransaccionLineaContract lLinea in pFact.Lineas)
+                {
+                    TransaccionLineaContract lItemRet = lLinea;
+                    this.SumarLineaAValores(ref pFact, ref lItemRet, vSumaNetoB, vSumaNetoI, vTotalIVA, vTotalBrom);
+                }
+                CargarVaDatoAux(pFact);
+                return;
+            }
+
+            // The line list is replaced with the stored lines, never appended to.
             pFact.Lineas = new List<TransaccionLineaContract>();
             foreach (DBFacturas_Linea lItemCActual in lineasDeFactura)
             {
@@ -454,12 +467,12 @@ namespace DotNet
         }
 
         /// <summary>
-        /// Adds one flag for each auxiliary caption that has non-empty data. Null captions and
-        /// empty data are skipped. Entries are appended, so repeated calls add the same flags
-        /// again.
+        /// Sets one flag for each auxiliary caption that has non-empty data. Null captions and
+        /// empty data are skipped. The flags are made anew on each call.
         /// </summary>
         private void CargarVaDatoAux(TransaccionContract pFact)
         {
+            pFact.VaDatosAuxiliares = new List<VaDatosAuxiliares>();
             if (pFact.CaptionDatoAux != null)
             {
                 foreach (DatosAuxiliar lAux in pFact.CaptionDatoAux)
@@ -514,9 +527,9 @@ namespace DotNet
             {
                 if (this.mParamDoc.IVAIncl.Value == 2 || this.mParamDoc.IVAIncl.Value == 4)
                 {
-                    // Units.IMPONIBLEI_MAX and IMPONIBLEB_MAX are static and shared by all
-                    // instances. They are set to the tax-free gross here and then adjusted below
-                    // for discounts and for tax stacked on tax.
+                    // Units.IMPONIBLEI_MAX and IMPONIBLEB_MAX are static, kept per thread. They
+                    // are set to the tax-free gross here and then adjusted below for discounts
+                    // and for tax stacked on tax.
                     Units.IMPONIBLEI_MAX = Convert.ToDecimal(pLinea.PrecioSIV * lCantidad);
                 }
             }
@@ -554,12 +567,12 @@ namespace DotNet
             pLinea.BrutoSIV = this.Redondeo((pLinea.BrutoRSIV - pLinea.DesLinSIV), lMonedaAredondear);
             pLinea.BrutoCIV = pLinea.BrutoRCIV - pLinea.DesLinCIV;
 
-            // With a global discount above 99 percent, the line discount fields are set to the
-            // whole gross, and the global discount fields keep their zero from the reset.
+            // With a global discount above 99 percent, the whole gross left after the line
+            // discount is the global discount.
             if (fact.DtoGlobal > 99)
             {
-                pLinea.DesLinSIV = pLinea.BrutoRSIV;
-                pLinea.DesLinCIV = pLinea.BrutoRCIV;
+                pLinea.DesGloSIV = this.Redondeo((pLinea.BrutoRSIV - pLinea.DesLinSIV), lMonedaAredondear);
+                pLinea.DesGloCIV = this.Redondeo((pLinea.BrutoRCIV - pLinea.DesLinCIV), lMonedaAredondear);
             }
             else
             {
@@ -633,7 +646,7 @@ namespace DotNet
                 pLinea.ImponibleIVA = pLinea.NetoSIV;
             }
 
-            if (!fact.ExentoIva && this.mParamDoc.ImpAdicIncl != null && this.mParamDoc.ImpAdicIncl.Value != 1)
+            if (!fact.ExentoImpAdic && this.mParamDoc.ImpAdicIncl != null && this.mParamDoc.ImpAdicIncl.Value != 1)
             {
                 pLinea.ImponibleAdicional = pLinea.NetoSIV;
             }
@@ -657,7 +670,7 @@ namespace DotNet
                     if (this.mParamDoc.ImpAdicIncl.Value != 1 && this.mParamDoc.RelIVAImpAdic.Value == 2)
                     {
                         pLinea.ImponibleAdicional = pLinea.ImponibleAdicional + pLinea.IvaIndice;
-                        Units.IMPONIBLEB_MAX = Units.IMPONIBLEB_MAX + Convert.ToDecimal(pLinea.Iva);
+                        Units.IMPONIBLEB_MAX = Units.IMPONIBLEB_MAX + Convert.ToDecimal(pLinea.IvaIndice);
                     }
                 }
 
@@ -673,6 +686,10 @@ namespace DotNet
                         Units.IMPONIBLEI_MAX = Units.IMPONIBLEI_MAX + Convert.ToDecimal(pLinea.Adicional);
                     }
                 }
+            }
+            else
+            {
+                CalculoBrom(ref fact, ref pLinea);
             }
 
             if (!fact.ExentoIva && this.mParamDoc.RelIVAImpAdic != null && this.mParamDoc.RelIVAImpAdic.Value == 3)
@@ -702,17 +719,9 @@ namespace DotNet
                                 pLinea.ImponibleIVA = pLinea.NetoSIV;
                             }
 
-                            if (!fact.ExentoIva && this.mParamDoc.ImpAdicIncl.Value != 1)
+                            if (!fact.ExentoImpAdic && this.mParamDoc.ImpAdicIncl.Value != 1)
                             {
                                 pLinea.ImponibleAdicional = pLinea.NetoSIV;
-                            }
-
-                            // With relation 2, this adds VAT to the additional tax base, and the
-                            // block at 647 adds it again. Any change here must account for both
-                            // additions.
-                            if (this.mParamDoc.ImpAdicIncl.Value != 1 && this.mParamDoc.RelIVAImpAdic.Value == 2)
-                            {
-                                pLinea.ImponibleAdicional = pLinea.ImponibleAdicional + pLinea.IvaIndice;
                             }
 
                             if (!fact.ExentoIva)
@@ -1128,8 +1137,8 @@ namespace DotNet
         }
 
         /// <summary>
-        /// Removes the included VAT from the line net. Units.CARGO_NETO is a static flag shared by
-        /// every instance. Whichever of this method or CalculoNetoDescontandoBrom runs first
+        /// Removes the included VAT from the line net. Units.CARGO_NETO is a static flag kept per
+        /// thread. Whichever of this method or CalculoNetoDescontandoBrom runs first
         /// rebuilds NetoSIV from the gross with tax, then sets the flag. The second one divides the
         /// already reduced value instead of starting again.
         /// </summary>
@@ -1301,9 +1310,12 @@ namespace DotNet
                 return this.Redondeo(pValor, 0.01);
             }
 
-            // mRedondeoAux is assigned only when lines were found and the invoice currency matches
-            // one of the fifteen configured currencies. If nothing matched, it keeps whatever an
-            // earlier call on this instance left there.
+            // mRedondeoAux is assigned only when the invoice currency matches one of the fifteen
+            // configured currencies; with none, the total cannot be rounded.
+            if (mRedondeoAux == null)
+            {
+                throw new Exception("No se puede obtener el redondeo");
+            }
             return this.Redondeo(pValor, mRedondeoAux.Value);
         }
 

@@ -26,26 +26,25 @@ namespace DotNet
         /// </summary>
         public bool gCantidadIni { get; set; }
         /// <summary>
-        /// These static fields are shared by every instance of the class in the process. The
-        /// current invoice, line and parameter sets are read from here by the calculation methods.
+        /// The current invoice, line and parameter sets of this instance, read from here by the
+        /// calculation methods.
         /// </summary>
-        static FacturaContract l_factura;
+        FacturaContract l_factura;
         /// <summary>
         /// Holds the line being calculated. SumarUnaLineaEn and its helpers read it and write into
         /// it.
         /// </summary>
-        static FacturaLineaContract l_linea;
-        static DBParamDoc l_paramDoc;
+        FacturaLineaContract l_linea;
+        DBParamDoc l_paramDoc;
         /// <summary>
-        /// Cache of document parameters keyed by document type. It is replaced with a new table
-        /// every time an instance is constructed.
+        /// Cache of document parameters keyed by document type, made for each instance.
         /// </summary>
-        static Hashtable tablaParamDoc;
-        static DBParamFac l_paramFac;
+        Hashtable tablaParamDoc;
+        DBParamFac l_paramFac;
         /// <summary>
-        /// Loaded once, on first use, and kept for later invoices.
+        /// Loaded once, on first use, and kept for later invoices of this instance.
         /// </summary>
-        static DBParam_Sistema l_paramSis;
+        DBParam_Sistema l_paramSis;
         /// <summary>
         /// Passed to Util.GetTipomdlin together with the connection details when the line
         /// extra-data type is resolved.
@@ -459,13 +458,11 @@ namespace DotNet
             {
                 // The description text is looked up by payment type. If several rows match, the
                 // last one read wins.
-                OdbcCommand lCommS = new OdbcCommand("SELECT texto from medios_pago_sistema where tipo = ?", pConnectionClass.OdbcConn);
+                using OdbcCommand lCommS = new OdbcCommand("SELECT texto from medios_pago_sistema where tipo = ?", pConnectionClass.OdbcConn);
                 lCommS.Parameters.AddWithValue("tipo", lReturn.TipoMov);
                 // int.MaxValue removes any practical limit on how long this lookup may wait.
                 lCommS.CommandTimeout = int.MaxValue;
-                OdbcDataReader reader;
-
-                reader = lCommS.ExecuteReader();
+                using OdbcDataReader reader = lCommS.ExecuteReader();
 
                 while (reader.Read())
                 {
@@ -660,6 +657,16 @@ namespace DotNet
 
                 lOUTImpuesto.Posicion = 9;
                 lOUTImpuesto.ImpuestoAdicional = gDBFacturasCabezal.Bromatolog9.Value;
+
+                lReturn.ImpuestosAdicionales.Add(lOUTImpuesto);
+            }
+
+            if (gDBFacturasCabezal.Bromatolog10 != null)
+            {
+                GrpImpuestoAdicional lOUTImpuesto = new GrpImpuestoAdicional();
+
+                lOUTImpuesto.Posicion = 10;
+                lOUTImpuesto.ImpuestoAdicional = gDBFacturasCabezal.Bromatolog10.Value;
 
                 lReturn.ImpuestosAdicionales.Add(lOUTImpuesto);
             }
@@ -2304,13 +2311,12 @@ namespace DotNet
 
             l_linea.BrutoCIV = l_linea.BrutoRCIV - l_linea.DesLinCIV;
 
-            // A global discount above 99 writes the whole gross into the line discount fields, not
-            // into DesGloSIV or DesGloCIV, and it leaves those two fields at whatever the stored
-            // line held.
+            // A global discount above 99 makes the whole gross left after the line discount the
+            // global discount.
             if (l_factura.DtoGlobal > 99)
             {
-                l_linea.DesLinSIV = MiRound(l_linea.BrutoRSIV);
-                l_linea.DesLinCIV = MiRound(l_linea.BrutoRCIV);
+                l_linea.DesGloSIV = MiRound(l_linea.BrutoRSIV - l_linea.DesLinSIV);
+                l_linea.DesGloCIV = MiRound(l_linea.BrutoRCIV - l_linea.DesLinCIV);
             }
             else
             {
@@ -2385,7 +2391,7 @@ namespace DotNet
                 }
             }
 
-            // The running maxima are shared static values. The line's total discount comes off the
+            // The running maxima are kept per thread. The line's total discount comes off the
             // maximum taxable amounts set from PrecioSIV * Cantidad at the top of the method.
             Utils.Units.IMPONIBLEI_MAX -= l_linea.TDesLinSIV;
             Utils.Units.IMPONIBLEB_MAX -= l_linea.TDesLinSIV;
@@ -2404,9 +2410,9 @@ namespace DotNet
                 l_linea.ImponibleIVA = l_linea.NetoSIV;
             }
 
-            // The additional-tax base is taken from the net only when ImpAdicIncl is not 1. This
-            // check is guarded by ExentoIva, not by ExentoImpAdic.
-            if (l_factura.ExentoIva == false && l_paramDoc.ImpAdicIncl != null && l_paramDoc.ImpAdicIncl.Value != 1)
+            // The additional-tax base is taken from the net only when ImpAdicIncl is not 1 and the
+            // invoice is not exempt from the additional tax.
+            if (l_factura.ExentoImpAdic == false && l_paramDoc.ImpAdicIncl != null && l_paramDoc.ImpAdicIncl.Value != 1)
             {
                 l_linea.ImponibleBROM = l_linea.NetoSIV;
             }
@@ -2448,6 +2454,10 @@ namespace DotNet
                     Utils.Units.IMPONIBLEI_MAX += l_linea.Brom;
                 }
             }
+            else
+            {
+                CalculoBrom();
+            }
 
             if (l_factura.ExentoIva == false && l_paramDoc.RelIVAImpAdic != null && l_paramDoc.RelIVAImpAdic.Value == 3) // IVA se calcula sobre el Importe Imp. Adic.
             {
@@ -2478,18 +2488,9 @@ namespace DotNet
                                 l_linea.ImponibleIVA = l_linea.NetoSIV;
                             }
 
-                            if (l_factura.ExentoIva == false && l_paramDoc.ImpAdicIncl.Value != 1)
+                            if (l_factura.ExentoImpAdic == false && l_paramDoc.ImpAdicIncl.Value != 1)
                             {
                                 l_linea.ImponibleBROM = l_linea.NetoSIV;
-                            }
-
-                            // This relation 2 step also runs without checking ExentoIva and, when
-                            // ExentoIva is false, is followed by the same addition inside the next
-                            // block.
-                            if (l_paramDoc.ImpAdicIncl.Value != 1
-                                    && l_paramDoc.RelIVAImpAdic.Value == 2) // Brom se calcula concepto d. base imponible
-                            {
-                                l_linea.ImponibleBROM = l_linea.ImponibleBROM + l_linea.Iva;
                             }
 
                             if (l_factura.ExentoIva == false)
@@ -2777,7 +2778,7 @@ namespace DotNet
         private void CalculoNetoDescontandoIva()
         {
             double Base;
-            // CARGO_NETO is shared static state in Utils.Units. At 0, NetoSIV is first reloaded
+            // CARGO_NETO is per-thread state in Utils.Units. At 0, NetoSIV is first reloaded
             // from the tax-included bruto, minus the global discount. The flag is then set to 1,
             // so a later call on the same line (for example from CalculoNetoDescontandoBrom) keeps
             // working on the already reduced NetoSIV instead of starting again from BrutoCIV.
@@ -3279,7 +3280,7 @@ namespace DotNet
                 foreach (DBClases.DBFacturas_Linea LLin in Lineas_lista)
                 {
                     #region Conversion de Linea
-                    // The converted line becomes the shared current line that SumarUnaLineaEn
+                    // The converted line becomes the instance's current line that SumarUnaLineaEn
                     // works on.
                     l_linea = FromCFactura_lineaToFacturaLineaContract(LLin);
                     #endregion

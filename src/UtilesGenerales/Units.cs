@@ -6,9 +6,9 @@ namespace UtilesGenerales
     /// </summary>
     public static class Units
     {
-        public static decimal IMPONIBLEI_MAX;
-        public static decimal IMPONIBLEB_MAX;
-        public static decimal NETO_MAX;
-        public static int CARGO_NETO;
+        [System.ThreadStatic] public static decimal IMPONIBLEI_MAX;
+        [System.ThreadStatic] public static decimal IMPONIBLEB_MAX;
+        [System.ThreadStatic] public static decimal NETO_MAX;
+        [System.ThreadStatic] public static int CARGO_NETO;
     }
 }

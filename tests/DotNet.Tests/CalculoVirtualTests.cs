@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Odbc;
@@ -20,10 +21,7 @@ namespace DotNet.Tests
     ///   net 351.5 + VAT 65.93 + additional 10.26 = 427.69, which pesos ($, step 1) round to 428.
     /// With prices that include the VAT (document FI: 122 and 55), the nets and the VAT are the
     /// same and the total is the gross with VAT less the global discount: 439.4 - 21.97 = 417.43.
-    /// The calculation keeps its state in static fields: test classes that run it share the
-    /// collection CalculoVirtual, so they never run in parallel.
     /// </summary>
-    [Collection("CalculoVirtual")]
     public class CalculoVirtualTests : IClassFixture<BaseDatos>
     {
         private static readonly DateTime Fecha = new DateTime(2024, 3, 15);
@@ -38,6 +36,7 @@ namespace DotNet.Tests
             pBD.Ejecutar("INSERT INTO param_sistema (version) VALUES ('5.2')");
             pBD.Ejecutar("INSERT INTO paramdoc (tipodoc, ivaincl, impadicincl, relivaimpadic, redondeo, multlineas, datosaux1) VALUES ('FC', 3, 3, 1, 1, 'N', 'C20Orden de compra')");
             pBD.Ejecutar("INSERT INTO paramdoc (tipodoc, ivaincl, impadicincl, relivaimpadic, redondeo, multlineas) VALUES ('FI', 2, 1, 1, 2, 'N')");
+            pBD.Ejecutar("INSERT INTO paramdoc (tipodoc, ivaincl, impadicincl, relivaimpadic, redondeo, multlineas) VALUES ('FN', 2, 2, 2, 2, 'N')");
             pBD.Ejecutar("INSERT INTO medios_pago_sistema (tipo, texto) VALUES (1, 'Efectivo')");
             this.Documento("FC", 1001, "$", 100, 50);
             pBD.Ejecutar("INSERT INTO masdatoslineas (fecha, tipodoc, numero, posicion, codlinea, tipomdlin, datos) VALUES (?, 'FC', 1001, 1, 11, 'ML', 'lote 5')", Fecha);
@@ -47,10 +46,18 @@ namespace DotNet.Tests
             this.Documento("FI", 1002, "$", 122, 55);
             this.Documento("FC", 1003, "U$S", 100, 50);
             this.Documento("FC", 1004, "EUR", 100, 50);
-            pBD.Ejecutar("INSERT INTO facturas_cabezal (fecha, tipodoc, numero, serie, moneda, tipocambio, iva1, iva2, iva3, bromatolog4, dtoglobal, redondeo, lineas, impunuevo) " +
-                "VALUES (?, 'FC', 1005, 'A', 'U$S', 40, 22, 10, 5, 6, 0, 0.01, 2, 'N')", Fecha);
+            pBD.Ejecutar("INSERT INTO facturas_cabezal (fecha, tipodoc, numero, serie, moneda, tipocambio, iva1, iva2, iva3, bromatolog4, bromatolog10, dtoglobal, redondeo, lineas, impunuevo) " +
+                "VALUES (?, 'FC', 1005, 'A', 'U$S', 40, 22, 10, 5, 6, 3, 0, 0.01, 2, 'N')", Fecha);
             pBD.Ejecutar("INSERT INTO facturas_linea (fecha, tipodoc, numero, posicion, codlinea, articulo, precio, cantidad, cantidadini, dtolinea, aplicadtog, iva, bromatolog) " +
                 "VALUES (?, 'FC', 1005, 1, 11, 'ART1', 100, 1, 1, 0, 'N', 3, 4), (?, 'FC', 1005, 2, 12, 'ART2', 50, 2, 2, 0, 'N', 1, 0)", Fecha, Fecha);
+            this.Documento("FI", 1006, "$", 122, 55);
+            pBD.Ejecutar("UPDATE facturas_cabezal SET dtoglobal = 100 WHERE numero = 1006");
+            this.Documento("FC", 1007, "$", 100, 50);
+            pBD.Ejecutar("UPDATE facturas_cabezal SET exentoiva = 'S', exentoimpadic = 'N' WHERE numero = 1007");
+            pBD.Ejecutar("INSERT INTO facturas_cabezal (fecha, tipodoc, numero, serie, moneda, tipocambio, iva1, bromatolog1, dtoglobal, redondeo, lineas, impunuevo) " +
+                "VALUES (?, 'FN', 1008, 'A', '$', 40, 22, 10, 0, 0.01, 1, 'S')", Fecha);
+            pBD.Ejecutar("INSERT INTO facturas_linea (fecha, tipodoc, numero, posicion, codlinea, articulo, precio, cantidad, cantidadini, dtolinea, aplicadtog, iva, bromatolog) " +
+                "VALUES (?, 'FN', 1008, 1, 11, 'ART1', 7, 1, 1, 0, 'N', 1, 1)", Fecha);
         }
 
         private void Documento(string pTipoDoc, int pNumero, string pMoneda, double pPrecio1, double pPrecio2)
@@ -188,6 +195,7 @@ namespace DotNet.Tests
             Assert.Equal(wF.TotIva, wT.TotIva, 2);
             Assert.Equal(6, wT.TotAdic, 2);
             Assert.Equal(233, wT.TotalAPagar, 2);
+            Assert.Equal((10, 3.0), (wT.ImpuestosAdicionales[10].Posicion, wT.ImpuestosAdicionales[10].ImpuestoAdicional));
         }
 
         [Fact]
@@ -229,6 +237,97 @@ namespace DotNet.Tests
 
             Exception wEx = Assert.Throws<Exception>(() => this.Factura("FC", 1004));
             Assert.Equal("No se puede obtener el redondeo", wEx.Message);
+            wEx = Assert.Throws<Exception>(() => this.Transaccion("FC", 1004));
+            Assert.Equal("No se puede obtener el redondeo", wEx.Message);
+        }
+
+        /// <summary>
+        /// Lines attached to the transaction are calculated again as they are; a currency with no
+        /// step then fails as it does on the first calculation, not with the step of the last one.
+        /// </summary>
+        [Fact]
+        public void RecalculatesATransactionWithItsLinesAttached()
+        {
+            TransaccionContract wT = this.Transaccion("FC", 1001);
+            Hashtable wParamDoc = new Hashtable();
+            this.mDAL.GetParamDoc("FC", this.mBD.Conexion, wParamDoc, this.mBD.Nombre, false);
+            CalculoVirtualAuxiliar wCalculo = new CalculoVirtualAuxiliar(this.mBD.Conexion, this.mDAL, (DBParamDoc)wParamDoc["FC"], this.mBD.Nombre, false);
+
+            wCalculo.CalcularVirtual(wT, this.mBD.Nombre, "", true, 2, false, this.mBD.Conexion);
+            Assert.Equal(2, wT.Lineas.Count);
+            Assert.Equal(65.93, wT.TotIva, 2);
+            Assert.Equal(428, wT.TotalAPagar, 2);
+            Assert.Single(wT.VaDatosAuxiliares);
+
+            wT.Moneda = "EUR";
+            Exception wEx = Assert.Throws<Exception>(() => wCalculo.CalcularVirtual(wT, this.mBD.Nombre, "", true, 2, false, this.mBD.Conexion));
+            Assert.Equal("No se puede obtener el redondeo", wEx.Message);
+        }
+
+        /// <summary>
+        /// A global discount of 100 takes what the line discount leaves: 270 and 100 without VAT,
+        /// 329.4 and 110 with it, so nothing is left to pay.
+        /// </summary>
+        [Fact]
+        public void AGlobalDiscountOf100LeavesNothingToPay()
+        {
+            FacturaContract wF = this.Factura("FI", 1006);
+            TransaccionContract wT = this.Transaccion("FI", 1006);
+
+            Assert.Equal((30.0, 370.0, 0.0), (wF.SumaDesLinSIV, wF.SumaDesGloSIV, wF.TotalAPagar));
+            Assert.Equal((30.0, 370.0, 0.0), (wT.SumaDesLinSIV, wT.SumaDesGloSIV, wT.TotalAPagar));
+        }
+
+        /// <summary>
+        /// Exempt from VAT only: line 1 still bears its additional tax, 4% of 256.5 = 10.26, and
+        /// the total is 351.5 + 10.26 = 361.76, which pesos round to 362.
+        /// </summary>
+        [Fact]
+        public void AnInvoiceExemptFromVatOnlyBearsTheAdditionalTax()
+        {
+            FacturaContract wF = this.Factura("FC", 1007);
+            TransaccionContract wT = this.Transaccion("FC", 1007);
+
+            Assert.Equal(0, wF.TotIva, 2);
+            Assert.Equal(10.26, wF.TotBrom, 2);
+            Assert.Equal(362, wF.TotalAPagar, 2);
+            Assert.Equal(10.26, wT.TotAdic, 2);
+            Assert.Equal(362, wT.TotalAPagar, 2);
+        }
+
+        /// <summary>
+        /// FN 1008 (ImpuNuevo, both taxes included, relation 2): 7 less 22% VAT is 5.74, less 10%
+        /// additional tax 5.22; VAT 1.15, additional tax 10% of 6.37 = 0.64. 7 - 1.15 - 0.64 = 5.21
+        /// differs from 5.22, so the bases are set again: the additional tax's is 5.22 + 1.15.
+        /// </summary>
+        [Fact]
+        public void RebuildsTheAdditionalTaxBaseWithTheVatOnce()
+        {
+            FacturaContract wF = this.Factura("FN", 1008);
+            TransaccionContract wT = this.Transaccion("FN", 1008);
+
+            Assert.Equal((5.22, 1.15, 0.64), (Math.Round(wF.SumaNetoSIV, 2), Math.Round(wF.TotIva, 2), Math.Round(wF.TotBrom, 2)));
+            Assert.Equal(6.37, wF.SumaNetBrom1, 2);
+            Assert.Equal(6.37, wT.SumaNetAdicionales[1].SumaNetoAdicional, 2);
+        }
+
+        /// <summary>
+        /// Each calculation reads the invoice parameters of its own instance: after the pesos step
+        /// becomes 0.01, a new calculation no longer rounds FC 1001 to 428.
+        /// </summary>
+        [Fact]
+        public void EachCalculationReadsTheParametersAsTheyAreNow()
+        {
+            Assert.Equal(428, this.Factura("FC", 1001).TotalAPagar, 2);
+            this.mBD.Ejecutar("UPDATE paramfac SET redto1 = 0.01");
+            try
+            {
+                Assert.Equal(427.69, this.Factura("FC", 1001).TotalAPagar, 2);
+            }
+            finally
+            {
+                this.mBD.Ejecutar("UPDATE paramfac SET redto1 = 1");
+            }
         }
     }
 }
