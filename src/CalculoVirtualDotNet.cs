@@ -2755,8 +2755,8 @@ namespace DotNet
         /// <param name="p_indice">Indice del Bromatologo en la factura.</param>
         private double GetPorcentajeBromDeFactura(int p_indice)
         {
-            // Only indices 1, 2 and 3 map to Bromatolog1 to Bromatolog3. Any other index yields -1
-            // to the caller.
+            // Indices 1 to 3 map to Bromatolog1 to Bromatolog3 of the invoice, 4 to 9 to those of
+            // the header, as in the transaction. Any other index yields -1 to the caller.
             double lReturn = -1;
 
             if (p_indice == 1)
@@ -2770,6 +2770,30 @@ namespace DotNet
             else if (p_indice == 3)
             {
                 lReturn = l_factura.Bromatolog3;
+            }
+            else if (p_indice == 4)
+            {
+                lReturn = gDBFacturasCabezal.Bromatolog4.Value;
+            }
+            else if (p_indice == 5)
+            {
+                lReturn = gDBFacturasCabezal.Bromatolog5.Value;
+            }
+            else if (p_indice == 6)
+            {
+                lReturn = gDBFacturasCabezal.Bromatolog6.Value;
+            }
+            else if (p_indice == 7)
+            {
+                lReturn = gDBFacturasCabezal.Bromatolog7.Value;
+            }
+            else if (p_indice == 8)
+            {
+                lReturn = gDBFacturasCabezal.Bromatolog8.Value;
+            }
+            else if (p_indice == 9)
+            {
+                lReturn = gDBFacturasCabezal.Bromatolog9.Value;
             }
 
             return lReturn;

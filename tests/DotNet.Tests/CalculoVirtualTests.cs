@@ -191,6 +191,8 @@ namespace DotNet.Tests
             TransaccionContract wT = this.Transaccion("FC", 1005);
 
             Assert.Equal(27, wF.TotIva, 2);
+            Assert.Equal(6, wF.TotBrom, 2);
+            Assert.Equal(233, wF.TotalAPagar, 2);
             Assert.Equal(5, wT.TotalesIva[3].TotIva, 2);
             Assert.Equal(wF.TotIva, wT.TotIva, 2);
             Assert.Equal(6, wT.TotAdic, 2);
