@@ -822,7 +822,7 @@ namespace DotNet
                     dtoGlobalDesdeParam = new UtilQuery.ParamValue { Name = "dtoglobal", StrValue = "?", Tipo = typeof(int), Value = dtoGlobalDesde };
                 }
                 UtilQuery.ParamValue dtoGlobalHastaParam = null;
-                if (dtoGlobalDesde.HasValue && dtoGlobalHasta.ToString().Replace("9", "").Replace(".", "").Replace(",", "").Replace("-", "").Length != 0)
+                if (dtoGlobalHasta.HasValue && dtoGlobalHasta.ToString().Replace("9", "").Replace(".", "").Replace(",", "").Replace("-", "").Length != 0)
                 {
                     var dtoGlobalHastaOdbc = new OdbcParameter("@dtoGlobalHasta", OdbcType.Double);
                     dtoGlobalHastaOdbc.Value = dtoGlobalHasta;

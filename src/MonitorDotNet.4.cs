@@ -337,7 +337,7 @@ namespace DotNet
                     PropertyInfo propiedad = factura.GetType().GetProperty(columnaToSearch,
                       BindingFlags.SetProperty | BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
                     Type t = propiedad.PropertyType;
-                    campo.ValorStr = propiedad.GetValue(factura, null).ToString();
+                    campo.ValorStr = Convert.ToString(propiedad.GetValue(factura, null));
 
                     // The check is against the full column name. A "nombre" column has no property
                     // with that name, so it falls through to the description lookup. That lookup
@@ -629,7 +629,7 @@ namespace DotNet
                     PropertyInfo propiedad = factura.GetType().GetProperty(columnaToSearch,
                       BindingFlags.SetProperty | BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
                     Type t = propiedad.PropertyType;
-                    campo.ValorStr = propiedad.GetValue(factura, null).ToString();
+                    campo.ValorStr = Convert.ToString(propiedad.GetValue(factura, null));
 
                     if (factura.GetType().GetProperties().ToList<PropertyInfo>().Exists(p => String.Equals(p.Name.ToString().ToLowerInvariant(), columna.ToLowerInvariant())))
                     {
@@ -854,7 +854,7 @@ namespace DotNet
 
         /// <summary>
         /// Removes every header marked not to be returned, along with its value in each row. Each
-        /// row's Datos list is indexed by the header's idColumna.
+        /// row's value is the Campo with the header's idColumna, wherever it sits in Datos.
         /// </summary>
         private void RemoveColumnasANoMostrar()
         {
@@ -867,24 +867,25 @@ namespace DotNet
                     /* la quito de la lista de cada fila */
                     foreach (PSIGContracts.Fila fila in res.Filas)
                     {
-                        fila.Datos.RemoveAt(fh.idColumna);
+                        fila.Datos.RemoveAll(d => d.idColumna == fh.idColumna);
                     }
                     /* la quito del cabezal */
-                    res.Cabezal.RemoveAt(fh.idColumna);
+                    res.Cabezal.RemoveAt(i);
                 }
             }
         }
 
         /// <summary>
-        /// Turns a code into its description and caches the result. The cache key is the code
-        /// alone, so the same code returns whatever description was stored first, whatever tipoDato
-        /// is. A code with no match is cached as "".
+        /// Turns a code into its description and caches the result under its kind and code, so a
+        /// currency and a client of the same code keep their own descriptions. A code with no match
+        /// is cached as "".
         /// </summary>
         private string GetDescripcion(string tipoDato, string dato, OdbcConnection odbcConn)
         {
-            if (descripcionesConocidas.Contains(dato))
+            string clave = tipoDato + "|" + dato;
+            if (descripcionesConocidas.Contains(clave))
             {
-                return (String)descripcionesConocidas[dato];
+                return (String)descripcionesConocidas[clave];
             }
             string sqlText = "";
             OdbcCommand comm = new OdbcCommand();
@@ -920,9 +921,9 @@ namespace DotNet
             }
 
             // This guard stops a second Add for the same code, which would throw.
-            if (!descripcionesConocidas.ContainsKey(dato))
+            if (!descripcionesConocidas.ContainsKey(clave))
             {
-                descripcionesConocidas.Add(dato, resultado);
+                descripcionesConocidas.Add(clave, resultado);
             }
 
             comm.Dispose();
@@ -942,11 +943,13 @@ namespace DotNet
 
             List<string> lDatosAux = new List<string>();
             comm.CommandText = sqlText;
-            OdbcDataReader odr = comm.ExecuteReader();
-
-            while (odr.Read())
+            using (comm)
+            using (OdbcDataReader odr = comm.ExecuteReader())
             {
-                lDatosAux.Add(odr["codmoni"].ToString() + " | " + odr["descmoni"].ToString());
+                while (odr.Read())
+                {
+                    lDatosAux.Add(odr["codmoni"].ToString() + " | " + odr["descmoni"].ToString());
+                }
             }
             return lDatosAux;
         }

@@ -31,6 +31,8 @@ namespace DotNet
             OdbcCommand command = new OdbcCommand("SELECT * FROM param_monitor_titulos where codmoni = ? ", pConnectionClass.OdbcConn);
             command.Parameters.AddWithValue("@codmoni", codMoni ?? String.Empty);
             OdbcDataReader reader = command.ExecuteReader();
+            try
+            {
                 while (reader.Read())
                 {
                     string titulo = "";
@@ -55,8 +57,11 @@ namespace DotNet
                         posicion.Add(Convert.ToInt32(reader["posicion"]));
                     }
                 }
-
+            }
+            finally
+            {
                 reader.Dispose(); command.Dispose(); 
+            }
 
                 //Ordeno y relleno los titulos ordenados.
                 int i = 0;
@@ -161,18 +166,17 @@ namespace DotNet
             switch (headerFilaOrden.TipoColumna)
             {
                 case "DateTime":
-                    // .Value throws if a row has a null value in a typed column that is used for
-                    // ordering.
-                    res = CompararObjetos(fila1.Datos.Find(d => d.idColumna == idColumna).ValorDateTime.Value, fila2.Datos.Find(d => d.idColumna == idColumna).ValorDateTime.Value);
+                    // A null value in a typed column sorts before any value.
+                    res = Nullable.Compare(fila1.Datos.Find(d => d.idColumna == idColumna).ValorDateTime, fila2.Datos.Find(d => d.idColumna == idColumna).ValorDateTime);
                     break;
                 case "Int":
-                    res = CompararObjetos(fila1.Datos.Find(d => d.idColumna == idColumna).ValorInt.Value, fila2.Datos.Find(d => d.idColumna == idColumna).ValorInt.Value);
+                    res = Nullable.Compare(fila1.Datos.Find(d => d.idColumna == idColumna).ValorInt, fila2.Datos.Find(d => d.idColumna == idColumna).ValorInt);
                     break;
                 case "Double":
-                    res = CompararObjetos(fila1.Datos.Find(d => d.idColumna == idColumna).ValorDouble.Value, fila2.Datos.Find(d => d.idColumna == idColumna).ValorDouble.Value);
+                    res = Nullable.Compare(fila1.Datos.Find(d => d.idColumna == idColumna).ValorDouble, fila2.Datos.Find(d => d.idColumna == idColumna).ValorDouble);
                     break;
                 case "Boolean":
-                    res = CompararObjetos(fila1.Datos.Find(d => d.idColumna == idColumna).ValorBool.Value, fila2.Datos.Find(d => d.idColumna == idColumna).ValorBool.Value);
+                    res = Nullable.Compare(fila1.Datos.Find(d => d.idColumna == idColumna).ValorBool, fila2.Datos.Find(d => d.idColumna == idColumna).ValorBool);
                     break;
                 default:
                     res = CompararObjetos(fila1.Datos.Find(d => d.idColumna == idColumna).ValorStr, fila2.Datos.Find(d => d.idColumna == idColumna).ValorStr);
@@ -449,6 +453,28 @@ namespace DotNet
             // the order of these calls has to match the order of the fragments in the final WHERE.
             string strCliente = Utils.Util.ParseStrToStrFiltro(pCliente, "facturas_cabezal", "cliente", typeof(string), pCommand, pTipoBaseDatos);
             string strVendedor = Utils.Util.ParseStrToStrFiltro(pVendedor, "facturas_cabezal", "vendedor", typeof(string), pCommand, pTipoBaseDatos);
+
+            ParamValue desde = null;
+            // The dates are truncated to midnight, so a time of day passed in the hasta value is
+            // discarded.
+            if (pFechaDesde != null)
+            {
+                desde = new ParamValue() { Name = "fecha", StrValue = "?", Tipo = typeof(int), Value = "?" };
+                var param = new OdbcParameter("@fechaDesde", OdbcType.DateTime);
+                param.Value = ((DateTime)pFechaDesde).Date;
+                pCommand.Parameters.Add(param);
+            }
+
+            ParamValue hasta = null;
+            if (pFechaHasta != null)
+            {
+                hasta = new ParamValue() { Name = "fecha", StrValue = "?", Tipo = typeof(int), Value = "?" };
+                var param = new OdbcParameter("@fechaHasta", OdbcType.DateTime);
+                param.Value = ((DateTime)pFechaHasta).Date;
+                pCommand.Parameters.Add(param);
+            }
+            string fecha = utilQuery.ConcatDesdeHastaWithAnd("facturas_cabezal", desde, hasta);
+
             string strDatoAux = "";
             if (!String.IsNullOrEmpty(pDatoAux))
             {
@@ -478,28 +504,6 @@ namespace DotNet
             {
                 strCumplido = "(" + strCumplido + ")";
             }
-
-
-            ParamValue desde = null;
-            // The dates are truncated to midnight, so a time of day passed in the hasta value is
-            // discarded.
-            if (pFechaDesde != null)
-            {
-                desde = new ParamValue() { Name = "fecha", StrValue = "?", Tipo = typeof(int), Value = "?" };
-                var param = new OdbcParameter("@fechaDesde", OdbcType.DateTime);
-                param.Value = ((DateTime)pFechaDesde).Date;
-                pCommand.Parameters.Add(param);
-            }
-
-            ParamValue hasta = null;
-            if (pFechaHasta != null)
-            {
-                hasta = new ParamValue() { Name = "fecha", StrValue = "?", Tipo = typeof(int), Value = "?" };
-                var param = new OdbcParameter("@fechaHasta", OdbcType.DateTime);
-                param.Value = ((DateTime)pFechaHasta).Date;
-                pCommand.Parameters.Add(param);
-            }
-            string fecha = utilQuery.ConcatDesdeHastaWithAnd("facturas_cabezal", desde, hasta);
 
             if (String.IsNullOrEmpty(utilQuery.ConcatStrWithAnd(strCliente, strVendedor)))
             {
@@ -756,14 +760,20 @@ namespace DotNet
             Utils.Util.Tracear(query, false);
             command.CommandText = query;
             OdbcDataReader reader = command.ExecuteReader();
-            while (reader.Read())
+            try
             {
-                List<OdbcDataReader> listTmp = new List<OdbcDataReader>();
-                listTmp.Add(reader);
-                this.AddFacturaInMonitor(listTmp, ref res, pConnectionClass, pEmpresa, pEslocal, pCodMoni);
+                while (reader.Read())
+                {
+                    List<OdbcDataReader> listTmp = new List<OdbcDataReader>();
+                    listTmp.Add(reader);
+                    this.AddFacturaInMonitor(listTmp, ref res, pConnectionClass, pEmpresa, pEslocal, pCodMoni);
+                }
             }
-            reader.Dispose();
-            command.Dispose();
+            finally
+            {
+                reader.Dispose();
+                command.Dispose();
+            }
 
             //ordeno por titulo
             List<int> posiciones = new List<int>();

@@ -264,6 +264,7 @@ namespace DotNet
 	    			break;
 	    		case 47:
 	    			retorno="nombreMoneda";
+	    			camposProyeccion.Add("facturas_cabezal.moneda");
 	    			break;
 	    		case 48:
 	    			retorno="nombredatoaux1";

@@ -18,7 +18,8 @@ namespace DotNet.Tests
     /// client's column titled "Cliente"; M2 shows the total to pay of the FC; M3 shows March's FC
     /// by total descending without showing it; M4 shows every document with a routine column.
     /// The calculation keeps the first invoicing parameters it reads for the process: they are the
-    /// same as CalculoVirtualTests'. Monitor.sql adds five May documents and the monitors N0 to N6.
+    /// same as CalculoVirtualTests'. Monitor.sql adds five May documents, two July ones and the
+    /// monitors N0 to N11.
     /// </summary>
     [Collection("CalculoVirtual")]
     public class MonitorTests : IClassFixture<BaseDatos>
@@ -197,6 +198,35 @@ namespace DotNet.Tests
         public void ShowsADocumentWithTwoLinksOnce()
         {
             Assert.Equal(new[] { 9.0, 10.0, 11.0, 12.0, 13.0 }, this.Mostrar("N5").Filas.Select(f => f.Numero));
+            Assert.Equal(new[] { 12.0 }, this.Mostrar("N11").Filas.Select(f => f.Numero));
+        }
+
+        [Fact]
+        public void ShowsTheNamesOfACurrencyAndAClientOfOneCode()
+        {
+            MonitorContract wMonitor = this.Mostrar("N8");
+
+            Assert.Equal(new[] { "Pesos" }, Celdas(wMonitor, 3));
+            Assert.Equal(new[] { "Carlos" }, Celdas(wMonitor, 4));
+        }
+
+        [Fact]
+        public void SortsByAWriteDateOneDocumentLacksAndShowsItsMissingPaymentTerms()
+        {
+            MonitorContract wMonitor = this.Mostrar("N9");
+
+            Assert.Equal(new[] { 13.0, 11.0, 10.0, 9.0, 14.0 }, wMonitor.Filas.Select(f => f.Numero));
+            Assert.Equal(new[] { "CR", "CR", "CO", "CR", "" }, Celdas(wMonitor, 3));
+        }
+
+        [Fact]
+        public void SortsBySellerWithoutShowingItBesideARoutineColumnWithNoRoutine()
+        {
+            MonitorContract wMonitor = this.Mostrar("N10");
+
+            Assert.Equal(new[] { "fecha", "tipodoc", "numero", "columna1" }, Columnas(wMonitor));
+            Assert.Equal(new[] { 10.0, 13.0, 9.0, 11.0 }, wMonitor.Filas.Select(f => f.Numero));
+            Assert.All(wMonitor.Filas, f => Assert.Equal(new[] { 0, 1, 2 }, f.Datos.Select(d => d.idColumna)));
         }
 
         [Fact]
