@@ -261,9 +261,9 @@ namespace DotNet
                     if (columna.IndexOf("nombre", StringComparison.OrdinalIgnoreCase) >= 0)
                     {
                         // Taking "nombre" out of the column name gives the code column. For
-                        // example, "nombrecliente" reads column "cliente". That code is then
-                        // turned into a name.
-                        string nombreTrim = Convert.ToString(dr[columna.Replace("nombre", "").ToLowerInvariant()]).TrimEnd();
+                        // example, "nombrecliente" reads column "cliente"; "nombreLocal" reads
+                        // "codlocal". That code is then turned into a name.
+                        string nombreTrim = Convert.ToString(dr[columna.Replace("nombreLocal", "codlocal").Replace("nombre", "").ToLowerInvariant()]).TrimEnd();
 
                         // The checks are not exclusive. If a column name holds more than one
                         // keyword, the last match wins, and "local" is checked last.
@@ -327,10 +327,11 @@ namespace DotNet
                     }
                     string columnaToSearch = columna;
                     // For "nombre" columns, the property searched is the code property, without
-                    // "nombre". The check below still uses the full column name.
+                    // "nombre" (CodLocal for nombreLocal). The check below still uses the full
+                    // column name.
                     if (columna.IndexOf("nombre", StringComparison.OrdinalIgnoreCase) >= 0)
                     {
-                        columnaToSearch = columna.Replace("nombre", string.Empty).ToLowerInvariant();
+                        columnaToSearch = columna.Replace("nombreLocal", "codlocal").Replace("nombre", string.Empty).ToLowerInvariant();
                     }
                     // The match ignores case. propiedad must be found, because it is used without
                     // a null check.
@@ -585,7 +586,7 @@ namespace DotNet
                     {
                         // Unlike the DataRow overload, the code column name is not lowercased
                         // here. The reader lookup then decides how case is matched.
-                        string nombreTrim = Convert.ToString(reader[columna.Replace("nombre", "")]).TrimEnd();
+                        string nombreTrim = Convert.ToString(reader[columna.Replace("nombreLocal", "codlocal").Replace("nombre", "")]).TrimEnd();
 
                         if (columna.IndexOf("moneda", StringComparison.OrdinalIgnoreCase) >= 0)
                         {
@@ -624,7 +625,7 @@ namespace DotNet
                     string columnaToSearch = columna;
                     if (columna.IndexOf("nombre", StringComparison.OrdinalIgnoreCase) >= 0)
                     {
-                        columnaToSearch = columna.Replace("nombre", string.Empty).ToLowerInvariant();
+                        columnaToSearch = columna.Replace("nombreLocal", "codlocal").Replace("nombre", string.Empty).ToLowerInvariant();
                     }
                     PropertyInfo propiedad = factura.GetType().GetProperty(columnaToSearch,
                       BindingFlags.SetProperty | BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);

@@ -257,6 +257,7 @@ namespace DotNet
 	    			break;
 	    		case 45:
 	    			retorno="nombreLocal";
+	    			camposProyeccion.Add("facturas_cabezal.codlocal");
 	    			break;
 	    		case 46:
 	    			retorno="nombreVendedor";

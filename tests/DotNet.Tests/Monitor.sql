@@ -35,25 +35,26 @@ INSERT INTO param_monitor_items (codmoni, item, posicion) VALUES ('N0', 1, 1), (
  ('N3', 1, 1), ('N3', 2, 2), ('N3', 3, 3), ('N3', 4, 44), ('N3', 5, 76), ('N4', 1, 1), ('N4', 2, 2), ('N4', 3, 3),
  ('N5', 1, 1), ('N5', 2, 2), ('N5', 3, 3), ('N5', 4, 44), ('N6', 1, 1), ('N6', 2, 2), ('N6', 3, 3),
  ('N7', 1, 1), ('N7', 2, 2), ('N7', 3, 3);
--- July: FC 14 with no payment terms nor write date; NC 15 of client 1 in currency 1, each named.
+-- July: FC 14 with no payment terms nor write date; NC 15 of client 1 in currency 1 at store L1,
+-- each named.
 INSERT INTO monedas (moneda, nombre) VALUES ('1', 'Pesos');
-INSERT INTO codigos (codigo, nombre) VALUES ('1', 'Carlos');
-INSERT INTO facturas_cabezal (fecha, tipodoc, numero, cliente, vendedor, moneda, formapago, cumplido, fechagrab, anulada, tipocambio, iva1, dtoglobal, redondeo, lineas, impunuevo) VALUES
- ('2024-07-01', 'FC', 14, 'C1', 'V1', '$', NULL, '', NULL, 'N', 1, 22, 0, 0, 1, 'N'),
- ('2024-07-02', 'NC', 15, '1', 'V1', '1', 'CO', '', '2024-07-02', 'N', 1, 22, 0, 0, 1, 'N');
+INSERT INTO codigos (codigo, nombre) VALUES ('1', 'Carlos'), ('L1', 'Centro');
+INSERT INTO facturas_cabezal (fecha, tipodoc, numero, cliente, vendedor, moneda, codlocal, formapago, cumplido, fechagrab, anulada, tipocambio, iva1, dtoglobal, redondeo, lineas, impunuevo) VALUES
+ ('2024-07-01', 'FC', 14, 'C1', 'V1', '$', '', NULL, '', NULL, 'N', 1, 22, 0, 0, 1, 'N'),
+ ('2024-07-02', 'NC', 15, '1', 'V1', '1', 'L1', 'CO', '', '2024-07-02', 'N', 1, 22, 0, 0, 1, 'N');
 INSERT INTO facturas_linea (fecha, tipodoc, numero, posicion, codlinea, articulo, familia, precio, cantidad, cantidadini, dtolinea, aplicadtog, iva, bromatolog) VALUES
  ('2024-07-01', 'FC', 14, 1, 11, 'ART1', 'F2', 60, 1, 1, 0, 'N', 1, 0),
  ('2024-07-02', 'NC', 15, 1, 11, 'ART1', 'F2', 5, 1, 1, 0, 'N', 1, 0);
--- N8 shows July's NC with the currency's and the client's names; N9 the FC from April 30 to July
--- with their payment terms and total, by write date descending without showing it; N10 May's FC
--- with a routine column and no routine, by seller without showing it; N11 May's documents linked
--- to an FC.
+-- N8 shows July's NC with the currency's, the client's and the store's names; N9 the FC from
+-- April 30 to July with their payment terms, total and store name, by write date descending
+-- without showing it; N10 May's FC with a routine column and no routine, by seller without
+-- showing it; N11 May's documents linked to an FC.
 INSERT INTO param_monitor (codmoni, descmoni, fechadesde, fechahasta, ordenc1, ascdes1, tenladesde, tenlahasta) VALUES
  ('N8', 'Nombres de julio', 20240701, 20240731, 0, 'A', '', ''),
  ('N9', 'Por grabada hasta julio', 20240430, 20240731, 76, 'D', '', ''),
  ('N10', 'Rutina sin rutina', 20240430, 20240601, 17, 'A', '', ''),
  ('N11', 'Enlazadas a FC', 20240430, 20240601, 0, 'A', 'FC', 'FC');
 INSERT INTO param_monitor_docsele (codmoni, tipodoc) VALUES ('N8', 'NC'), ('N9', 'FC'), ('N10', 'FC');
-INSERT INTO param_monitor_items (codmoni, item, posicion) VALUES ('N8', 1, 1), ('N8', 2, 2), ('N8', 3, 3), ('N8', 4, 47), ('N8', 5, 11),
- ('N9', 1, 1), ('N9', 2, 2), ('N9', 3, 3), ('N9', 4, 19), ('N9', 5, 44), ('N10', 1, 1), ('N10', 2, 2), ('N10', 3, 3), ('N10', 4, 53),
+INSERT INTO param_monitor_items (codmoni, item, posicion) VALUES ('N8', 1, 1), ('N8', 2, 2), ('N8', 3, 3), ('N8', 4, 47), ('N8', 5, 11), ('N8', 6, 45),
+ ('N9', 1, 1), ('N9', 2, 2), ('N9', 3, 3), ('N9', 4, 19), ('N9', 5, 44), ('N9', 6, 45), ('N10', 1, 1), ('N10', 2, 2), ('N10', 3, 3), ('N10', 4, 53),
  ('N11', 1, 1), ('N11', 2, 2), ('N11', 3, 3);

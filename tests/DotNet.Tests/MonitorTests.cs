@@ -202,12 +202,13 @@ namespace DotNet.Tests
         }
 
         [Fact]
-        public void ShowsTheNamesOfACurrencyAndAClientOfOneCode()
+        public void ShowsTheNamesOfACurrencyAndAClientOfOneCodeAndOfAStore()
         {
             MonitorContract wMonitor = this.Mostrar("N8");
 
             Assert.Equal(new[] { "Pesos" }, Celdas(wMonitor, 3));
             Assert.Equal(new[] { "Carlos" }, Celdas(wMonitor, 4));
+            Assert.Equal(new[] { "Centro" }, Celdas(wMonitor, 5));
         }
 
         [Fact]
