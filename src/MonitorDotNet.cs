@@ -257,6 +257,7 @@ namespace DotNet
 	    			break;
 	    		case 45:
 	    			retorno="nombreLocal";
+	    			camposProyeccion.Add("facturas_cabezal.codlocal");
 	    			break;
 	    		case 46:
 	    			retorno="nombreVendedor";
@@ -264,6 +265,7 @@ namespace DotNet
 	    			break;
 	    		case 47:
 	    			retorno="nombreMoneda";
+	    			camposProyeccion.Add("facturas_cabezal.moneda");
 	    			break;
 	    		case 48:
 	    			retorno="nombredatoaux1";
