@@ -568,8 +568,8 @@ namespace DotNet
             {
                 pCodigo = "+" + pCodigo;
             }
-            // Unlike the balance methods, a null code is tolerated here and leads to a single pass
-            // with no code.
+            // As in the balance methods, a null code is tolerated and leads to a single pass with
+            // no code.
             string[] lCodigos = pCodigo != null ? pCodigo.Split(new char[] { '+', '-' }).SkipWhile(x => String.IsNullOrEmpty(x)).ToArray() : null;
             List<char> lSignos = pCodigo != null ? pCodigo.SkipWhile(x => !TerminosDeFormula.CharEsSigno(x)).ToList() : new List<char>();
             List<char> lSignosAux = new List<char>();
