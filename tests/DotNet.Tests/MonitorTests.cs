@@ -17,11 +17,8 @@ namespace DotNet.Tests
     /// Monitors: M1 shows date, type, number and client of March's FC, by client descending, the
     /// client's column titled "Cliente"; M2 shows the total to pay of the FC; M3 shows March's FC
     /// by total descending without showing it; M4 shows every document with a routine column.
-    /// The calculation keeps the first invoicing parameters it reads for the process: they are the
-    /// same as CalculoVirtualTests'. Monitor.sql adds five May documents, two July ones and the
-    /// monitors N0 to N11.
+    /// Monitor.sql adds five May documents, two July ones and the monitors N0 to N11.
     /// </summary>
-    [Collection("CalculoVirtual")]
     public class MonitorTests : IClassFixture<BaseDatos>
     {
         private readonly BaseDatos mBD;
