@@ -140,6 +140,7 @@ namespace  DotNet
                         odbcDataAdapter.Fill(odbcDataSet);
 
                         int valorTablaNumerador = 0; //el valor de la numeradora
+                        string condicionUltnro = " AND ultnro =0";
 
                         result = new ResponseNumerador();
                         result.Numerador = pNumerador;
@@ -154,6 +155,8 @@ namespace  DotNet
                                 valorTablaNumerador = Convert.ToInt32(row["ultnro"].ToString().Trim());
                             else
                                 valorTablaNumerador = -1;
+                            // The update below must find the row as read, NULL included.
+                            condicionUltnro = row["ultnro"] is DBNull ? " AND ultnro IS NULL" : " AND ultnro =" + valorTablaNumerador;
 
                             if (!pHacerUpdate)
                             {
@@ -213,7 +216,7 @@ namespace  DotNet
                                     // which causes a retry.
                                     cmdSQL = "UPDATE " + tabla +
                                         " SET ultnro =" + pValorNuevo + ", ultfecha" + "=?" +
-                                        "  WHERE " + condiciones_sql + " AND ultnro =" + valorTablaNumerador;
+                                        "  WHERE " + condiciones_sql + condicionUltnro;
                                     valorDevolver = pValorNuevo;
                                 }
                             }
@@ -238,7 +241,7 @@ namespace  DotNet
                                     {
                                         cmdSQL = "UPDATE " + tabla +
                                            " SET ultnro =" + pValorNuevo + ", ultfecha" + "=?" +
-                                           "  WHERE " + condiciones_sql + " AND ultnro =" + valorTablaNumerador;
+                                           "  WHERE " + condiciones_sql + condicionUltnro;
                                         valorDevolver = pValorNuevo;
                                     }
                                     else
@@ -258,7 +261,7 @@ namespace  DotNet
                         {
                             cmdSQL = "UPDATE " + tabla +
                                         " SET ultnro =" + valorDevolver + ", ultfecha" + "=?" +
-                                        "  WHERE " + condiciones_sql + " AND ultnro =" + valorTablaNumerador;
+                                        "  WHERE " + condiciones_sql + condicionUltnro;
                             // When only reading, the proposed next number is undone, so the value
                             // returned is the current last number.
                             if (!pHacerUpdate)
@@ -290,8 +293,8 @@ namespace  DotNet
                             int coun = cmd.ExecuteNonQuery();
                             //Numerador actualizado en la tabla.//sigue el codigo en la parte inferior.
                             if (coun != 0) fin = true;
-                            // With no row, or a NULL ultnro, the guard never matches: no retry.
-                            else if (odbcDataSet.Tables[0].Rows.Count == 0 || valorTablaNumerador == -1) throw new Exception("No existe el último número del Numerador de identifiador: " + pNumerador + " " + pLocal);
+                            // With no row the update never matches: no retry.
+                            else if (odbcDataSet.Tables[0].Rows.Count == 0) throw new Exception("No existe el último número del Numerador de identifiador: " + pNumerador + " " + pLocal);
                         }
                         else
                         {

@@ -60,6 +60,13 @@ namespace DotNet.Tests
             this.mBD.Ejecutar("INSERT INTO numerador (docnumera, local) VALUES (?, 'L3')", wId);
             Assert.Equal(1, this.mNumerador.ObtenerNumeradoraUtilizar(wId, "L3", true, -1, this.mBD.Conexion).Locales[0].Numero);
 
+            // Where the last number may be NULL, a NULL one is read as -1: the next is 0.
+            this.mBD.Ejecutar("ALTER TABLE numerador ALTER COLUMN ultnro DROP NOT NULL");
+            this.mBD.Ejecutar("INSERT INTO numerador (docnumera, local, ultnro) VALUES (?, 'L4', NULL)", wId);
+            Task<PSIGContracts.ResponseNumerador> wNulo = Task.Run(() => this.mNumerador.ObtenerNumeradoraUtilizar(wId, "L4", true, -1, this.mBD.Conexion));
+            Assert.True(wNulo.Wait(20000));
+            Assert.Equal((0, 0), (wNulo.Result.Locales[0].Numero, this.Ultimo(wId, "L4")));
+
             // A store with no numerador row is an error, not an endless retry.
             Assert.Contains(wId, Assert.Throws<AggregateException>(() => Task.Run(() => this.mNumerador.ObtenerNumeradoraUtilizar(wId, "L9", true, -1, this.mBD.Conexion)).Wait(20000)).InnerException.Message);
         }
