@@ -997,8 +997,8 @@ namespace DotNet
                             lSaldoRubro.AjusteDebe = lSaldosContables.AjusteDebe;
                             lSaldoRubro.AjusteHaber = lSaldosContables.AjusteHaber;
 
-                            // Leaves from GetBaseExpandida carry Signo 1, so in practice they are
-                            // always added here.
+                            // Leaves from GetBaseExpandida carry Signo 1, except those of a negated
+                            // first term, which are subtracted here.
                             if (rubro.Signo == 1)
                             {
                                 lSaldoRubro = Utils.Util.OperarSaldosContImportes(lSaldoRubro, lSaldosContables, "+");
