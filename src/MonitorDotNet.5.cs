@@ -84,6 +84,8 @@ namespace DotNet
             OdbcCommand command = new OdbcCommand("SELECT * FROM param_monitor_items where codmoni = ? and item<>0 order by item", pConnectionClass.OdbcConn);
             command.Parameters.AddWithValue("@codmoni", codMoni ?? String.Empty);
             OdbcDataReader reader = command.ExecuteReader();
+            try
+            {
             while (reader.Read())
             {
                 int posicion = Convert.ToInt32(reader["posicion"]);
@@ -100,9 +102,12 @@ namespace DotNet
                     res.Add(s);
                 }
             }
-
-            reader.Dispose();
-            command.Dispose();
+            }
+            finally
+            {
+                reader.Dispose();
+                command.Dispose();
+            }
 
             return res;
         }
@@ -453,28 +458,6 @@ namespace DotNet
             // the order of these calls has to match the order of the fragments in the final WHERE.
             string strCliente = Utils.Util.ParseStrToStrFiltro(pCliente, "facturas_cabezal", "cliente", typeof(string), pCommand, pTipoBaseDatos);
             string strVendedor = Utils.Util.ParseStrToStrFiltro(pVendedor, "facturas_cabezal", "vendedor", typeof(string), pCommand, pTipoBaseDatos);
-
-            ParamValue desde = null;
-            // The dates are truncated to midnight, so a time of day passed in the hasta value is
-            // discarded.
-            if (pFechaDesde != null)
-            {
-                desde = new ParamValue() { Name = "fecha", StrValue = "?", Tipo = typeof(int), Value = "?" };
-                var param = new OdbcParameter("@fechaDesde", OdbcType.DateTime);
-                param.Value = ((DateTime)pFechaDesde).Date;
-                pCommand.Parameters.Add(param);
-            }
-
-            ParamValue hasta = null;
-            if (pFechaHasta != null)
-            {
-                hasta = new ParamValue() { Name = "fecha", StrValue = "?", Tipo = typeof(int), Value = "?" };
-                var param = new OdbcParameter("@fechaHasta", OdbcType.DateTime);
-                param.Value = ((DateTime)pFechaHasta).Date;
-                pCommand.Parameters.Add(param);
-            }
-            string fecha = utilQuery.ConcatDesdeHastaWithAnd("facturas_cabezal", desde, hasta);
-
             string strDatoAux = "";
             if (!String.IsNullOrEmpty(pDatoAux))
             {
@@ -505,6 +488,28 @@ namespace DotNet
                 strCumplido = "(" + strCumplido + ")";
             }
 
+
+            ParamValue desde = null;
+            // The dates are truncated to midnight, so a time of day passed in the hasta value is
+            // discarded.
+            if (pFechaDesde != null)
+            {
+                desde = new ParamValue() { Name = "fecha", StrValue = "?", Tipo = typeof(int), Value = "?" };
+                var param = new OdbcParameter("@fechaDesde", OdbcType.DateTime);
+                param.Value = ((DateTime)pFechaDesde).Date;
+                pCommand.Parameters.Add(param);
+            }
+
+            ParamValue hasta = null;
+            if (pFechaHasta != null)
+            {
+                hasta = new ParamValue() { Name = "fecha", StrValue = "?", Tipo = typeof(int), Value = "?" };
+                var param = new OdbcParameter("@fechaHasta", OdbcType.DateTime);
+                param.Value = ((DateTime)pFechaHasta).Date;
+                pCommand.Parameters.Add(param);
+            }
+            string fecha = utilQuery.ConcatDesdeHastaWithAnd("facturas_cabezal", desde, hasta);
+
             if (String.IsNullOrEmpty(utilQuery.ConcatStrWithAnd(strCliente, strVendedor)))
             {
                 cadena = "";
@@ -513,7 +518,6 @@ namespace DotNet
             {
                 cadena = " " + utilQuery.ConcatStrWithAnd(strCliente, strVendedor) + " ";
             }
-            cadena = utilQuery.ConcatStrWithAnd(cadena, fecha);
             // Each step prefixes strDatoAux only when the whole string is empty. Once padding
             // spaces have been added the string is no longer empty, so the else branches run.
             if (String.IsNullOrEmpty(cadena))
@@ -548,6 +552,7 @@ namespace DotNet
             {
                 cadena = " " + utilQuery.ConcatStrWithAnd(cadena, strCumplido) + " ";
             }
+            cadena = utilQuery.ConcatStrWithAnd(cadena, fecha);
 
             // A string made only of spaces counts as no filter, and the query is left unchanged.
             if (!cadena.Replace(" ", String.Empty).Equals(""))
