@@ -166,8 +166,8 @@ namespace DotNet
         {
             int res = 0;
             int idColumna = headerFilaOrden.idColumna;
-            // TipoColumna is set from the first row read (see AddFacturaInMonitor). A column whose
-            // type was never set falls to the string comparison.
+            // TipoColumna is set from the first row read whose value is not null (see
+            // AddFacturaInMonitor). A column whose type was never set falls to the string comparison.
             switch (headerFilaOrden.TipoColumna)
             {
                 case "DateTime":
@@ -319,9 +319,9 @@ namespace DotNet
                         campoTmp.idColumna = idColumna;
                         datos.Add(campoTmp);
 
-                        // Column types are taken only from the first row added. Later rows are
-                        // assumed to have the same types.
-                        if (res.Filas.Count == 0)
+                        // Column types are taken from the first row added whose value is not
+                        // null. Later rows are assumed to have the same types.
+                        if (res.Filas.Count == 0 || item.TipoColumna == typeof(DBNull).Name)
                         {
                             item.TipoColumna = tipoDatoTmp;
                         }

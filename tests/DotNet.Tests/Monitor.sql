@@ -58,3 +58,16 @@ INSERT INTO param_monitor_docsele (codmoni, tipodoc) VALUES ('N8', 'NC'), ('N9',
 INSERT INTO param_monitor_items (codmoni, item, posicion) VALUES ('N8', 1, 1), ('N8', 2, 2), ('N8', 3, 3), ('N8', 4, 47), ('N8', 5, 11), ('N8', 6, 45),
  ('N9', 1, 1), ('N9', 2, 2), ('N9', 3, 3), ('N9', 4, 19), ('N9', 5, 44), ('N9', 6, 45), ('N10', 1, 1), ('N10', 2, 2), ('N10', 3, 3), ('N10', 4, 53),
  ('N11', 1, 1), ('N11', 2, 2), ('N11', 3, 3);
+-- Year end: NC 16 with no write date, NC 17 and NC 18 written on their own dates; N12 shows them
+-- by write date without showing it.
+INSERT INTO facturas_cabezal (fecha, tipodoc, numero, cliente, vendedor, moneda, formapago, cumplido, fechagrab, anulada, tipocambio, iva1, dtoglobal, redondeo, lineas, impunuevo) VALUES
+ ('2024-12-01', 'NC', 16, 'C1', 'V1', '$', 'CO', '', NULL, 'N', 1, 22, 0, 0, 1, 'N'),
+ ('2024-12-20', 'NC', 17, 'C1', 'V1', '$', 'CO', '', '2024-12-20', 'N', 1, 22, 0, 0, 1, 'N'),
+ ('2025-01-03', 'NC', 18, 'C1', 'V1', '$', 'CO', '', '2025-01-03', 'N', 1, 22, 0, 0, 1, 'N');
+INSERT INTO facturas_linea (fecha, tipodoc, numero, posicion, codlinea, articulo, familia, precio, cantidad, cantidadini, dtolinea, aplicadtog, iva, bromatolog) VALUES
+ ('2024-12-01', 'NC', 16, 1, 11, 'ART1', 'F2', 5, 1, 1, 0, 'N', 1, 0),
+ ('2024-12-20', 'NC', 17, 1, 11, 'ART1', 'F2', 5, 1, 1, 0, 'N', 1, 0),
+ ('2025-01-03', 'NC', 18, 1, 11, 'ART1', 'F2', 5, 1, 1, 0, 'N', 1, 0);
+INSERT INTO param_monitor (codmoni, descmoni, fechadesde, fechahasta, ordenc1, ascdes1) VALUES ('N12', 'Por grabada a fin de anio', 20241201, 20250131, 76, 'A');
+INSERT INTO param_monitor_docsele (codmoni, tipodoc) VALUES ('N12', 'NC');
+INSERT INTO param_monitor_items (codmoni, item, posicion) VALUES ('N12', 1, 1), ('N12', 2, 2), ('N12', 3, 3);

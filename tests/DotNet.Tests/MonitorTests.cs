@@ -17,7 +17,8 @@ namespace DotNet.Tests
     /// Monitors: M1 shows date, type, number and client of March's FC, by client descending, the
     /// client's column titled "Cliente"; M2 shows the total to pay of the FC; M3 shows March's FC
     /// by total descending without showing it; M4 shows every document with a routine column.
-    /// Monitor.sql adds five May documents, two July ones and the monitors N0 to N11.
+    /// Monitor.sql adds five May documents, two July ones, three at year end and the monitors
+    /// N0 to N12.
     /// </summary>
     public class MonitorTests : IClassFixture<BaseDatos>
     {
@@ -215,6 +216,7 @@ namespace DotNet.Tests
 
             Assert.Equal(new[] { 13.0, 11.0, 10.0, 9.0, 14.0 }, wMonitor.Filas.Select(f => f.Numero));
             Assert.Equal(new[] { "CR", "CR", "CO", "CR", "" }, Celdas(wMonitor, 3));
+            Assert.Equal(new[] { 16.0, 17.0, 18.0 }, this.Mostrar("N12").Filas.Select(f => f.Numero));
         }
 
         [Fact]
