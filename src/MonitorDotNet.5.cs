@@ -623,7 +623,7 @@ namespace DotNet
             }
             else //Slow
             {
-                query = "SELECT DISTINCT * FROM facturas_cabezal";
+                query = "SELECT DISTINCT facturas_cabezal.* FROM facturas_cabezal";
             }
             
             query = this.GetWhereParamMonitor(pCodMoni, ref pCommand, query, pConnectionClass, pFiltrosXML, pProyeccionQuery);

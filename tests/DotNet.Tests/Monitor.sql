@@ -48,7 +48,7 @@ INSERT INTO facturas_linea (fecha, tipodoc, numero, posicion, codlinea, articulo
 -- N8 shows July's NC with the currency's, the client's and the store's names; N9 the FC from
 -- April 30 to July with their payment terms, total and store name, by write date descending
 -- without showing it; N10 May's FC with a routine column and no routine, by seller without
--- showing it; N11 May's documents linked to an FC.
+-- showing it; N11 May's documents linked to an FC, with their total.
 INSERT INTO param_monitor (codmoni, descmoni, fechadesde, fechahasta, ordenc1, ascdes1, tenladesde, tenlahasta) VALUES
  ('N8', 'Nombres de julio', 20240701, 20240731, 0, 'A', '', ''),
  ('N9', 'Por grabada hasta julio', 20240430, 20240731, 76, 'D', '', ''),
@@ -57,7 +57,7 @@ INSERT INTO param_monitor (codmoni, descmoni, fechadesde, fechahasta, ordenc1, a
 INSERT INTO param_monitor_docsele (codmoni, tipodoc) VALUES ('N8', 'NC'), ('N9', 'FC'), ('N10', 'FC');
 INSERT INTO param_monitor_items (codmoni, item, posicion) VALUES ('N8', 1, 1), ('N8', 2, 2), ('N8', 3, 3), ('N8', 4, 47), ('N8', 5, 11), ('N8', 6, 45),
  ('N9', 1, 1), ('N9', 2, 2), ('N9', 3, 3), ('N9', 4, 19), ('N9', 5, 44), ('N9', 6, 45), ('N10', 1, 1), ('N10', 2, 2), ('N10', 3, 3), ('N10', 4, 53),
- ('N11', 1, 1), ('N11', 2, 2), ('N11', 3, 3);
+ ('N11', 1, 1), ('N11', 2, 2), ('N11', 3, 3), ('N11', 4, 44);
 -- Year end: NC 16 with no write date, NC 17 and NC 18 written on their own dates; N12 shows them
 -- by write date without showing it.
 INSERT INTO facturas_cabezal (fecha, tipodoc, numero, cliente, vendedor, moneda, formapago, cumplido, fechagrab, anulada, tipocambio, iva1, dtoglobal, redondeo, lineas, impunuevo) VALUES
