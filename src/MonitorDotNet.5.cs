@@ -84,6 +84,8 @@ namespace DotNet
             OdbcCommand command = new OdbcCommand("SELECT * FROM param_monitor_items where codmoni = ? and item<>0 order by item", pConnectionClass.OdbcConn);
             command.Parameters.AddWithValue("@codmoni", codMoni ?? String.Empty);
             OdbcDataReader reader = command.ExecuteReader();
+            try
+            {
             while (reader.Read())
             {
                 int posicion = Convert.ToInt32(reader["posicion"]);
@@ -100,9 +102,12 @@ namespace DotNet
                     res.Add(s);
                 }
             }
-
-            reader.Dispose();
-            command.Dispose();
+            }
+            finally
+            {
+                reader.Dispose();
+                command.Dispose();
+            }
 
             return res;
         }
@@ -161,8 +166,8 @@ namespace DotNet
         {
             int res = 0;
             int idColumna = headerFilaOrden.idColumna;
-            // TipoColumna is set from the first row read (see AddFacturaInMonitor). A column whose
-            // type was never set falls to the string comparison.
+            // TipoColumna is set from the first row read whose value is not null (see
+            // AddFacturaInMonitor). A column whose type was never set falls to the string comparison.
             switch (headerFilaOrden.TipoColumna)
             {
                 case "DateTime":
@@ -314,9 +319,9 @@ namespace DotNet
                         campoTmp.idColumna = idColumna;
                         datos.Add(campoTmp);
 
-                        // Column types are taken only from the first row added. Later rows are
-                        // assumed to have the same types.
-                        if (res.Filas.Count == 0)
+                        // Column types are taken from the first row added whose value is not
+                        // null. Later rows are assumed to have the same types.
+                        if (res.Filas.Count == 0 || item.TipoColumna == typeof(DBNull).Name)
                         {
                             item.TipoColumna = tipoDatoTmp;
                         }
@@ -453,28 +458,6 @@ namespace DotNet
             // the order of these calls has to match the order of the fragments in the final WHERE.
             string strCliente = Utils.Util.ParseStrToStrFiltro(pCliente, "facturas_cabezal", "cliente", typeof(string), pCommand, pTipoBaseDatos);
             string strVendedor = Utils.Util.ParseStrToStrFiltro(pVendedor, "facturas_cabezal", "vendedor", typeof(string), pCommand, pTipoBaseDatos);
-
-            ParamValue desde = null;
-            // The dates are truncated to midnight, so a time of day passed in the hasta value is
-            // discarded.
-            if (pFechaDesde != null)
-            {
-                desde = new ParamValue() { Name = "fecha", StrValue = "?", Tipo = typeof(int), Value = "?" };
-                var param = new OdbcParameter("@fechaDesde", OdbcType.DateTime);
-                param.Value = ((DateTime)pFechaDesde).Date;
-                pCommand.Parameters.Add(param);
-            }
-
-            ParamValue hasta = null;
-            if (pFechaHasta != null)
-            {
-                hasta = new ParamValue() { Name = "fecha", StrValue = "?", Tipo = typeof(int), Value = "?" };
-                var param = new OdbcParameter("@fechaHasta", OdbcType.DateTime);
-                param.Value = ((DateTime)pFechaHasta).Date;
-                pCommand.Parameters.Add(param);
-            }
-            string fecha = utilQuery.ConcatDesdeHastaWithAnd("facturas_cabezal", desde, hasta);
-
             string strDatoAux = "";
             if (!String.IsNullOrEmpty(pDatoAux))
             {
@@ -505,6 +488,28 @@ namespace DotNet
                 strCumplido = "(" + strCumplido + ")";
             }
 
+
+            ParamValue desde = null;
+            // The dates are truncated to midnight, so a time of day passed in the hasta value is
+            // discarded.
+            if (pFechaDesde != null)
+            {
+                desde = new ParamValue() { Name = "fecha", StrValue = "?", Tipo = typeof(int), Value = "?" };
+                var param = new OdbcParameter("@fechaDesde", OdbcType.DateTime);
+                param.Value = ((DateTime)pFechaDesde).Date;
+                pCommand.Parameters.Add(param);
+            }
+
+            ParamValue hasta = null;
+            if (pFechaHasta != null)
+            {
+                hasta = new ParamValue() { Name = "fecha", StrValue = "?", Tipo = typeof(int), Value = "?" };
+                var param = new OdbcParameter("@fechaHasta", OdbcType.DateTime);
+                param.Value = ((DateTime)pFechaHasta).Date;
+                pCommand.Parameters.Add(param);
+            }
+            string fecha = utilQuery.ConcatDesdeHastaWithAnd("facturas_cabezal", desde, hasta);
+
             if (String.IsNullOrEmpty(utilQuery.ConcatStrWithAnd(strCliente, strVendedor)))
             {
                 cadena = "";
@@ -513,7 +518,6 @@ namespace DotNet
             {
                 cadena = " " + utilQuery.ConcatStrWithAnd(strCliente, strVendedor) + " ";
             }
-            cadena = utilQuery.ConcatStrWithAnd(cadena, fecha);
             // Each step prefixes strDatoAux only when the whole string is empty. Once padding
             // spaces have been added the string is no longer empty, so the else branches run.
             if (String.IsNullOrEmpty(cadena))
@@ -548,6 +552,7 @@ namespace DotNet
             {
                 cadena = " " + utilQuery.ConcatStrWithAnd(cadena, strCumplido) + " ";
             }
+            cadena = utilQuery.ConcatStrWithAnd(cadena, fecha);
 
             // A string made only of spaces counts as no filter, and the query is left unchanged.
             if (!cadena.Replace(" ", String.Empty).Equals(""))
@@ -618,7 +623,7 @@ namespace DotNet
             }
             else //Slow
             {
-                query = "SELECT DISTINCT * FROM facturas_cabezal";
+                query = "SELECT DISTINCT facturas_cabezal.* FROM facturas_cabezal";
             }
             
             query = this.GetWhereParamMonitor(pCodMoni, ref pCommand, query, pConnectionClass, pFiltrosXML, pProyeccionQuery);
