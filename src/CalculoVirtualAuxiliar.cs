@@ -724,6 +724,13 @@ namespace DotNet
                                 pLinea.ImponibleAdicional = pLinea.NetoSIV;
                             }
 
+                            // An exempt invoice has no VAT to add here; any other adds it once,
+                            // in the next block.
+                            if (fact.ExentoIva && this.mParamDoc.ImpAdicIncl.Value != 1 && this.mParamDoc.RelIVAImpAdic.Value == 2)
+                            {
+                                pLinea.ImponibleAdicional = pLinea.ImponibleAdicional + pLinea.IvaIndice;
+                            }
+
                             if (!fact.ExentoIva)
                             {
                                 if (this.mParamDoc.ImpAdicIncl.Value != 1 && this.mParamDoc.RelIVAImpAdic.Value == 2)

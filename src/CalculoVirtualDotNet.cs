@@ -2493,6 +2493,14 @@ namespace DotNet
                                 l_linea.ImponibleBROM = l_linea.NetoSIV;
                             }
 
+                            // An exempt invoice has no IVA to add here; any other adds it once,
+                            // inside the next block.
+                            if (l_factura.ExentoIva && l_paramDoc.ImpAdicIncl.Value != 1
+                                    && l_paramDoc.RelIVAImpAdic.Value == 2) // Brom se calcula concepto d. base imponible
+                            {
+                                l_linea.ImponibleBROM = l_linea.ImponibleBROM + l_linea.Iva;
+                            }
+
                             if (l_factura.ExentoIva == false)
                             {
                                 if (l_paramDoc.ImpAdicIncl.Value != 1
