@@ -2952,8 +2952,8 @@ namespace DotNet
             // with a step of 0.5 gives 123.37 / 0.5 = 246.74, which rounds to 247, times 0.5 =
             // 123.5. Math.Round uses banker's rounding by default, so an exact half goes to the
             // even multiple: 0.25 with step 0.5 gives 0.5, which rounds to 0. The quotient is cast
-            // to int, so value / step must stay inside the int range.
-            return ((int)Math.Round(p_valor / p_monedaAredondear, 0) * p_monedaAredondear);
+            // to long, so it may pass the int range (21474836.47 at a step of 0.01).
+            return ((long)Math.Round(p_valor / p_monedaAredondear, 0) * p_monedaAredondear);
         }
 
         private double MiRound(double p_Valor)

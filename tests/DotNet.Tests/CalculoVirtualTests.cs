@@ -58,6 +58,9 @@ namespace DotNet.Tests
                 "VALUES (?, 'FN', 1008, 'A', '$', 40, 22, 10, 0, 0.01, 1, 'S')", Fecha);
             pBD.Ejecutar("INSERT INTO facturas_linea (fecha, tipodoc, numero, posicion, codlinea, articulo, precio, cantidad, cantidadini, dtolinea, aplicadtog, iva, bromatolog) " +
                 "VALUES (?, 'FN', 1008, 1, 11, 'ART1', 7, 1, 1, 0, 'N', 1, 1)", Fecha);
+            pBD.Ejecutar("INSERT INTO facturas_cabezal (fecha, tipodoc, numero, serie, moneda, tipocambio, dtoglobal, redondeo, lineas, impunuevo) VALUES (?, 'FC', 1009, 'A', 'U$S', 40, 0, 0.01, 1, 'N')", Fecha);
+            pBD.Ejecutar("INSERT INTO facturas_linea (fecha, tipodoc, numero, posicion, codlinea, articulo, precio, cantidad, cantidadini, dtolinea, aplicadtog, iva, bromatolog) " +
+                "VALUES (?, 'FC', 1009, 1, 11, 'ART1', 30000000, 1, 1, 0, 'N', 0, 0)", Fecha);
         }
 
         private void Documento(string pTipoDoc, int pNumero, string pMoneda, double pPrecio1, double pPrecio2)
@@ -236,6 +239,8 @@ namespace DotNet.Tests
             Assert.Equal(0, wF.TRedondeo, 2);
             Assert.Equal(427.69, wT.TotalAPagar, 2);
             Assert.Equal(0, wT.TRedondeo, 2);
+            // FC 1009: thirty million at a step of 0.01 is more steps than an int holds.
+            Assert.Equal(30000000, this.Factura("FC", 1009).TotalAPagar, 2);
 
             Exception wEx = Assert.Throws<Exception>(() => this.Factura("FC", 1004));
             Assert.Equal("No se puede obtener el redondeo", wEx.Message);
