@@ -193,8 +193,8 @@ namespace DotNet
             }
             else
             {
-                ComponenteValidacion pComponenteValidacion = ComponenteValidacion.GetInstance(pConnectionClass.TipoBaseDatos);
-                MarcasSigno[] Marcas = ObtenerMarcas(p_formula, out Signo_Formula, pComponenteValidacion, pDatosLlamada, true, pConnectionClass);
+                ComponenteValidacion componenteValidacion = ComponenteValidacion.GetInstance(pConnectionClass.TipoBaseDatos);
+                MarcasSigno[] Marcas = ObtenerMarcas(p_formula, out Signo_Formula, componenteValidacion, pDatosLlamada, true, pConnectionClass);
 
                 for (int i = 0; i < Marcas.Length; i++)
                 {
@@ -249,7 +249,7 @@ namespace DotNet
         {
             // Base names are compared after trimming the stored name only, so p_base must already
             // be trimmed to match.
-            BaseClass p_base_clase = Bases.FirstOrDefault(a => a.Base.Trim() == p_base);
+            BaseClass base_clase = Bases.FirstOrDefault(a => a.Base.Trim() == p_base);
 
             BufferPSIG buffer = BufferPSIG.Instance(pDatosLlamada.EsLocalLlamada, true);
 
@@ -259,7 +259,7 @@ namespace DotNet
             // exists in the chart of accounts. In that case the formula becomes the sum of its
             // longer-coded children. For example, base "11" with children "111" and "112" gives
             // "111+112".
-            if (p_base_clase == null || listaRubro.Count != 0) //Es un rubro contable           
+            if (base_clase == null || listaRubro.Count != 0) //Es un rubro contable           
             {
                 try
                 {                    
@@ -310,14 +310,14 @@ namespace DotNet
             }
             else                            // Es una formula
             {
-                return p_base_clase.Formula;
+                return base_clase.Formula;
             }
         }
 
         private bool ValidarPermisoFormula(ComponenteValidacion pComponenteValidacion, DatosLlamada pDatosLlamada, 
             List<TerminoClass> pTerminosClass, ConnectionClass pConnectionClass)
         {
-            bool pTieneConsulta = true;
+            bool tieneConsulta = true;
 
             //Si tiene el LogIn puesto ------------>
             if (pDatosLlamada.EsConLogIn)
@@ -328,10 +328,10 @@ namespace DotNet
                     // whole formula yield no accounts.
                     Boolean permisos = pComponenteValidacion.ValidarPermisoDato(pDatosLlamada, "PLACUE", "Consulta", t.Termino, pConnectionClass.TipoBaseDatos, pConnectionClass.ConnectionStringSistemaSeven, pConnectionClass.ContextoSevenSistema);
                     
-                    pTieneConsulta &= permisos;
+                    tieneConsulta &= permisos;
                 }
             }
-            return pTieneConsulta;
+            return tieneConsulta;
         }
 
         /// <summary>

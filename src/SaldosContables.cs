@@ -1223,9 +1223,9 @@ namespace DotNet
             pContabilidad = Utils.UtilStr.ContabilidadFromString(pContabilidad, 2);
             Importes lSaldoRetorno = new Importes();
             DateTime lUltimaFechaStk = DateTime.MinValue;
-            foreach (int p_punteroStk in lPunteros)
+            foreach (int lPunteroStk in lPunteros)
             {
-                lSaldoRetorno = Utils.Util.OperarImportes(lSaldoRetorno, dalSaldos.EvolucionSaldoMes(0, p_punteroStk, pFechaDesde, pFechaHasta, pConnectionClass, 2, ref lUltimaFechaStk, pDatoLlamada.Empresa, pDatoLlamada.EsLocalLlamada, true), "+");
+                lSaldoRetorno = Utils.Util.OperarImportes(lSaldoRetorno, dalSaldos.EvolucionSaldoMes(0, lPunteroStk, pFechaDesde, pFechaHasta, pConnectionClass, 2, ref lUltimaFechaStk, pDatoLlamada.Empresa, pDatoLlamada.EsLocalLlamada, true), "+");
             }
             // The check runs after the loop. With no pointers the loop adds nothing, and 0 is
             // returned for any contabilidad.
@@ -1263,9 +1263,9 @@ namespace DotNet
             double lRetorno = 0;
             // The contabilidad string is passed straight to the DAL, which picks the currency
             // column for each pointer.
-            foreach (int p_punteroStk in lPunteros)
+            foreach (int lPunteroStk in lPunteros)
             {
-                lRetorno = lRetorno + dalSaldos.Credito_DebitoMes(pCredito, p_punteroStk, pFechaDesde, pFechaHasta, pContabilidad, pConnectionClass, 2);
+                lRetorno = lRetorno + dalSaldos.Credito_DebitoMes(pCredito, lPunteroStk, pFechaDesde, pFechaHasta, pContabilidad, pConnectionClass, 2);
             }
             return lRetorno;
         }
