@@ -73,8 +73,7 @@ namespace DotNet
 
             // The expanded accounts are sorted by account code so callers get a stable order
             // regardless of how the formula listed them.
-            var rubrosOrdenados = f.Rubros.OrderBy(s => s.Rubro).ToList();
-            f.Rubros = rubrosOrdenados.ToArray();
+            f.Rubros = f.Rubros.OrderBy(s => s.Rubro).ToArray();
             return f;
         }
 
@@ -137,16 +136,11 @@ namespace DotNet
                 variosRubros.Add(rubro.Rubro);                 
             }
 
-            var listaCodigos = this.gDalDocumentos.GetRubrosCodigosDocumentos(variosRubros, pDocumento, pConnectionClass);
-            
-            return listaCodigos;
+            return this.gDalDocumentos.GetRubrosCodigosDocumentos(variosRubros, pDocumento, pConnectionClass);
         }
         public List<string> GetRubroDocumentos(string pCodigo, long pDocumento, ConnectionClass pConnectionClass, DatosLlamada pDatosLlamada)
         {
-            
-            var rubros = this.gDalDocumentos.GetRubroDocumentos(pCodigo, pDocumento, pConnectionClass);
-
-            return rubros;
+            return this.gDalDocumentos.GetRubroDocumentos(pCodigo, pDocumento, pConnectionClass);
         }
 
     }

@@ -101,8 +101,7 @@ namespace DotNet
 
             // Leaf rubros are returned sorted by rubro code. Callers that walk Rubros therefore
             // see a stable order whatever the order of terms in the formula.
-            List<RubrosSigno> lStackAux = lFormula.Rubros.OrderBy(s => s.Rubro).ToList();
-            lFormula.Rubros = lStackAux.ToArray();
+            lFormula.Rubros = lFormula.Rubros.OrderBy(s => s.Rubro).ToArray();
 
             // The cache key is updated only after a successful expansion. If an exception is
             // thrown above, the next call compares against the previous user and source.
@@ -1291,14 +1290,13 @@ namespace DotNet
         {
             // Keys run from 1 to 4 and match the parameter positions. Null parameters are stored
             // as they are.
-            Dictionary<int, string> lParametros = new Dictionary<int, string>
+            return new Dictionary<int, string>
             {
                 { 1, pParametro1 },
                 { 2, pParametro2 },
                 { 3, pParametro3 },
                 { 4, pParametro4 }
             };
-            return lParametros;
         }
 
         // Devuelve la evolución de un análisis entre dos fechas y el signo de la base del análisis
@@ -1432,9 +1430,7 @@ namespace DotNet
             using OdbcCommand lOdbcCommand = new OdbcCommand();
             lOdbcCommand.Connection = pConnectionClass.OdbcConn;
 
-            string lQuery = dalSaldos.GetQueryRubroBase(lRubros, pCodigo, EsGrupo, pDesde, pHasta, "", lOdbcCommand, pConnectionClass.OdbcConn);
-
-            lOdbcCommand.CommandText = lQuery;
+            lOdbcCommand.CommandText = dalSaldos.GetQueryRubroBase(lRubros, pCodigo, EsGrupo, pDesde, pHasta, "", lOdbcCommand, pConnectionClass.OdbcConn);
             // Consecutive rows with the same rubro form one statement. The query must return rows
             // grouped by rubro, or a rubro will appear in several statements.
             using OdbcDataReader lOdbcDataReader = lOdbcCommand.ExecuteReader();
