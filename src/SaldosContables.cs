@@ -1193,10 +1193,10 @@ namespace DotNet
                             // MN is recomputed as MR times the rate on pFechaTipoCambio, using the
                             // first rate returned. With no rate, the MN amounts keep their stored
                             // values.
-                            lSaldosContables.SaldoFinal.ImporteMN = lSaldosContables.SaldoFinal.ImporteMR * Convert.ToDouble(item.TipoCambio);
-                            lSaldosContables.SaldoInicial.ImporteMN = lSaldosContables.SaldoInicial.ImporteMR * Convert.ToDouble(item.TipoCambio);
-                            lSaldosContables.Creditos.ImporteMN = lSaldosContables.Creditos.ImporteMR * Convert.ToDouble(item.TipoCambio);
-                            lSaldosContables.Debitos.ImporteMN = lSaldosContables.Debitos.ImporteMR * Convert.ToDouble(item.TipoCambio);
+                            lSaldosContables.SaldoFinal.ImporteMN = lSaldosContables.SaldoFinal.ImporteMR * item.TipoCambio;
+                            lSaldosContables.SaldoInicial.ImporteMN = lSaldosContables.SaldoInicial.ImporteMR * item.TipoCambio;
+                            lSaldosContables.Creditos.ImporteMN = lSaldosContables.Creditos.ImporteMR * item.TipoCambio;
+                            lSaldosContables.Debitos.ImporteMN = lSaldosContables.Debitos.ImporteMR * item.TipoCambio;
                         }
                     }
                 }
