@@ -101,8 +101,7 @@ namespace DotNet
 
             // Leaf rubros are returned sorted by rubro code. Callers that walk Rubros therefore
             // see a stable order whatever the order of terms in the formula.
-            List<RubrosSigno> lStackAux = lFormula.Rubros.OrderBy(s => s.Rubro).ToList();
-            lFormula.Rubros = lStackAux.ToArray();
+            lFormula.Rubros = lFormula.Rubros.OrderBy(s => s.Rubro).ToArray();
 
             // The cache key is updated only after a successful expansion. If an exception is
             // thrown above, the next call compares against the previous user and source.
@@ -1194,10 +1193,10 @@ namespace DotNet
                             // MN is recomputed as MR times the rate on pFechaTipoCambio, using the
                             // first rate returned. With no rate, the MN amounts keep their stored
                             // values.
-                            lSaldosContables.SaldoFinal.ImporteMN = lSaldosContables.SaldoFinal.ImporteMR * Convert.ToDouble(item.TipoCambio);
-                            lSaldosContables.SaldoInicial.ImporteMN = lSaldosContables.SaldoInicial.ImporteMR * Convert.ToDouble(item.TipoCambio);
-                            lSaldosContables.Creditos.ImporteMN = lSaldosContables.Creditos.ImporteMR * Convert.ToDouble(item.TipoCambio);
-                            lSaldosContables.Debitos.ImporteMN = lSaldosContables.Debitos.ImporteMR * Convert.ToDouble(item.TipoCambio);
+                            lSaldosContables.SaldoFinal.ImporteMN = lSaldosContables.SaldoFinal.ImporteMR * item.TipoCambio;
+                            lSaldosContables.SaldoInicial.ImporteMN = lSaldosContables.SaldoInicial.ImporteMR * item.TipoCambio;
+                            lSaldosContables.Creditos.ImporteMN = lSaldosContables.Creditos.ImporteMR * item.TipoCambio;
+                            lSaldosContables.Debitos.ImporteMN = lSaldosContables.Debitos.ImporteMR * item.TipoCambio;
                         }
                     }
                 }
@@ -1223,9 +1222,9 @@ namespace DotNet
             pContabilidad = Utils.UtilStr.ContabilidadFromString(pContabilidad, 2);
             Importes lSaldoRetorno = new Importes();
             DateTime lUltimaFechaStk = DateTime.MinValue;
-            foreach (int p_punteroStk in lPunteros)
+            foreach (int lPunteroStk in lPunteros)
             {
-                lSaldoRetorno = Utils.Util.OperarImportes(lSaldoRetorno, dalSaldos.EvolucionSaldoMes(0, p_punteroStk, pFechaDesde, pFechaHasta, pConnectionClass, 2, ref lUltimaFechaStk, pDatoLlamada.Empresa, pDatoLlamada.EsLocalLlamada, true), "+");
+                lSaldoRetorno = Utils.Util.OperarImportes(lSaldoRetorno, dalSaldos.EvolucionSaldoMes(0, lPunteroStk, pFechaDesde, pFechaHasta, pConnectionClass, 2, ref lUltimaFechaStk, pDatoLlamada.Empresa, pDatoLlamada.EsLocalLlamada, true), "+");
             }
             // The check runs after the loop. With no pointers the loop adds nothing, and 0 is
             // returned for any contabilidad.
@@ -1263,9 +1262,9 @@ namespace DotNet
             double lRetorno = 0;
             // The contabilidad string is passed straight to the DAL, which picks the currency
             // column for each pointer.
-            foreach (int p_punteroStk in lPunteros)
+            foreach (int lPunteroStk in lPunteros)
             {
-                lRetorno = lRetorno + dalSaldos.Credito_DebitoMes(pCredito, p_punteroStk, pFechaDesde, pFechaHasta, pContabilidad, pConnectionClass, 2);
+                lRetorno = lRetorno + dalSaldos.Credito_DebitoMes(pCredito, lPunteroStk, pFechaDesde, pFechaHasta, pContabilidad, pConnectionClass, 2);
             }
             return lRetorno;
         }
@@ -1291,14 +1290,13 @@ namespace DotNet
         {
             // Keys run from 1 to 4 and match the parameter positions. Null parameters are stored
             // as they are.
-            Dictionary<int, string> lParametros = new Dictionary<int, string>
+            return new Dictionary<int, string>
             {
                 { 1, pParametro1 },
                 { 2, pParametro2 },
                 { 3, pParametro3 },
                 { 4, pParametro4 }
             };
-            return lParametros;
         }
 
         // Devuelve la evolución de un análisis entre dos fechas y el signo de la base del análisis
@@ -1432,9 +1430,7 @@ namespace DotNet
             using OdbcCommand lOdbcCommand = new OdbcCommand();
             lOdbcCommand.Connection = pConnectionClass.OdbcConn;
 
-            string lQuery = dalSaldos.GetQueryRubroBase(lRubros, pCodigo, EsGrupo, pDesde, pHasta, "", lOdbcCommand, pConnectionClass.OdbcConn);
-
-            lOdbcCommand.CommandText = lQuery;
+            lOdbcCommand.CommandText = dalSaldos.GetQueryRubroBase(lRubros, pCodigo, EsGrupo, pDesde, pHasta, "", lOdbcCommand, pConnectionClass.OdbcConn);
             // Consecutive rows with the same rubro form one statement. The query must return rows
             // grouped by rubro, or a rubro will appear in several statements.
             using OdbcDataReader lOdbcDataReader = lOdbcCommand.ExecuteReader();
