@@ -1355,7 +1355,7 @@ namespace DotNet
 
             if (cLinea.Bromatolog != null)
             {
-                retItem.AdicionalIndice = (int)cLinea.Bromatolog.Value;
+                retItem.AdicionalIndice = cLinea.Bromatolog.Value;
             }
 
             retItem.BrutoCIV = 0;
@@ -1415,7 +1415,7 @@ namespace DotNet
 
             if (cLinea.Decimales != null)
             {
-                retItem.Decimales = (int)cLinea.Decimales.Value;
+                retItem.Decimales = cLinea.Decimales.Value;
             }
 
             if (cLinea.Des != null)
@@ -1518,14 +1518,14 @@ namespace DotNet
 
             if (cLinea.impuesto3 != null)
             {
-                retItem.Impuesto3 = (double)cLinea.impuesto3.Value;
+                retItem.Impuesto3 = cLinea.impuesto3.Value;
             }
 
             // The stored VAT slot goes into Iva, while IvaIndice starts at 0. CalculoIva later
             // sets IvaIndice to the computed amount.
             if (cLinea.IVA != null)
             {
-                retItem.Iva = (int)cLinea.IVA.Value;
+                retItem.Iva = cLinea.IVA.Value;
             }
 
             retItem.IvaIndice = 0;
@@ -1637,12 +1637,12 @@ namespace DotNet
 
             if (cLinea.vidautilfiscal != null)
             {
-                retItem.VidaUtilFisc = (int)cLinea.vidautilfiscal.Value;
+                retItem.VidaUtilFisc = cLinea.vidautilfiscal.Value;
             }
 
             if (cLinea.vidautilcont != null)
             {
-                retItem.VidaUtilCont = (int)cLinea.vidautilcont.Value;
+                retItem.VidaUtilCont = cLinea.vidautilcont.Value;
             }
 
             return retItem;

@@ -98,7 +98,7 @@ namespace DotNet
             //BromatologIndice
             if (cLinea.Bromatolog != null)
             {
-                lReturn.BromatologIndice = (int)cLinea.Bromatolog.Value;
+                lReturn.BromatologIndice = cLinea.Bromatolog.Value;
             }
 
             //BrutoCIV
@@ -164,7 +164,7 @@ namespace DotNet
             //Decimales
             if (cLinea.Decimales != null)
             {
-                lReturn.Decimales = (int)cLinea.Decimales.Value;
+                lReturn.Decimales = cLinea.Decimales.Value;
             }
 
             //Des
@@ -234,7 +234,7 @@ namespace DotNet
             //impuesto3
             if (cLinea.impuesto3 != null)
             {
-                lReturn.Impuesto3 = (double)cLinea.impuesto3.Value;
+                lReturn.Impuesto3 = cLinea.impuesto3.Value;
             }
 
             //IvaIndice
@@ -242,7 +242,7 @@ namespace DotNet
             {
                 // The IVA index selects which invoice rate (1 to 3) applies to the line. 0 means
                 // the line has no IVA.
-                lReturn.IvaIndice = (int)cLinea.IVA.Value;
+                lReturn.IvaIndice = cLinea.IVA.Value;
             }
 
             //Iva
@@ -363,13 +363,13 @@ namespace DotNet
             //VidaUtilCont
             if (cLinea.vidautilcont != null)
             {
-                lReturn.VidaUtilCont = (int)cLinea.vidautilcont.Value;
+                lReturn.VidaUtilCont = cLinea.vidautilcont.Value;
             }
 
             //VidaUtilFiscal
             if (cLinea.vidautilfiscal != null)
             {
-                lReturn.VidaUtilFiscal = (int)cLinea.vidautilfiscal.Value;
+                lReturn.VidaUtilFiscal = cLinea.vidautilfiscal.Value;
             }
 
             //VtoEnLaCont
@@ -505,9 +505,7 @@ namespace DotNet
 
             if (pFactEnlac.NumeroEnlace != null)
             {
-                // The link number is converted to int, so stored numbers must fit in the int
-                // range.
-                lReturn.Numero = System.Convert.ToInt32(pFactEnlac.NumeroEnlace.Value);
+                lReturn.Numero = pFactEnlac.NumeroEnlace.Value;
             }
 
             return lReturn;
@@ -535,7 +533,7 @@ namespace DotNet
 
             if (pEnlac.Numero != null)
             {
-                lReturn.Numero = System.Convert.ToInt32(pEnlac.Numero.Value);
+                lReturn.Numero = pEnlac.Numero.Value;
             }
 
             return lReturn;
@@ -558,7 +556,7 @@ namespace DotNet
             //Asiento
             if (gDBFacturasCabezal.Asiento != null)
             {
-                lReturn.Asiento = Convert.ToInt32(gDBFacturasCabezal.Asiento.Value);
+                lReturn.Asiento = gDBFacturasCabezal.Asiento.Value;
             }
 
             //ImpuestosAdicionales y Lita
@@ -674,7 +672,7 @@ namespace DotNet
             //CantCuotas
             if (gDBFacturasCabezal.CantCuotas != null)
             {
-                lReturn.CantCuotas = (int)gDBFacturasCabezal.CantCuotas.Value;
+                lReturn.CantCuotas = gDBFacturasCabezal.CantCuotas.Value;
             }
 
             //CantLineas
@@ -686,7 +684,7 @@ namespace DotNet
             //CantVenc
             if (gDBFacturasCabezal.CantVenc != null)
             {
-                lReturn.CantVenc = (int)gDBFacturasCabezal.CantVenc.Value;
+                lReturn.CantVenc = gDBFacturasCabezal.CantVenc.Value;
             }
 
             //CaptionDatoAux
@@ -1146,7 +1144,7 @@ namespace DotNet
             //DecPrecio
             if (gDBFacturasCabezal.DecPrecio != null)
             {
-                lReturn.DecPrecio = (int)gDBFacturasCabezal.DecPrecio.Value;
+                lReturn.DecPrecio = gDBFacturasCabezal.DecPrecio.Value;
             }
 
             //Direccion
@@ -1388,7 +1386,7 @@ namespace DotNet
             //Numero
             if (gDBFacturasCabezal.Numero != null)
             {
-                lReturn.Numero = Convert.ToInt32(gDBFacturasCabezal.Numero.Value);
+                lReturn.Numero = gDBFacturasCabezal.Numero.Value;
             }
 
             //Obs1
@@ -1590,7 +1588,7 @@ namespace DotNet
             //Asiento
             if (gDBFacturasCabezal.Asiento != null)
             {
-                lReturn.Asiento = Convert.ToInt32(gDBFacturasCabezal.Asiento.Value);
+                lReturn.Asiento = gDBFacturasCabezal.Asiento.Value;
             }
 
             //Bromatolog1
@@ -1614,7 +1612,7 @@ namespace DotNet
             //CantCuotas
             if (gDBFacturasCabezal.CantCuotas != null)
             {
-                lReturn.CantCuotas = (int)gDBFacturasCabezal.CantCuotas.Value;
+                lReturn.CantCuotas = gDBFacturasCabezal.CantCuotas.Value;
             }
 
             //CantLineas
@@ -1626,7 +1624,7 @@ namespace DotNet
             //CantVenc
             if (gDBFacturasCabezal.CantVenc != null)
             {
-                lReturn.CantVenc = (int)gDBFacturasCabezal.CantVenc.Value;
+                lReturn.CantVenc = gDBFacturasCabezal.CantVenc.Value;
             }
 
             //CaptionDatoAux
@@ -1788,7 +1786,7 @@ namespace DotNet
             //DecPrecio
             if (gDBFacturasCabezal.DecPrecio != null)
             {
-                lReturn.DecPrecio = (int)gDBFacturasCabezal.DecPrecio.Value;
+                lReturn.DecPrecio = gDBFacturasCabezal.DecPrecio.Value;
             }
 
             //Direccion
@@ -1996,7 +1994,7 @@ namespace DotNet
             //Numero
             if (gDBFacturasCabezal.Numero != null)
             {
-                lReturn.Numero = Convert.ToInt32(gDBFacturasCabezal.Numero.Value);
+                lReturn.Numero = gDBFacturasCabezal.Numero.Value;
             }
 
             //Obs1
