@@ -359,8 +359,7 @@ namespace DotNet
                 {
                     foreach (DBFacturas_Linea lineaActual in lineasDeFactura)
                     {
-                        DBFacturas_Linea lFactura_LineaToSet = lineaActual;
-                        lFactura_LineaToSet.MasDatosLinea = mQueryClass.GetMasDatosLineas(pFact.Fecha.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture), pFact.TipoDoc,
+                        lineaActual.MasDatosLinea = mQueryClass.GetMasDatosLineas(pFact.Fecha.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture), pFact.TipoDoc,
                                                                                                         pFact.Numero.ToString(), lineaActual.Posicion.StrValue, mConnectionClass, pEmpresa, pTipomdlin, pEsLocal, lineaActual.CodLinea.Value);
                     }
                 }
@@ -1170,11 +1169,9 @@ namespace DotNet
 
             if (pLinea.Iva != 0)
             {
-                double lVarIva;
-                lVarIva = pLinea.Iva;
                 // Example: a net of 122.00 at 22% VAT becomes 122 / 1.22 = 100.00 after rounding.
                 lValCalc = pLinea.NetoSIV /
-                        (1 + (this.GetPorcentajeIvaDeFactura(ref fact, lVarIva) / 100));
+                        (1 + (this.GetPorcentajeIvaDeFactura(ref fact, pLinea.Iva) / 100));
                 pLinea.NetoSIV = this.Redondeo(lValCalc, this.GetMonedaARedondear(ref fact));
             }
         }
@@ -1203,12 +1200,10 @@ namespace DotNet
             double lVarAdic = pLinea.AdicionalIndice;
             if (lVarAdic != 0)
             {
-                double lVarAdicAuxiliar;
-                lVarAdicAuxiliar = pLinea.AdicionalIndice;
                 // Example: with VAT already removed, 110.00 at a 10% additional tax becomes
                 // 100.00.
                 lValCalc = pLinea.NetoSIV /
-                        (1 + (this.GetPorcentajeAdicionalDeFactura(ref fact, lVarAdicAuxiliar) / 100));
+                        (1 + (this.GetPorcentajeAdicionalDeFactura(ref fact, lVarAdic) / 100));
                 pLinea.NetoSIV = this.Redondeo(lValCalc, this.GetMonedaARedondear(ref fact));
             }
         }
