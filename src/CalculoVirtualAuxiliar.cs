@@ -977,8 +977,8 @@ namespace DotNet
         /// </summary>
         private void CalculoImpuestoIncluido(ref TransaccionContract fact, ref TransaccionLineaContract pLinea)
         {
-            double lImpIva;
-            lImpIva = 1;
+            double lFactorImpuestos;
+            lFactorImpuestos = 1;
 
             if (!fact.ExentoIva)
             {
@@ -989,7 +989,7 @@ namespace DotNet
                     {
                         if (lVarIva != 0)
                         {
-                            lImpIva = lImpIva + (this.GetPorcentajeIvaDeFactura(ref fact, lVarIva) / 100);
+                            lFactorImpuestos = lFactorImpuestos + (this.GetPorcentajeIvaDeFactura(ref fact, lVarIva) / 100);
                         }
                     }
                 }
@@ -1009,21 +1009,21 @@ namespace DotNet
                                 // With RelIVAImpAdic equal to 1, the rates are added. Example: VAT
                                 // 22 and additional 10 give a divisor of 1 + 0.22 + 0.10 = 1.32,
                                 // so a price of 132 becomes 100.
-                                lImpIva = lImpIva + (this.GetPorcentajeAdicionalDeFactura(ref fact, lVarAdic) / 100);
+                                lFactorImpuestos = lFactorImpuestos + (this.GetPorcentajeAdicionalDeFactura(ref fact, lVarAdic) / 100);
                             }
                             else
                             {
                                 // With any other relation, the additional tax is compounded on top
                                 // of VAT. Example: 1.22 * 1.10 = 1.342, so a price of 134.20
                                 // becomes 100.
-                                lImpIva = lImpIva * (1 + (this.GetPorcentajeAdicionalDeFactura(ref fact, lVarAdic) / 100));
+                                lFactorImpuestos = lFactorImpuestos * (1 + (this.GetPorcentajeAdicionalDeFactura(ref fact, lVarAdic) / 100));
                             }
                         }
                     }
                 }
             }
 
-            pLinea.PrecioSIV = this.Redondeo((pLinea.Precio / lImpIva), this.GetMonedaARedondear(ref fact));
+            pLinea.PrecioSIV = this.Redondeo((pLinea.Precio / lFactorImpuestos), this.GetMonedaARedondear(ref fact));
             pLinea.PrecioCIV = pLinea.Precio;
         }
 

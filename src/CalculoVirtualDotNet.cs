@@ -2676,7 +2676,7 @@ namespace DotNet
         {
             // Starts at 1, so when no tax is included the price is divided by 1 and PrecioSIV
             // equals Precio.
-            double Adicional = 1;
+            double FactorImpuestos = 1;
 
             if (!l_factura.ExentoIva)
             {
@@ -2687,7 +2687,7 @@ namespace DotNet
                 {
                     // Index 0 is skipped, so a line without IVA never divides by the -1 that
                     // GetPorcentajeIvaDeFactura returns for indices outside 1 to 3.
-                    Adicional = Adicional + (GetPorcentajeIvaDeFactura(IvaIndice) / 100);
+                    FactorImpuestos = FactorImpuestos + (GetPorcentajeIvaDeFactura(IvaIndice) / 100);
                 }
             }
 
@@ -2699,7 +2699,7 @@ namespace DotNet
                 {
                     if ((l_paramDoc.ImpAdicIncl.Value == 2) || (l_paramDoc.ImpAdicIncl.Value == 4))
                     {
-                        // Index 0 means the line has no additional tax and leaves Adicional as it
+                        // Index 0 means the line has no additional tax and leaves FactorImpuestos as it
                         // is.
                         if (BromatologoIndice != 0)
                         {
@@ -2708,11 +2708,11 @@ namespace DotNet
                             // top of IVA.
                             if (l_paramDoc.RelIVAImpAdic != null && (l_paramDoc.RelIVAImpAdic.Value == 1))
                             {
-                                Adicional = Adicional + (GetPorcentajeBromDeFactura(BromatologoIndice) / 100);
+                                FactorImpuestos = FactorImpuestos + (GetPorcentajeBromDeFactura(BromatologoIndice) / 100);
                             }
                             else
                             {
-                                Adicional = Adicional * (1 + (GetPorcentajeBromDeFactura(BromatologoIndice) / 100));
+                                FactorImpuestos = FactorImpuestos * (1 + (GetPorcentajeBromDeFactura(BromatologoIndice) / 100));
                             }
                         }
                     }
@@ -2720,11 +2720,11 @@ namespace DotNet
             }
 
             // Removes the included taxes from the stored price, keeping 5 decimals. With 22% IVA
-            // included, Adicional is 1.22 and a price of 122 gives 100. Adding 10% additional tax
+            // included, FactorImpuestos is 1.22 and a price of 122 gives 100. Adding 10% additional tax
             // with RelIVAImpAdic 1 sums the rates: 1 + 0.22 + 0.10 = 1.32, so 132 gives 100. Any
             // other relation multiplies them: 1.22 * 1.10 = 1.342, so 134.2 gives 100. PrecioCIV
             // keeps the original price with taxes.
-            l_linea.PrecioSIV = Math.Round(l_linea.Precio / Adicional, 5);
+            l_linea.PrecioSIV = Math.Round(l_linea.Precio / FactorImpuestos, 5);
             l_linea.PrecioCIV = l_linea.Precio;
         }
 
