@@ -595,7 +595,7 @@ namespace DotNet
             if (!fact.ExentoIva && this.mParamDoc.IVAIncl != null)
             {
                 // With RelIVAImpAdic equal to 1 or 2, VAT is taken out of the net before the
-                // additional tax. With relation 3, the block at 554 takes VAT out after the
+                // additional tax. With relation 3, a later block takes VAT out after the
                 // additional tax. Both paths must stay mutually exclusive, or VAT is removed
                 // twice.
                 if (
@@ -678,7 +678,7 @@ namespace DotNet
                 if (this.mParamDoc.IVAIncl != null && this.mParamDoc.RelIVAImpAdic != null)
                 {
                     // Relation 3 stacks the additional tax into the VAT base. That is why VAT for
-                    // relation 3 is only computed at 612, after CalculoBrom.
+                    // relation 3 is only computed below, after CalculoBrom.
                     if (this.mParamDoc.IVAIncl.Value != 1 && this.mParamDoc.RelIVAImpAdic.Value == 3 && !fact.ExentoIva)
                     {
                         pLinea.ImponibleIVA = pLinea.ImponibleIVA + pLinea.Adicional;
