@@ -359,8 +359,7 @@ namespace DotNet
                 {
                     foreach (DBFacturas_Linea lineaActual in lineasDeFactura)
                     {
-                        DBFacturas_Linea lFactura_LineaToSet = lineaActual;
-                        lFactura_LineaToSet.MasDatosLinea = mQueryClass.GetMasDatosLineas(pFact.Fecha.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture), pFact.TipoDoc,
+                        lineaActual.MasDatosLinea = mQueryClass.GetMasDatosLineas(pFact.Fecha.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture), pFact.TipoDoc,
                                                                                                         pFact.Numero.ToString(), lineaActual.Posicion.StrValue, mConnectionClass, pEmpresa, pTipomdlin, pEsLocal, lineaActual.CodLinea.Value);
                     }
                 }
@@ -596,7 +595,7 @@ namespace DotNet
             if (!fact.ExentoIva && this.mParamDoc.IVAIncl != null)
             {
                 // With RelIVAImpAdic equal to 1 or 2, VAT is taken out of the net before the
-                // additional tax. With relation 3, the block at 554 takes VAT out after the
+                // additional tax. With relation 3, a later block takes VAT out after the
                 // additional tax. Both paths must stay mutually exclusive, or VAT is removed
                 // twice.
                 if (
@@ -679,7 +678,7 @@ namespace DotNet
                 if (this.mParamDoc.IVAIncl != null && this.mParamDoc.RelIVAImpAdic != null)
                 {
                     // Relation 3 stacks the additional tax into the VAT base. That is why VAT for
-                    // relation 3 is only computed at 612, after CalculoBrom.
+                    // relation 3 is only computed below, after CalculoBrom.
                     if (this.mParamDoc.IVAIncl.Value != 1 && this.mParamDoc.RelIVAImpAdic.Value == 3 && !fact.ExentoIva)
                     {
                         pLinea.ImponibleIVA = pLinea.ImponibleIVA + pLinea.Adicional;
@@ -978,8 +977,8 @@ namespace DotNet
         /// </summary>
         private void CalculoImpuestoIncluido(ref TransaccionContract fact, ref TransaccionLineaContract pLinea)
         {
-            double lImpIva;
-            lImpIva = 1;
+            double lFactorImpuestos;
+            lFactorImpuestos = 1;
 
             if (!fact.ExentoIva)
             {
@@ -990,7 +989,7 @@ namespace DotNet
                     {
                         if (lVarIva != 0)
                         {
-                            lImpIva = lImpIva + (this.GetPorcentajeIvaDeFactura(ref fact, lVarIva) / 100);
+                            lFactorImpuestos = lFactorImpuestos + (this.GetPorcentajeIvaDeFactura(ref fact, lVarIva) / 100);
                         }
                     }
                 }
@@ -1010,21 +1009,21 @@ namespace DotNet
                                 // With RelIVAImpAdic equal to 1, the rates are added. Example: VAT
                                 // 22 and additional 10 give a divisor of 1 + 0.22 + 0.10 = 1.32,
                                 // so a price of 132 becomes 100.
-                                lImpIva = lImpIva + (this.GetPorcentajeAdicionalDeFactura(ref fact, lVarAdic) / 100);
+                                lFactorImpuestos = lFactorImpuestos + (this.GetPorcentajeAdicionalDeFactura(ref fact, lVarAdic) / 100);
                             }
                             else
                             {
                                 // With any other relation, the additional tax is compounded on top
                                 // of VAT. Example: 1.22 * 1.10 = 1.342, so a price of 134.20
                                 // becomes 100.
-                                lImpIva = lImpIva * (1 + (this.GetPorcentajeAdicionalDeFactura(ref fact, lVarAdic) / 100));
+                                lFactorImpuestos = lFactorImpuestos * (1 + (this.GetPorcentajeAdicionalDeFactura(ref fact, lVarAdic) / 100));
                             }
                         }
                     }
                 }
             }
 
-            pLinea.PrecioSIV = this.Redondeo((pLinea.Precio / lImpIva), this.GetMonedaARedondear(ref fact));
+            pLinea.PrecioSIV = this.Redondeo((pLinea.Precio / lFactorImpuestos), this.GetMonedaARedondear(ref fact));
             pLinea.PrecioCIV = pLinea.Precio;
         }
 
@@ -1170,11 +1169,9 @@ namespace DotNet
 
             if (pLinea.Iva != 0)
             {
-                double lVarIva;
-                lVarIva = pLinea.Iva;
                 // Example: a net of 122.00 at 22% VAT becomes 122 / 1.22 = 100.00 after rounding.
                 lValCalc = pLinea.NetoSIV /
-                        (1 + (this.GetPorcentajeIvaDeFactura(ref fact, lVarIva) / 100));
+                        (1 + (this.GetPorcentajeIvaDeFactura(ref fact, pLinea.Iva) / 100));
                 pLinea.NetoSIV = this.Redondeo(lValCalc, this.GetMonedaARedondear(ref fact));
             }
         }
@@ -1203,12 +1200,10 @@ namespace DotNet
             double lVarAdic = pLinea.AdicionalIndice;
             if (lVarAdic != 0)
             {
-                double lVarAdicAuxiliar;
-                lVarAdicAuxiliar = pLinea.AdicionalIndice;
                 // Example: with VAT already removed, 110.00 at a 10% additional tax becomes
                 // 100.00.
                 lValCalc = pLinea.NetoSIV /
-                        (1 + (this.GetPorcentajeAdicionalDeFactura(ref fact, lVarAdicAuxiliar) / 100));
+                        (1 + (this.GetPorcentajeAdicionalDeFactura(ref fact, lVarAdic) / 100));
                 pLinea.NetoSIV = this.Redondeo(lValCalc, this.GetMonedaARedondear(ref fact));
             }
         }
@@ -1355,7 +1350,7 @@ namespace DotNet
 
             if (cLinea.Bromatolog != null)
             {
-                retItem.AdicionalIndice = (int)cLinea.Bromatolog.Value;
+                retItem.AdicionalIndice = cLinea.Bromatolog.Value;
             }
 
             retItem.BrutoCIV = 0;
@@ -1415,7 +1410,7 @@ namespace DotNet
 
             if (cLinea.Decimales != null)
             {
-                retItem.Decimales = (int)cLinea.Decimales.Value;
+                retItem.Decimales = cLinea.Decimales.Value;
             }
 
             if (cLinea.Des != null)
@@ -1518,14 +1513,14 @@ namespace DotNet
 
             if (cLinea.impuesto3 != null)
             {
-                retItem.Impuesto3 = (double)cLinea.impuesto3.Value;
+                retItem.Impuesto3 = cLinea.impuesto3.Value;
             }
 
             // The stored VAT slot goes into Iva, while IvaIndice starts at 0. CalculoIva later
             // sets IvaIndice to the computed amount.
             if (cLinea.IVA != null)
             {
-                retItem.Iva = (int)cLinea.IVA.Value;
+                retItem.Iva = cLinea.IVA.Value;
             }
 
             retItem.IvaIndice = 0;
@@ -1637,12 +1632,12 @@ namespace DotNet
 
             if (cLinea.vidautilfiscal != null)
             {
-                retItem.VidaUtilFisc = (int)cLinea.vidautilfiscal.Value;
+                retItem.VidaUtilFisc = cLinea.vidautilfiscal.Value;
             }
 
             if (cLinea.vidautilcont != null)
             {
-                retItem.VidaUtilCont = (int)cLinea.vidautilcont.Value;
+                retItem.VidaUtilCont = cLinea.vidautilcont.Value;
             }
 
             return retItem;

@@ -98,7 +98,7 @@ namespace DotNet
             //BromatologIndice
             if (cLinea.Bromatolog != null)
             {
-                lReturn.BromatologIndice = (int)cLinea.Bromatolog.Value;
+                lReturn.BromatologIndice = cLinea.Bromatolog.Value;
             }
 
             //BrutoCIV
@@ -164,7 +164,7 @@ namespace DotNet
             //Decimales
             if (cLinea.Decimales != null)
             {
-                lReturn.Decimales = (int)cLinea.Decimales.Value;
+                lReturn.Decimales = cLinea.Decimales.Value;
             }
 
             //Des
@@ -234,7 +234,7 @@ namespace DotNet
             //impuesto3
             if (cLinea.impuesto3 != null)
             {
-                lReturn.Impuesto3 = (double)cLinea.impuesto3.Value;
+                lReturn.Impuesto3 = cLinea.impuesto3.Value;
             }
 
             //IvaIndice
@@ -242,7 +242,7 @@ namespace DotNet
             {
                 // The IVA index selects which invoice rate (1 to 3) applies to the line. 0 means
                 // the line has no IVA.
-                lReturn.IvaIndice = (int)cLinea.IVA.Value;
+                lReturn.IvaIndice = cLinea.IVA.Value;
             }
 
             //Iva
@@ -363,13 +363,13 @@ namespace DotNet
             //VidaUtilCont
             if (cLinea.vidautilcont != null)
             {
-                lReturn.VidaUtilCont = (int)cLinea.vidautilcont.Value;
+                lReturn.VidaUtilCont = cLinea.vidautilcont.Value;
             }
 
             //VidaUtilFiscal
             if (cLinea.vidautilfiscal != null)
             {
-                lReturn.VidaUtilFiscal = (int)cLinea.vidautilfiscal.Value;
+                lReturn.VidaUtilFiscal = cLinea.vidautilfiscal.Value;
             }
 
             //VtoEnLaCont
@@ -505,9 +505,7 @@ namespace DotNet
 
             if (pFactEnlac.NumeroEnlace != null)
             {
-                // The link number is converted to int, so stored numbers must fit in the int
-                // range.
-                lReturn.Numero = System.Convert.ToInt32(pFactEnlac.NumeroEnlace.Value);
+                lReturn.Numero = pFactEnlac.NumeroEnlace.Value;
             }
 
             return lReturn;
@@ -535,7 +533,7 @@ namespace DotNet
 
             if (pEnlac.Numero != null)
             {
-                lReturn.Numero = System.Convert.ToInt32(pEnlac.Numero.Value);
+                lReturn.Numero = pEnlac.Numero.Value;
             }
 
             return lReturn;
@@ -558,7 +556,7 @@ namespace DotNet
             //Asiento
             if (gDBFacturasCabezal.Asiento != null)
             {
-                lReturn.Asiento = Convert.ToInt32(gDBFacturasCabezal.Asiento.Value);
+                lReturn.Asiento = gDBFacturasCabezal.Asiento.Value;
             }
 
             //ImpuestosAdicionales y Lita
@@ -674,7 +672,7 @@ namespace DotNet
             //CantCuotas
             if (gDBFacturasCabezal.CantCuotas != null)
             {
-                lReturn.CantCuotas = (int)gDBFacturasCabezal.CantCuotas.Value;
+                lReturn.CantCuotas = gDBFacturasCabezal.CantCuotas.Value;
             }
 
             //CantLineas
@@ -686,7 +684,7 @@ namespace DotNet
             //CantVenc
             if (gDBFacturasCabezal.CantVenc != null)
             {
-                lReturn.CantVenc = (int)gDBFacturasCabezal.CantVenc.Value;
+                lReturn.CantVenc = gDBFacturasCabezal.CantVenc.Value;
             }
 
             //CaptionDatoAux
@@ -1146,7 +1144,7 @@ namespace DotNet
             //DecPrecio
             if (gDBFacturasCabezal.DecPrecio != null)
             {
-                lReturn.DecPrecio = (int)gDBFacturasCabezal.DecPrecio.Value;
+                lReturn.DecPrecio = gDBFacturasCabezal.DecPrecio.Value;
             }
 
             //Direccion
@@ -1388,7 +1386,7 @@ namespace DotNet
             //Numero
             if (gDBFacturasCabezal.Numero != null)
             {
-                lReturn.Numero = Convert.ToInt32(gDBFacturasCabezal.Numero.Value);
+                lReturn.Numero = gDBFacturasCabezal.Numero.Value;
             }
 
             //Obs1
@@ -1590,7 +1588,7 @@ namespace DotNet
             //Asiento
             if (gDBFacturasCabezal.Asiento != null)
             {
-                lReturn.Asiento = Convert.ToInt32(gDBFacturasCabezal.Asiento.Value);
+                lReturn.Asiento = gDBFacturasCabezal.Asiento.Value;
             }
 
             //Bromatolog1
@@ -1614,7 +1612,7 @@ namespace DotNet
             //CantCuotas
             if (gDBFacturasCabezal.CantCuotas != null)
             {
-                lReturn.CantCuotas = (int)gDBFacturasCabezal.CantCuotas.Value;
+                lReturn.CantCuotas = gDBFacturasCabezal.CantCuotas.Value;
             }
 
             //CantLineas
@@ -1626,7 +1624,7 @@ namespace DotNet
             //CantVenc
             if (gDBFacturasCabezal.CantVenc != null)
             {
-                lReturn.CantVenc = (int)gDBFacturasCabezal.CantVenc.Value;
+                lReturn.CantVenc = gDBFacturasCabezal.CantVenc.Value;
             }
 
             //CaptionDatoAux
@@ -1788,7 +1786,7 @@ namespace DotNet
             //DecPrecio
             if (gDBFacturasCabezal.DecPrecio != null)
             {
-                lReturn.DecPrecio = (int)gDBFacturasCabezal.DecPrecio.Value;
+                lReturn.DecPrecio = gDBFacturasCabezal.DecPrecio.Value;
             }
 
             //Direccion
@@ -1996,7 +1994,7 @@ namespace DotNet
             //Numero
             if (gDBFacturasCabezal.Numero != null)
             {
-                lReturn.Numero = Convert.ToInt32(gDBFacturasCabezal.Numero.Value);
+                lReturn.Numero = gDBFacturasCabezal.Numero.Value;
             }
 
             //Obs1
@@ -2678,7 +2676,7 @@ namespace DotNet
         {
             // Starts at 1, so when no tax is included the price is divided by 1 and PrecioSIV
             // equals Precio.
-            double Adicional = 1;
+            double FactorImpuestos = 1;
 
             if (!l_factura.ExentoIva)
             {
@@ -2689,7 +2687,7 @@ namespace DotNet
                 {
                     // Index 0 is skipped, so a line without IVA never divides by the -1 that
                     // GetPorcentajeIvaDeFactura returns for indices outside 1 to 3.
-                    Adicional = Adicional + (GetPorcentajeIvaDeFactura(IvaIndice) / 100);
+                    FactorImpuestos = FactorImpuestos + (GetPorcentajeIvaDeFactura(IvaIndice) / 100);
                 }
             }
 
@@ -2701,7 +2699,7 @@ namespace DotNet
                 {
                     if ((l_paramDoc.ImpAdicIncl.Value == 2) || (l_paramDoc.ImpAdicIncl.Value == 4))
                     {
-                        // Index 0 means the line has no additional tax and leaves Adicional as it
+                        // Index 0 means the line has no additional tax and leaves FactorImpuestos as it
                         // is.
                         if (BromatologoIndice != 0)
                         {
@@ -2710,11 +2708,11 @@ namespace DotNet
                             // top of IVA.
                             if (l_paramDoc.RelIVAImpAdic != null && (l_paramDoc.RelIVAImpAdic.Value == 1))
                             {
-                                Adicional = Adicional + (GetPorcentajeBromDeFactura(BromatologoIndice) / 100);
+                                FactorImpuestos = FactorImpuestos + (GetPorcentajeBromDeFactura(BromatologoIndice) / 100);
                             }
                             else
                             {
-                                Adicional = Adicional * (1 + (GetPorcentajeBromDeFactura(BromatologoIndice) / 100));
+                                FactorImpuestos = FactorImpuestos * (1 + (GetPorcentajeBromDeFactura(BromatologoIndice) / 100));
                             }
                         }
                     }
@@ -2722,11 +2720,11 @@ namespace DotNet
             }
 
             // Removes the included taxes from the stored price, keeping 5 decimals. With 22% IVA
-            // included, Adicional is 1.22 and a price of 122 gives 100. Adding 10% additional tax
+            // included, FactorImpuestos is 1.22 and a price of 122 gives 100. Adding 10% additional tax
             // with RelIVAImpAdic 1 sums the rates: 1 + 0.22 + 0.10 = 1.32, so 132 gives 100. Any
             // other relation multiplies them: 1.22 * 1.10 = 1.342, so 134.2 gives 100. PrecioCIV
             // keeps the original price with taxes.
-            l_linea.PrecioSIV = Math.Round(l_linea.Precio / Adicional, 5);
+            l_linea.PrecioSIV = Math.Round(l_linea.Precio / FactorImpuestos, 5);
             l_linea.PrecioCIV = l_linea.Precio;
         }
 
