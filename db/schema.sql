@@ -644,7 +644,7 @@ CREATE TABLE datos_usuarios (
     email       varchar(60)
 );
 
--- MonitorDotNet.cs, MonitorDotNet.2.cs to MonitorDotNet.6.cs: the monitors (their columns, titles,
+-- MonitorDotNet.cs and its pieces MonitorDotNet.*.cs: the monitors (their columns, titles,
 -- document types and the ranges that select their documents), the documents' authorizations, and
 -- the header and link columns the monitors show and filter on. A range's defaults leave it open.
 CREATE TABLE param_monitor (
