@@ -67,12 +67,12 @@ namespace DotNet
                                     // The 8-character chunk is turned into an int and then into a
                                     // DateTime. A chunk that is not numeric throws here.
                                     DateTime d = DateTime.Parse(UtilStr.FromDateIntToString(Convert.ToInt32(datoAux), false));
-                                    string pStrValue = "fdatoaux" + (i1 / 2 + 1).ToString();
-                                    paramDesde = new UtilQuery.ParamValue() { Name = pStrValue, StrValue = "?", Tipo = typeof(Int32), Value = d };
+                                    string nombreParam = "fdatoaux" + (i1 / 2 + 1).ToString();
+                                    paramDesde = new UtilQuery.ParamValue() { Name = nombreParam, StrValue = "?", Tipo = typeof(Int32), Value = d };
                                     // ODBC parameters are positional, so they must be added in the
                                     // same order as the '?' marks that ConcatDesdeHastaWithAnd
                                     // writes. That order is "from" before "to", and pair by pair.
-                                    OdbcParameter param = new OdbcParameter("@" + pStrValue, OdbcType.DateTime) { Value = d };
+                                    OdbcParameter param = new OdbcParameter("@" + nombreParam, OdbcType.DateTime) { Value = d };
                                     pCommandFacturas.Parameters.Add(param);
                                 }
                             }
@@ -85,9 +85,9 @@ namespace DotNet
                                 else
                                 {
                                     DateTime d = DateTime.Parse(UtilStr.FromDateIntToString(Convert.ToInt32(datoAux), false));
-                                    string pStrValue = "fdatoaux" + (i1 / 2 + 1).ToString();
-                                    paramHasta = new UtilQuery.ParamValue() { Name = pStrValue, StrValue = "?", Tipo = typeof(Int32), Value = d };
-                                    OdbcParameter param = new OdbcParameter("@" + pStrValue, OdbcType.DateTime) { Value = d };
+                                    string nombreParam = "fdatoaux" + (i1 / 2 + 1).ToString();
+                                    paramHasta = new UtilQuery.ParamValue() { Name = nombreParam, StrValue = "?", Tipo = typeof(Int32), Value = d };
+                                    OdbcParameter param = new OdbcParameter("@" + nombreParam, OdbcType.DateTime) { Value = d };
                                     pCommandFacturas.Parameters.Add(param);
                                 }
                             }
@@ -942,17 +942,17 @@ namespace DotNet
             OdbcCommand comm = new OdbcCommand();
             comm.Connection = pConnectionClass.OdbcConn;
 
-            List<string> lDatosAux = new List<string>();
+            List<string> lMonitores = new List<string>();
             comm.CommandText = sqlText;
             using (comm)
             using (OdbcDataReader odr = comm.ExecuteReader())
             {
                 while (odr.Read())
                 {
-                    lDatosAux.Add(odr["codmoni"].ToString() + " | " + odr["descmoni"].ToString());
+                    lMonitores.Add(odr["codmoni"].ToString() + " | " + odr["descmoni"].ToString());
                 }
             }
-            return lDatosAux;
+            return lMonitores;
         }
 
         #region Param_GetFacturaCabezal

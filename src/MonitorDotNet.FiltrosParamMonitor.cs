@@ -411,19 +411,19 @@ namespace DotNet
                     dtoLinHasta = Convert.ToDecimal(Utils.Util.GetDouble(dr, "dtoLinHasta"));
                 }
 
-                string filTraDesde = "";
+                string fliaDesde = "";
                 if (dr.GetSchemaTable().Rows.OfType<DataRow>()
                         .Any(row =>
                             string.Equals(row["ColumnName"].ToString().ToLowerInvariant(), "fliadesde")))
                 {
-                    filTraDesde = ((string) dr["fliaDesde"]).TrimEnd();
+                    fliaDesde = ((string) dr["fliaDesde"]).TrimEnd();
                 }
-                string filTraHasta = "";
+                string fliaHasta = "";
                 if (dr.GetSchemaTable().Rows.OfType<DataRow>()
                         .Any(row =>
                             string.Equals(row["ColumnName"].ToString().ToLowerInvariant(), "fliahasta")))
                 {
-                    filTraHasta = ((string) dr["fliaHasta"]).TrimEnd();
+                    fliaHasta = ((string) dr["fliaHasta"]).TrimEnd();
                 }
 
                 int? filtroEst = null;
@@ -1479,24 +1479,24 @@ namespace DotNet
                 qOut = oUSql.ConcatDesdeHastaWithAnd("facLinA", artiDesdeParam, artiHastaParam);
 
                 // Familias
-                if (filTraDesde.TrimEnd().Replace("a", "").Length == 0)
+                if (fliaDesde.TrimEnd().Replace("a", "").Length == 0)
                 {
-                    filTraDesde = "";
+                    fliaDesde = "";
                 }
-                if (filTraHasta.TrimEnd().Replace("z", "").Length == 0)
+                if (fliaHasta.TrimEnd().Replace("z", "").Length == 0)
                 {
-                    filTraHasta = "";
+                    fliaHasta = "";
                 }
                 if (!query.Contains("facLinA"))
                 {
-                    if (filTraDesde != "" || filTraHasta != "")
+                    if (fliaDesde != "" || fliaHasta != "")
                     {
                         query += " LEFT JOIN facturas_linea facLinA ON facLinA.fecha = facturas_cabezal.fecha AND facLinA.tipodoc = facturas_cabezal.tipodoc AND facLinA.numero = facturas_cabezal.numero";
                     }
                 }
-                var filTraDesdeParam = new UtilQuery.ParamValue { Name = "familia", StrValue = filTraDesde, Tipo = typeof(string), Value = filTraDesde };
-                var filTraHastaParam = new UtilQuery.ParamValue { Name = "familia", StrValue = filTraHasta, Tipo = typeof(string), Value = filTraHasta };
-                qOut2 = oUSql.ConcatDesdeHastaWithAnd("facLinA", filTraDesdeParam, filTraHastaParam);
+                var fliaDesdeParam = new UtilQuery.ParamValue { Name = "familia", StrValue = fliaDesde, Tipo = typeof(string), Value = fliaDesde };
+                var fliaHastaParam = new UtilQuery.ParamValue { Name = "familia", StrValue = fliaHasta, Tipo = typeof(string), Value = fliaHasta };
+                qOut2 = oUSql.ConcatDesdeHastaWithAnd("facLinA", fliaDesdeParam, fliaHastaParam);
                 q2 = oUSql.ConcatStrWithAnd(q2, oUSql.ConcatStrWithAnd(qOut, qOut2));
 
                 // Descuento de linea

@@ -380,7 +380,7 @@ namespace DotNet
             string whereAux = pWhere;
             XmlDocument doc = new XmlDocument();
             doc.LoadXml(pFiltrosXML);
-            DALDataObjectEspecificos.DALFactura DALFactura = new DALDataObjectEspecificos.DALFactura();
+            DALDataObjectEspecificos.DALFactura dalFactura = new DALDataObjectEspecificos.DALFactura();
             DBFacturas_Cabezal cabezal = new DBFacturas_Cabezal(pConnection.TipoBaseDatos);
             string auxWhere;
 
@@ -388,11 +388,11 @@ namespace DotNet
             // TipoDoc and Numero.
             if (doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Fecha") == null)
             {
-                auxWhere = DALFactura.GetWhereCondition(cabezal.TableName, null, doc.DocumentElement.SelectSingleNode("/RangoTransacciones/TipoDoc") != null ? doc.DocumentElement.SelectSingleNode("/RangoTransacciones/TipoDoc").InnerText : null, doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Numero") != null ? doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Numero").InnerText : null, null, false, false, pCommand, pConnection.TipoBaseDatos);
+                auxWhere = dalFactura.GetWhereCondition(cabezal.TableName, null, doc.DocumentElement.SelectSingleNode("/RangoTransacciones/TipoDoc") != null ? doc.DocumentElement.SelectSingleNode("/RangoTransacciones/TipoDoc").InnerText : null, doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Numero") != null ? doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Numero").InnerText : null, null, false, false, pCommand, pConnection.TipoBaseDatos);
             }
             else
             {
-                auxWhere = DALFactura.GetWhereCondition(cabezal.TableName, doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Fecha").InnerText, doc.DocumentElement.SelectSingleNode("/RangoTransacciones/TipoDoc") != null ? doc.DocumentElement.SelectSingleNode("/RangoTransacciones/TipoDoc").InnerText : null, doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Numero") != null ? doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Numero").InnerText : null, null, false, false, pCommand, pConnection.TipoBaseDatos);
+                auxWhere = dalFactura.GetWhereCondition(cabezal.TableName, doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Fecha").InnerText, doc.DocumentElement.SelectSingleNode("/RangoTransacciones/TipoDoc") != null ? doc.DocumentElement.SelectSingleNode("/RangoTransacciones/TipoDoc").InnerText : null, doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Numero") != null ? doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Numero").InnerText : null, null, false, false, pCommand, pConnection.TipoBaseDatos);
             }
 
             // When a where already exists, the new header condition is appended with its leading
@@ -443,19 +443,19 @@ namespace DotNet
         /// This turns the packed operator, date and time ranges for edit, reprint, void and un-void
         /// into parameterized conditions on _AliasTabla.
         /// </summary>
-        private string GetWhereRangoOperador(string pDatoAux, bool pFecha, ref OdbcCommand pCommandFacturas, string pWhere, UtilQueries pUtilQuery, ConnectionUtils.ConnectionClass pConnectionClass)
+        private string GetWhereRangoOperador(string pRangosOperador, bool pFecha, ref OdbcCommand pCommandFacturas, string pWhere, UtilQueries pUtilQuery, ConnectionUtils.ConnectionClass pConnectionClass)
         {
             var whereRetorno = pWhere;
             // A null string leaves the incoming where unchanged.
-            if (pDatoAux != null)
+            if (pRangosOperador != null)
             {
                 List<string> rangos = new List<string>();
                 // Each block is 36 characters: operator from (6), operator to (6), date from (8),
                 // date to (8), time from (4), time to (4). Integer division drops any trailing
                 // partial block; for example, a length of 150 gives 4 blocks and the last 6
                 // characters are ignored.
-                rangos = Enumerable.Range(0, pDatoAux.Length / 36)
-                                        .Select(x => pDatoAux.Substring(x * 36, 36))//6 Desde, 6 Hasta, 8 Desde, 8 Hasta, 4 Desde, 4 Hasta
+                rangos = Enumerable.Range(0, pRangosOperador.Length / 36)
+                                        .Select(x => pRangosOperador.Substring(x * 36, 36))//6 Desde, 6 Hasta, 8 Desde, 8 Hasta, 4 Desde, 4 Hasta
                                         .ToList();
                 // i is the block position and picks which operator, date and time columns are
                 // used.
@@ -619,11 +619,11 @@ namespace DotNet
         }
 
         //Esta función es para Genéricos
-        private string GetWhereFiltroRangoExtension(string pDatoAux, bool pFecha, ref OdbcCommand pCommandFacturas, string pWhere, ref string pQuery, UtilQueries pUtilQuery, ConnectionUtils.ConnectionClass pConnectionClass)
+        private string GetWhereFiltroRangoExtension(string pRangosExtension, bool pFecha, ref OdbcCommand pCommandFacturas, string pWhere, ref string pQuery, UtilQueries pUtilQuery, ConnectionUtils.ConnectionClass pConnectionClass)
         {
             var whereRetorno = pWhere;
             // A null string leaves the incoming where unchanged.
-            if (pDatoAux != null)
+            if (pRangosExtension != null)
             {
                 List<string> rangos = new List<string>();
                 if (!pFecha)
@@ -632,21 +632,21 @@ namespace DotNet
                     {
                         // On SQLSERVER and IBM_Cloud, each non-date extension value is 6
                         // characters; other databases use 12. Dates are always 8 characters.
-                        rangos = Enumerable.Range(0, pDatoAux.Length / 6)
-                                        .Select(x => pDatoAux.Substring(x * 6, 6))
+                        rangos = Enumerable.Range(0, pRangosExtension.Length / 6)
+                                        .Select(x => pRangosExtension.Substring(x * 6, 6))
                                         .ToList();
                     }
                     else
                     {
-                        rangos = Enumerable.Range(0, pDatoAux.Length / 12)
-                                        .Select(x => pDatoAux.Substring(x * 12, 12))
+                        rangos = Enumerable.Range(0, pRangosExtension.Length / 12)
+                                        .Select(x => pRangosExtension.Substring(x * 12, 12))
                                         .ToList();
                     }
                 }
                 else
                 {
-                    rangos = Enumerable.Range(0, pDatoAux.Length / 8)
-                                    .Select(x => pDatoAux.Substring(x * 8, 8))
+                    rangos = Enumerable.Range(0, pRangosExtension.Length / 8)
+                                    .Select(x => pRangosExtension.Substring(x * 8, 8))
                                     .ToList();
                 }
                 int i = 0;
