@@ -60,7 +60,7 @@ namespace DotNet
                             {
                                 if (!pFecha)
                                 {
-                                    paramDesde = new UtilQuery.ParamValue() { Name = "sdatoaux" + (i1 / 2 + 1).ToString(), StrValue = datoAux.ToString(), Tipo = typeof(String), Value = datoAux };
+                                    paramDesde = new UtilQuery.ParamValue() { Name = "sdatoaux" + (i1 / 2 + 1).ToString(), StrValue = datoAux, Tipo = typeof(String), Value = datoAux };
                                 }
                                 else
                                 {
@@ -80,7 +80,7 @@ namespace DotNet
                             {
                                 if (!pFecha)
                                 {
-                                    paramHasta = new UtilQuery.ParamValue() { Name = "sdatoaux" + (i1 / 2 + 1).ToString(), StrValue = datoAux.ToString(), Tipo = typeof(String), Value = datoAux };
+                                    paramHasta = new UtilQuery.ParamValue() { Name = "sdatoaux" + (i1 / 2 + 1).ToString(), StrValue = datoAux, Tipo = typeof(String), Value = datoAux };
                                 }
                                 else
                                 {
@@ -343,7 +343,7 @@ namespace DotNet
                     // The check is against the full column name. A "nombre" column has no property
                     // with that name, so it falls through to the description lookup. That lookup
                     // uses the code value already placed in ValorStr.
-                    if (factura.GetType().GetProperties().ToList<PropertyInfo>().Exists(p => String.Equals(p.Name.ToString().ToLowerInvariant(), columna.ToLowerInvariant())))
+                    if (factura.GetType().GetProperties().ToList<PropertyInfo>().Exists(p => String.Equals(p.Name.ToLowerInvariant(), columna.ToLowerInvariant())))
                     {
                         if (t == typeof(Int32))
                         {
@@ -632,7 +632,7 @@ namespace DotNet
                     Type t = propiedad.PropertyType;
                     campo.ValorStr = Convert.ToString(propiedad.GetValue(factura, null));
 
-                    if (factura.GetType().GetProperties().ToList<PropertyInfo>().Exists(p => String.Equals(p.Name.ToString().ToLowerInvariant(), columna.ToLowerInvariant())))
+                    if (factura.GetType().GetProperties().ToList<PropertyInfo>().Exists(p => String.Equals(p.Name.ToLowerInvariant(), columna.ToLowerInvariant())))
                     {
                         if (t == typeof(Int32))
                         {

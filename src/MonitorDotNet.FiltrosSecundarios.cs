@@ -43,7 +43,7 @@ namespace DotNet
                 , doc.DocumentElement.SelectSingleNode("/RangoTransacciones/DatoAux1").InnerText //datoaux aca esta en la technical key, dice que aqui no va crypt"
                 , doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Moneda") != null ? doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Moneda").InnerText : null
                 , doc.DocumentElement.SelectSingleNode("/RangoTransacciones/FormaPago") != null ? doc.DocumentElement.SelectSingleNode("/RangoTransacciones/FormaPago").InnerText : null
-                , (XmlNodeList)(doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Cumplimiento") != null ? doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Cumplimiento").ChildNodes : null)
+                , doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Cumplimiento") != null ? doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Cumplimiento").ChildNodes : null
                 , ref pCommand, pConnection.TipoBaseDatos);
                 // From here on, later DatoAux entries add only their own value plus Cumplimiento.
                 rangoConParametro = true;//Paso a true una vez que filtra por si alguno de los datos
@@ -64,7 +64,7 @@ namespace DotNet
                     , doc.DocumentElement.SelectSingleNode("/RangoTransacciones/DatoAux2").InnerText //datoaux aca esta en la technical key, dice que aqui no va crypt"
                     , doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Moneda") != null ? doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Moneda").InnerText : null
                     , doc.DocumentElement.SelectSingleNode("/RangoTransacciones/FormaPago") != null ? doc.DocumentElement.SelectSingleNode("/RangoTransacciones/FormaPago").InnerText : null
-                    , (XmlNodeList)(doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Cumplimiento") != null ? doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Cumplimiento").ChildNodes : null)
+                    , doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Cumplimiento") != null ? doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Cumplimiento").ChildNodes : null
                     , ref pCommand, pConnection.TipoBaseDatos);
                     rangoConParametro = true;//Paso a true una vez que filtra por si alguno de los datos
                 }
@@ -81,7 +81,7 @@ namespace DotNet
                     , doc.DocumentElement.SelectSingleNode("/RangoTransacciones/DatoAux2").InnerText //datoaux aca esta en la technical key, dice que aqui no va crypt"
                     , null
                     , null
-                    , (XmlNodeList)(doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Cumplimiento") != null ? doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Cumplimiento").ChildNodes : null)
+                    , doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Cumplimiento") != null ? doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Cumplimiento").ChildNodes : null
                     , ref pCommand, pConnection.TipoBaseDatos);
                 }
             }
@@ -99,7 +99,7 @@ namespace DotNet
                     , doc.DocumentElement.SelectSingleNode("/RangoTransacciones/DatoAux3").InnerText //datoaux aca esta en la technical key, dice que aqui no va crypt"
                     , doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Moneda") != null ? doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Moneda").InnerText : null
                     , doc.DocumentElement.SelectSingleNode("/RangoTransacciones/FormaPago") != null ? doc.DocumentElement.SelectSingleNode("/RangoTransacciones/FormaPago").InnerText : null
-                    , (XmlNodeList)(doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Cumplimiento") != null ? doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Cumplimiento").ChildNodes : null)
+                    , doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Cumplimiento") != null ? doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Cumplimiento").ChildNodes : null
                     , ref pCommand, pConnection.TipoBaseDatos);
                     rangoConParametro = true;//Paso a true una vez que filtra por si alguno de los datos
                 }
@@ -114,7 +114,7 @@ namespace DotNet
                     , doc.DocumentElement.SelectSingleNode("/RangoTransacciones/DatoAux3").InnerText //datoaux aca esta en la technical key, dice que aqui no va crypt"
                     , null
                     , null
-                    , (XmlNodeList)(doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Cumplimiento") != null ? doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Cumplimiento").ChildNodes : null)
+                    , doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Cumplimiento") != null ? doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Cumplimiento").ChildNodes : null
                     , ref pCommand, pConnection.TipoBaseDatos);
                 }
             }
@@ -132,7 +132,7 @@ namespace DotNet
                     , doc.DocumentElement.SelectSingleNode("/RangoTransacciones/DatoAux4").InnerText //datoaux aca esta en la technical key, dice que aqui no va crypt"
                     , doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Moneda") != null ? doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Moneda").InnerText : null
                     , doc.DocumentElement.SelectSingleNode("/RangoTransacciones/FormaPago") != null ? doc.DocumentElement.SelectSingleNode("/RangoTransacciones/FormaPago").InnerText : null
-                    , (XmlNodeList)(doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Cumplimiento") != null ? doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Cumplimiento").ChildNodes : null)
+                    , doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Cumplimiento") != null ? doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Cumplimiento").ChildNodes : null
                     , ref pCommand, pConnection.TipoBaseDatos);
                     rangoConParametro = true;//Paso a true una vez que filtra por si alguno de los datos
                 }
@@ -147,7 +147,7 @@ namespace DotNet
                     , doc.DocumentElement.SelectSingleNode("/RangoTransacciones/DatoAux4").InnerText //datoaux aca esta en la technical key, dice que aqui no va crypt"
                     , null
                     , null
-                    , (XmlNodeList)(doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Cumplimiento") != null ? doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Cumplimiento").ChildNodes : null)
+                    , doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Cumplimiento") != null ? doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Cumplimiento").ChildNodes : null
                     , ref pCommand, pConnection.TipoBaseDatos);
                 }
             }
@@ -165,7 +165,7 @@ namespace DotNet
                     , doc.DocumentElement.SelectSingleNode("/RangoTransacciones/DatoAux5").InnerText //datoaux aca esta en la technical key, dice que aqui no va crypt"
                     , doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Moneda") != null ? doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Moneda").InnerText : null
                     , doc.DocumentElement.SelectSingleNode("/RangoTransacciones/FormaPago") != null ? doc.DocumentElement.SelectSingleNode("/RangoTransacciones/FormaPago").InnerText : null
-                    , (XmlNodeList)(doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Cumplimiento") != null ? doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Cumplimiento").ChildNodes : null)
+                    , doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Cumplimiento") != null ? doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Cumplimiento").ChildNodes : null
                     , ref pCommand, pConnection.TipoBaseDatos);
                     rangoConParametro = true;//Paso a true una vez que filtra por si alguno de los datos
                 }
@@ -180,7 +180,7 @@ namespace DotNet
                     , doc.DocumentElement.SelectSingleNode("/RangoTransacciones/DatoAux5").InnerText //datoaux aca esta en la technical key, dice que aqui no va crypt"
                     , null
                     , null
-                    , (XmlNodeList)(doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Cumplimiento") != null ? doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Cumplimiento").ChildNodes : null)
+                    , doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Cumplimiento") != null ? doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Cumplimiento").ChildNodes : null
                     , ref pCommand, pConnection.TipoBaseDatos);
                 }
             }
@@ -198,7 +198,7 @@ namespace DotNet
                     , doc.DocumentElement.SelectSingleNode("/RangoTransacciones/DatoAux6").InnerText //datoaux aca esta en la technical key, dice que aqui no va crypt"
                     , doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Moneda") != null ? doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Moneda").InnerText : null
                     , doc.DocumentElement.SelectSingleNode("/RangoTransacciones/FormaPago") != null ? doc.DocumentElement.SelectSingleNode("/RangoTransacciones/FormaPago").InnerText : null
-                    , (XmlNodeList)(doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Cumplimiento") != null ? doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Cumplimiento").ChildNodes : null)
+                    , doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Cumplimiento") != null ? doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Cumplimiento").ChildNodes : null
                     , ref pCommand, pConnection.TipoBaseDatos);
                     rangoConParametro = true;//Paso a true una vez que filtra por si alguno de los datos
                 }
@@ -213,7 +213,7 @@ namespace DotNet
                     , doc.DocumentElement.SelectSingleNode("/RangoTransacciones/DatoAux6").InnerText //datoaux aca esta en la technical key, dice que aqui no va crypt"
                     , null
                     , null
-                    , (XmlNodeList)(doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Cumplimiento") != null ? doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Cumplimiento").ChildNodes : null)
+                    , doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Cumplimiento") != null ? doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Cumplimiento").ChildNodes : null
                     , ref pCommand, pConnection.TipoBaseDatos);
                 }
             }
@@ -231,7 +231,7 @@ namespace DotNet
                     , doc.DocumentElement.SelectSingleNode("/RangoTransacciones/DatoAux7").InnerText //datoaux aca esta en la technical key, dice que aqui no va crypt"
                     , doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Moneda") != null ? doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Moneda").InnerText : null
                     , doc.DocumentElement.SelectSingleNode("/RangoTransacciones/FormaPago") != null ? doc.DocumentElement.SelectSingleNode("/RangoTransacciones/FormaPago").InnerText : null
-                    , (XmlNodeList)(doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Cumplimiento") != null ? doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Cumplimiento").ChildNodes : null)
+                    , doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Cumplimiento") != null ? doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Cumplimiento").ChildNodes : null
                     , ref pCommand, pConnection.TipoBaseDatos);
                     rangoConParametro = true;//Paso a true una vez que filtra por si alguno de los datos
                 }
@@ -246,7 +246,7 @@ namespace DotNet
                     , doc.DocumentElement.SelectSingleNode("/RangoTransacciones/DatoAux7").InnerText //datoaux aca esta en la technical key, dice que aqui no va crypt"
                     , null
                     , null
-                    , (XmlNodeList)(doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Cumplimiento") != null ? doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Cumplimiento").ChildNodes : null)
+                    , doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Cumplimiento") != null ? doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Cumplimiento").ChildNodes : null
                     , ref pCommand, pConnection.TipoBaseDatos);
                 }
             }
@@ -264,7 +264,7 @@ namespace DotNet
                     , doc.DocumentElement.SelectSingleNode("/RangoTransacciones/DatoAux8").InnerText //datoaux aca esta en la technical key, dice que aqui no va crypt"
                     , doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Moneda") != null ? doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Moneda").InnerText : null
                     , doc.DocumentElement.SelectSingleNode("/RangoTransacciones/FormaPago") != null ? doc.DocumentElement.SelectSingleNode("/RangoTransacciones/FormaPago").InnerText : null
-                    , (XmlNodeList)(doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Cumplimiento") != null ? doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Cumplimiento").ChildNodes : null)
+                    , doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Cumplimiento") != null ? doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Cumplimiento").ChildNodes : null
                     , ref pCommand, pConnection.TipoBaseDatos);
                     rangoConParametro = true;//Paso a true una vez que filtra por si alguno de los datos
                 }
@@ -279,7 +279,7 @@ namespace DotNet
                     , doc.DocumentElement.SelectSingleNode("/RangoTransacciones/DatoAux8").InnerText //datoaux aca esta en la technical key, dice que aqui no va crypt"
                     , null
                     , null
-                    , (XmlNodeList)(doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Cumplimiento") != null ? doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Cumplimiento").ChildNodes : null)
+                    , doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Cumplimiento") != null ? doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Cumplimiento").ChildNodes : null
                     , ref pCommand, pConnection.TipoBaseDatos);
                 }
             }
@@ -297,7 +297,7 @@ namespace DotNet
                     , doc.DocumentElement.SelectSingleNode("/RangoTransacciones/DatoAux9").InnerText //datoaux aca esta en la technical key, dice que aqui no va crypt"
                     , doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Moneda") != null ? doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Moneda").InnerText : null
                     , doc.DocumentElement.SelectSingleNode("/RangoTransacciones/FormaPago") != null ? doc.DocumentElement.SelectSingleNode("/RangoTransacciones/FormaPago").InnerText : null
-                    , (XmlNodeList)(doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Cumplimiento") != null ? doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Cumplimiento").ChildNodes : null)
+                    , doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Cumplimiento") != null ? doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Cumplimiento").ChildNodes : null
                     , ref pCommand, pConnection.TipoBaseDatos);
                     rangoConParametro = true;//Paso a true una vez que filtra por si alguno de los datos
                 }
@@ -312,7 +312,7 @@ namespace DotNet
                     , doc.DocumentElement.SelectSingleNode("/RangoTransacciones/DatoAux9").InnerText //datoaux aca esta en la technical key, dice que aqui no va crypt"
                     , null
                     , null
-                    , (XmlNodeList)(doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Cumplimiento") != null ? doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Cumplimiento").ChildNodes : null)
+                    , doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Cumplimiento") != null ? doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Cumplimiento").ChildNodes : null
                     , ref pCommand, pConnection.TipoBaseDatos);
                 }
             }
@@ -330,7 +330,7 @@ namespace DotNet
                     , doc.DocumentElement.SelectSingleNode("/RangoTransacciones/DatoAux10").InnerText //datoaux aca esta en la technical key, dice que aqui no va crypt"
                     , doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Moneda") != null ? doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Moneda").InnerText : null
                     , doc.DocumentElement.SelectSingleNode("/RangoTransacciones/FormaPago") != null ? doc.DocumentElement.SelectSingleNode("/RangoTransacciones/FormaPago").InnerText : null
-                    , (XmlNodeList)(doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Cumplimiento") != null ? doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Cumplimiento").ChildNodes : null)
+                    , doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Cumplimiento") != null ? doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Cumplimiento").ChildNodes : null
                     , ref pCommand, pConnection.TipoBaseDatos);
                     rangoConParametro = true;//Paso a true una vez que filtra por si alguno de los datos
                 }
@@ -345,7 +345,7 @@ namespace DotNet
                     , doc.DocumentElement.SelectSingleNode("/RangoTransacciones/DatoAux10").InnerText //datoaux aca esta en la technical key, dice que aqui no va crypt"
                     , null
                     , null
-                    , (XmlNodeList)(doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Cumplimiento") != null ? doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Cumplimiento").ChildNodes : null)
+                    , doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Cumplimiento") != null ? doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Cumplimiento").ChildNodes : null
                     , ref pCommand, pConnection.TipoBaseDatos);
                 }
             }
@@ -363,7 +363,7 @@ namespace DotNet
                 , null
                 , doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Moneda") != null ? doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Moneda").InnerText : null
                 , doc.DocumentElement.SelectSingleNode("/RangoTransacciones/FormaPago") != null ? doc.DocumentElement.SelectSingleNode("/RangoTransacciones/FormaPago").InnerText : null
-                , (XmlNodeList)(doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Cumplimiento") != null ? doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Cumplimiento").ChildNodes : null)
+                , doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Cumplimiento") != null ? doc.DocumentElement.SelectSingleNode("/RangoTransacciones/Cumplimiento").ChildNodes : null
                 , ref pCommand, pConnection.TipoBaseDatos);
                 rangoConParametro = true;//Paso a true una vez que filtra por si alguno de los datos
             }
@@ -506,23 +506,23 @@ namespace DotNet
                             case 0:
                                 // Both halves share the column name. ConcatDesdeHastaWithAnd
                                 // builds the lower and upper bound from them.
-                                param = new ParamValue() { Name = "operadormodi", StrValue = pOperDesde.ToString(), Tipo = typeof(string), Value = pOperDesde };
-                                param2 = new ParamValue() { Name = "operadormodi", StrValue = pOperHasta.ToString(), Tipo = typeof(string), Value = pOperHasta };
+                                param = new ParamValue() { Name = "operadormodi", StrValue = pOperDesde, Tipo = typeof(string), Value = pOperDesde };
+                                param2 = new ParamValue() { Name = "operadormodi", StrValue = pOperHasta, Tipo = typeof(string), Value = pOperHasta };
                                 where = pUtilQuery.ConcatDesdeHastaWithAnd(this._AliasTabla, param, param2);
                                 break;
                             case 1:
-                                param = new ParamValue() { Name = "operadorreimp", StrValue = pOperDesde.ToString(), Tipo = typeof(string), Value = pOperDesde };
-                                param2 = new ParamValue() { Name = "operadorreimp", StrValue = pOperHasta.ToString(), Tipo = typeof(string), Value = pOperHasta };
+                                param = new ParamValue() { Name = "operadorreimp", StrValue = pOperDesde, Tipo = typeof(string), Value = pOperDesde };
+                                param2 = new ParamValue() { Name = "operadorreimp", StrValue = pOperHasta, Tipo = typeof(string), Value = pOperHasta };
                                 where = pUtilQuery.ConcatDesdeHastaWithAnd(this._AliasTabla, param, param2);
                                 break;
                             case 2:
-                                param = new ParamValue() { Name = "operadoranula", StrValue = pOperDesde.ToString(), Tipo = typeof(string), Value = pOperDesde };
-                                param2 = new ParamValue() { Name = "operadoranula", StrValue = pOperHasta.ToString(), Tipo = typeof(string), Value = pOperHasta };
+                                param = new ParamValue() { Name = "operadoranula", StrValue = pOperDesde, Tipo = typeof(string), Value = pOperDesde };
+                                param2 = new ParamValue() { Name = "operadoranula", StrValue = pOperHasta, Tipo = typeof(string), Value = pOperHasta };
                                 where = pUtilQuery.ConcatDesdeHastaWithAnd(this._AliasTabla, param, param2);
                                 break;
                             case 3:
-                                param = new ParamValue() { Name = "operadordesanula", StrValue = pOperDesde.ToString(), Tipo = typeof(string), Value = pOperDesde };
-                                param2 = new ParamValue() { Name = "operadordesanula", StrValue = pOperHasta.ToString(), Tipo = typeof(string), Value = pOperHasta };
+                                param = new ParamValue() { Name = "operadordesanula", StrValue = pOperDesde, Tipo = typeof(string), Value = pOperDesde };
+                                param2 = new ParamValue() { Name = "operadordesanula", StrValue = pOperHasta, Tipo = typeof(string), Value = pOperHasta };
                                 where = pUtilQuery.ConcatDesdeHastaWithAnd(this._AliasTabla, param, param2);
                                 break;
                         }
@@ -543,23 +543,23 @@ namespace DotNet
                             case 0:
                                 // The date parameter carries the DateTime because the columns hold
                                 // dates. StrValue keeps the raw 8 characters.
-                                paramFecha = new ParamValue() { Name = "fechamodi", StrValue = pFechaDesde.ToString(), Tipo = typeof(int), Value = pFechaDesdeDT };
-                                paramFecha2 = new ParamValue() { Name = "fechamodi", StrValue = pFechaHasta.ToString(), Tipo = typeof(int), Value = pFechaHastaDT };
+                                paramFecha = new ParamValue() { Name = "fechamodi", StrValue = pFechaDesde, Tipo = typeof(int), Value = pFechaDesdeDT };
+                                paramFecha2 = new ParamValue() { Name = "fechamodi", StrValue = pFechaHasta, Tipo = typeof(int), Value = pFechaHastaDT };
                                 whereFecha = pUtilQuery.ConcatDesdeHastaWithAnd(this._AliasTabla, paramFecha, paramFecha2);
                                 break;
                             case 1:
-                                paramFecha = new ParamValue() { Name = "fechareimp", StrValue = pFechaDesde.ToString(), Tipo = typeof(int), Value = pFechaDesdeDT };
-                                paramFecha2 = new ParamValue() { Name = "fechareimp", StrValue = pFechaHasta.ToString(), Tipo = typeof(int), Value = pFechaHastaDT };
+                                paramFecha = new ParamValue() { Name = "fechareimp", StrValue = pFechaDesde, Tipo = typeof(int), Value = pFechaDesdeDT };
+                                paramFecha2 = new ParamValue() { Name = "fechareimp", StrValue = pFechaHasta, Tipo = typeof(int), Value = pFechaHastaDT };
                                 whereFecha = pUtilQuery.ConcatDesdeHastaWithAnd(this._AliasTabla, paramFecha, paramFecha2);
                                 break;
                             case 2:
-                                paramFecha = new ParamValue() { Name = "fechaanula", StrValue = pFechaDesde.ToString(), Tipo = typeof(int), Value = pFechaDesdeDT };
-                                paramFecha2 = new ParamValue() { Name = "fechaanula", StrValue = pFechaHasta.ToString(), Tipo = typeof(int), Value = pFechaHastaDT };
+                                paramFecha = new ParamValue() { Name = "fechaanula", StrValue = pFechaDesde, Tipo = typeof(int), Value = pFechaDesdeDT };
+                                paramFecha2 = new ParamValue() { Name = "fechaanula", StrValue = pFechaHasta, Tipo = typeof(int), Value = pFechaHastaDT };
                                 whereFecha = pUtilQuery.ConcatDesdeHastaWithAnd(this._AliasTabla, paramFecha, paramFecha2);
                                 break;
                             case 3:
-                                paramFecha = new ParamValue() { Name = "fechadesanula", StrValue = pFechaDesde.ToString(), Tipo = typeof(int), Value = pFechaDesdeDT };
-                                paramFecha2 = new ParamValue() { Name = "fechadesanula", StrValue = pFechaHasta.ToString(), Tipo = typeof(int), Value = pFechaHastaDT };
+                                paramFecha = new ParamValue() { Name = "fechadesanula", StrValue = pFechaDesde, Tipo = typeof(int), Value = pFechaDesdeDT };
+                                paramFecha2 = new ParamValue() { Name = "fechadesanula", StrValue = pFechaHasta, Tipo = typeof(int), Value = pFechaHastaDT };
                                 whereFecha = pUtilQuery.ConcatDesdeHastaWithAnd(this._AliasTabla, paramFecha, paramFecha2);
                                 break;
                         }
@@ -580,23 +580,23 @@ namespace DotNet
                             case 0:
                                 // The hour columns are compared as six-digit integers of the form
                                 // HHMMSS.
-                                paramHora = new ParamValue() { Name = "horamodi", StrValue = pHoraDesde.ToString(), Tipo = typeof(int), Value = pHoraDesdeInt };
-                                paramHora2 = new ParamValue() { Name = "horamodi", StrValue = pHoraHasta.ToString(), Tipo = typeof(int), Value = pHoraHastaInt };
+                                paramHora = new ParamValue() { Name = "horamodi", StrValue = pHoraDesde, Tipo = typeof(int), Value = pHoraDesdeInt };
+                                paramHora2 = new ParamValue() { Name = "horamodi", StrValue = pHoraHasta, Tipo = typeof(int), Value = pHoraHastaInt };
                                 whereHora = pUtilQuery.ConcatDesdeHastaWithAnd(this._AliasTabla, paramHora, paramHora2);
                                 break;
                             case 1:
-                                paramHora = new ParamValue() { Name = "horareimp", StrValue = pHoraDesde.ToString(), Tipo = typeof(int), Value = pHoraDesdeInt };
-                                paramHora2 = new ParamValue() { Name = "horareimp", StrValue = pHoraHasta.ToString(), Tipo = typeof(int), Value = pHoraHastaInt };
+                                paramHora = new ParamValue() { Name = "horareimp", StrValue = pHoraDesde, Tipo = typeof(int), Value = pHoraDesdeInt };
+                                paramHora2 = new ParamValue() { Name = "horareimp", StrValue = pHoraHasta, Tipo = typeof(int), Value = pHoraHastaInt };
                                 whereHora = pUtilQuery.ConcatDesdeHastaWithAnd(this._AliasTabla, paramHora, paramHora2);
                                 break;
                             case 2:
-                                paramHora = new ParamValue() { Name = "horaanula", StrValue = pHoraDesde.ToString(), Tipo = typeof(int), Value = pHoraDesdeInt };
-                                paramHora2 = new ParamValue() { Name = "horaanula", StrValue = pHoraHasta.ToString(), Tipo = typeof(int), Value = pHoraHastaInt };
+                                paramHora = new ParamValue() { Name = "horaanula", StrValue = pHoraDesde, Tipo = typeof(int), Value = pHoraDesdeInt };
+                                paramHora2 = new ParamValue() { Name = "horaanula", StrValue = pHoraHasta, Tipo = typeof(int), Value = pHoraHastaInt };
                                 whereHora = pUtilQuery.ConcatDesdeHastaWithAnd(this._AliasTabla, paramHora, paramHora2);
                                 break;
                             case 3:
-                                paramHora = new ParamValue() { Name = "horadesanula", StrValue = pHoraDesde.ToString(), Tipo = typeof(int), Value = pHoraDesdeInt };
-                                paramHora2 = new ParamValue() { Name = "horadesanula", StrValue = pHoraHasta.ToString(), Tipo = typeof(int), Value = pHoraHastaInt };
+                                paramHora = new ParamValue() { Name = "horadesanula", StrValue = pHoraDesde, Tipo = typeof(int), Value = pHoraDesdeInt };
+                                paramHora2 = new ParamValue() { Name = "horadesanula", StrValue = pHoraHasta, Tipo = typeof(int), Value = pHoraHastaInt };
                                 whereHora = pUtilQuery.ConcatDesdeHastaWithAnd(this._AliasTabla, paramHora, paramHora2);
                                 break;
                         }
@@ -668,11 +668,11 @@ namespace DotNet
                             // chunks 2 and 3 fill extension2.
                             if (i % 2 == 0)
                             {
-                                param = new ParamValue() { Name = "extension" + ((i / 2) + 1), StrValue = item.ToString(), Tipo = typeof(string), Value = item };
+                                param = new ParamValue() { Name = "extension" + ((i / 2) + 1), StrValue = item, Tipo = typeof(string), Value = item };
                             }
                             else
                             {
-                                param2 = new ParamValue() { Name = "extension" + ((i / 2) + 1), StrValue = item.ToString(), Tipo = typeof(string), Value = item };
+                                param2 = new ParamValue() { Name = "extension" + ((i / 2) + 1), StrValue = item, Tipo = typeof(string), Value = item };
                             }
                         }
                     }
