@@ -101,8 +101,7 @@ namespace DotNet
                     {
                         if (paramDesde != null || paramHasta != null)
                         {
-                            string f = pUtilQuery.ConcatDesdeHastaWithAnd(this._AliasTabla, paramDesde, paramHasta);
-                            whereResult = pUtilQuery.ConcatStrWithAnd(whereResult, f);
+                            whereResult = pUtilQuery.ConcatStrWithAnd(whereResult, pUtilQuery.ConcatDesdeHastaWithAnd(this._AliasTabla, paramDesde, paramHasta));
                             paramDesde = null;
                             paramHasta = null;
                         }
@@ -963,8 +962,7 @@ namespace DotNet
         /// </summary>
         private string GetParam_GetFacturaCabezal()
         {
-            string NuevoEstilo = "SELECT facturas_cabezal.fecha, facturas_cabezal.tipodoc, facturas_cabezal.numero FROM facturas_cabezal ";
-            return NuevoEstilo ;
+            return "SELECT facturas_cabezal.fecha, facturas_cabezal.tipodoc, facturas_cabezal.numero FROM facturas_cabezal ";
         }
         #endregion
     }

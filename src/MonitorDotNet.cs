@@ -527,8 +527,7 @@ namespace DotNet
 			// Drops the trailing comma left by the loop; the joined columns below begin with their
 			// own comma for this reason.
 			retorno=retorno.Remove(retorno.Length-1);
-			string from="facturas_cabezal";
-            string consulta = " from " + from;
+            string consulta = " from facturas_cabezal";
             // Line joins can return one row per matching line for each header. DISTINCT collapses
             // rows that end up identical across every selected column.
             retorno= "select DISTINCT" + retorno + " ";
