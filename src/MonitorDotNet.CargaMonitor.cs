@@ -246,9 +246,9 @@ namespace DotNet
                 {
                     int compare = this.CompararFilas(fila, filas[desde], res, gOrden);
                     // Only -1 stops the scan. This relies on CompararFilas_Orden returning exactly
-                    // -1, 0 or 1, which holds for DateTime.Compare and CompareTo on int, double
-                    // and bool. String.Compare is only guaranteed to return a negative number, not
-                    // exactly -1.
+                    // -1, 0 or 1, which holds for Nullable.Compare on DateTime, int, double and
+                    // bool values. String.Compare is only guaranteed to return a negative number,
+                    // not exactly -1.
                     if (compare == -1)
                     {
                         stop = true;
