@@ -60,19 +60,19 @@ namespace DotNet
                             {
                                 if (!pFecha)
                                 {
-                                    paramDesde = new UtilQuery.ParamValue() { Name = "sdatoaux" + (i1 / 2 + 1).ToString(), StrValue = datoAux.ToString(), Tipo = typeof(String), Value = datoAux };
+                                    paramDesde = new UtilQuery.ParamValue() { Name = "sdatoaux" + (i1 / 2 + 1).ToString(), StrValue = datoAux, Tipo = typeof(String), Value = datoAux };
                                 }
                                 else
                                 {
                                     // The 8-character chunk is turned into an int and then into a
                                     // DateTime. A chunk that is not numeric throws here.
                                     DateTime d = DateTime.Parse(UtilStr.FromDateIntToString(Convert.ToInt32(datoAux), false));
-                                    string pStrValue = "fdatoaux" + (i1 / 2 + 1).ToString();
-                                    paramDesde = new UtilQuery.ParamValue() { Name = pStrValue, StrValue = "?", Tipo = typeof(Int32), Value = d };
+                                    string nombreParam = "fdatoaux" + (i1 / 2 + 1).ToString();
+                                    paramDesde = new UtilQuery.ParamValue() { Name = nombreParam, StrValue = "?", Tipo = typeof(Int32), Value = d };
                                     // ODBC parameters are positional, so they must be added in the
                                     // same order as the '?' marks that ConcatDesdeHastaWithAnd
                                     // writes. That order is "from" before "to", and pair by pair.
-                                    OdbcParameter param = new OdbcParameter("@" + pStrValue, OdbcType.DateTime) { Value = d };
+                                    OdbcParameter param = new OdbcParameter("@" + nombreParam, OdbcType.DateTime) { Value = d };
                                     pCommandFacturas.Parameters.Add(param);
                                 }
                             }
@@ -80,14 +80,14 @@ namespace DotNet
                             {
                                 if (!pFecha)
                                 {
-                                    paramHasta = new UtilQuery.ParamValue() { Name = "sdatoaux" + (i1 / 2 + 1).ToString(), StrValue = datoAux.ToString(), Tipo = typeof(String), Value = datoAux };
+                                    paramHasta = new UtilQuery.ParamValue() { Name = "sdatoaux" + (i1 / 2 + 1).ToString(), StrValue = datoAux, Tipo = typeof(String), Value = datoAux };
                                 }
                                 else
                                 {
                                     DateTime d = DateTime.Parse(UtilStr.FromDateIntToString(Convert.ToInt32(datoAux), false));
-                                    string pStrValue = "fdatoaux" + (i1 / 2 + 1).ToString();
-                                    paramHasta = new UtilQuery.ParamValue() { Name = pStrValue, StrValue = "?", Tipo = typeof(Int32), Value = d };
-                                    OdbcParameter param = new OdbcParameter("@" + pStrValue, OdbcType.DateTime) { Value = d };
+                                    string nombreParam = "fdatoaux" + (i1 / 2 + 1).ToString();
+                                    paramHasta = new UtilQuery.ParamValue() { Name = nombreParam, StrValue = "?", Tipo = typeof(Int32), Value = d };
+                                    OdbcParameter param = new OdbcParameter("@" + nombreParam, OdbcType.DateTime) { Value = d };
                                     pCommandFacturas.Parameters.Add(param);
                                 }
                             }
@@ -101,8 +101,7 @@ namespace DotNet
                     {
                         if (paramDesde != null || paramHasta != null)
                         {
-                            string f = pUtilQuery.ConcatDesdeHastaWithAnd(this._AliasTabla, paramDesde, paramHasta);
-                            whereResult = pUtilQuery.ConcatStrWithAnd(whereResult, f);
+                            whereResult = pUtilQuery.ConcatStrWithAnd(whereResult, pUtilQuery.ConcatDesdeHastaWithAnd(this._AliasTabla, paramDesde, paramHasta));
                             paramDesde = null;
                             paramHasta = null;
                         }
@@ -343,7 +342,7 @@ namespace DotNet
                     // The check is against the full column name. A "nombre" column has no property
                     // with that name, so it falls through to the description lookup. That lookup
                     // uses the code value already placed in ValorStr.
-                    if (factura.GetType().GetProperties().ToList<PropertyInfo>().Exists(p => String.Equals(p.Name.ToString().ToLowerInvariant(), columna.ToLowerInvariant())))
+                    if (factura.GetType().GetProperties().ToList<PropertyInfo>().Exists(p => String.Equals(p.Name.ToLowerInvariant(), columna.ToLowerInvariant())))
                     {
                         if (t == typeof(Int32))
                         {
@@ -632,7 +631,7 @@ namespace DotNet
                     Type t = propiedad.PropertyType;
                     campo.ValorStr = Convert.ToString(propiedad.GetValue(factura, null));
 
-                    if (factura.GetType().GetProperties().ToList<PropertyInfo>().Exists(p => String.Equals(p.Name.ToString().ToLowerInvariant(), columna.ToLowerInvariant())))
+                    if (factura.GetType().GetProperties().ToList<PropertyInfo>().Exists(p => String.Equals(p.Name.ToLowerInvariant(), columna.ToLowerInvariant())))
                     {
                         if (t == typeof(Int32))
                         {
@@ -942,17 +941,17 @@ namespace DotNet
             OdbcCommand comm = new OdbcCommand();
             comm.Connection = pConnectionClass.OdbcConn;
 
-            List<string> lDatosAux = new List<string>();
+            List<string> lMonitores = new List<string>();
             comm.CommandText = sqlText;
             using (comm)
             using (OdbcDataReader odr = comm.ExecuteReader())
             {
                 while (odr.Read())
                 {
-                    lDatosAux.Add(odr["codmoni"].ToString() + " | " + odr["descmoni"].ToString());
+                    lMonitores.Add(odr["codmoni"].ToString() + " | " + odr["descmoni"].ToString());
                 }
             }
-            return lDatosAux;
+            return lMonitores;
         }
 
         #region Param_GetFacturaCabezal
@@ -963,8 +962,7 @@ namespace DotNet
         /// </summary>
         private string GetParam_GetFacturaCabezal()
         {
-            string NuevoEstilo = "SELECT facturas_cabezal.fecha, facturas_cabezal.tipodoc, facturas_cabezal.numero FROM facturas_cabezal ";
-            return NuevoEstilo ;
+            return "SELECT facturas_cabezal.fecha, facturas_cabezal.tipodoc, facturas_cabezal.numero FROM facturas_cabezal ";
         }
         #endregion
     }
