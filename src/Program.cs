@@ -1066,8 +1066,8 @@ namespace DotNet
                         if (pConnectionClass.TipoBaseDatos == TipoBD.jetDFS || pConnectionClass.TipoBaseDatos == TipoBD.jetSR2)
                         {
                             string wPathYArchivoPsig6 = Util.GetDirCatalogoODBCDataSource(Util.GetDNSFromConnectionString(pConnectionClass.OdbcConn.ConnectionString, pConnectionClass.TipoBaseDatos, pEmpresa));
-                            int wPosPrimerBarra = wPathYArchivoPsig6.LastIndexOf(@"\");
-                            wValue = wPathYArchivoPsig6.Substring(0, wPosPrimerBarra);
+                            int wPosUltimaBarra = wPathYArchivoPsig6.LastIndexOf(@"\");
+                            wValue = wPathYArchivoPsig6.Substring(0, wPosUltimaBarra);
                             wType = typeof(string).Name;
                         }
                         break;
@@ -1101,8 +1101,8 @@ namespace DotNet
             string wType = "";
 
             ResponseDatoEntidad wResponse = new ResponseDatoEntidad();
-            DBParam_Sistema wClass = this.DALDatos.GetParamSistema(pConnectionClass, pEmpresa, pEsLocal);
-            CCustomField wField = wClass.Properties.Find(p => p != null && p.FieldName.ToLowerInvariant().Equals(pAtributo.ToLowerInvariant()));
+            DBParam_Sistema wParametrosSistema = this.DALDatos.GetParamSistema(pConnectionClass, pEmpresa, pEsLocal);
+            CCustomField wField = wParametrosSistema.Properties.Find(p => p != null && p.FieldName.ToLowerInvariant().Equals(pAtributo.ToLowerInvariant()));
             if (wField == null)
                 throw new System.Exception("No existe el campo " + pAtributo + ".");
             #region Con getProperty en vez de ToString
