@@ -53,9 +53,9 @@ namespace  DotNet
 
                 using OdbcDataReader odbcDR = cmd.ExecuteReader();
 
-                string pLocalAsignar = "";
+                string porLocal = "";
                 string descripcion = "";
-                bool _ValorLocalExiste = false;
+                bool localExiste = false;
                 bool localdepExiste = false;
                 short tipo_numeracion = -1;
                 if (odbcDR.Read())
@@ -64,15 +64,15 @@ namespace  DotNet
                     {
                         // The store column is called "local" or "localdep" depending on the
                         // database, so the reader's schema is checked to see which one exists.
-                        _ValorLocalExiste = odbcDR.GetSchemaTable().Rows.OfType<DataRow>().Any(row => string.Equals(row["ColumnName"].ToString().ToLowerInvariant(), "local"));
+                        localExiste = odbcDR.GetSchemaTable().Rows.OfType<DataRow>().Any(row => string.Equals(row["ColumnName"].ToString().ToLowerInvariant(), "local"));
                         localdepExiste = odbcDR.GetSchemaTable().Rows.OfType<DataRow>().Any(row => string.Equals(row["ColumnName"].ToString().ToLowerInvariant(), "localdep"));
-                        if (_ValorLocalExiste)
-                            pLocalAsignar = odbcDR["local"].ToString().Trim();
+                        if (localExiste)
+                            porLocal = odbcDR["local"].ToString().Trim();
                         else
                         {
                             //Caso Especial. La columna Local del numerador en modo texto se llama LocalDep. Caso BaseDatosOracle,MySql,Odbc
                             if (localdepExiste)
-                                pLocalAsignar = odbcDR["localdep"].ToString().Trim();
+                                porLocal = odbcDR["localdep"].ToString().Trim();
                             else //la normal era "local" por las dudas dejo descubierta la posibilidad de que me pongan un Numerador con una columna que representa al local y que se llame distinto. De ahí sacaré este Exception que te obligue a ver el if que se hace en la numerador.
                                 throw new Exception("el nombre de la columna que representa al local es desconocido");
                         }
@@ -104,9 +104,9 @@ namespace  DotNet
                 ParamValue par_local = null;
                 // A store filter is added only when the sequence's store flag is "S"; otherwise
                 // all rows of the sequence are read.
-                if (pLocalAsignar.ToUpperInvariant().Equals("S"))
+                if (porLocal.ToUpperInvariant().Equals("S"))
                 {
-                    if (_ValorLocalExiste)
+                    if (localExiste)
                         par_local = new ParamValue() { Name = "local", StrValue = pLocal, Tipo = typeof(string), Value = pLocal };
                     else if (localdepExiste)
                         par_local = new ParamValue() { Name = "localdep", StrValue = pLocal, Tipo = typeof(string), Value = pLocal };
@@ -162,9 +162,9 @@ namespace  DotNet
                             {
                                 LocalNumero localNumero = new LocalNumero();
 
-                                if (pLocalAsignar.ToUpperInvariant().Equals("S"))
+                                if (porLocal.ToUpperInvariant().Equals("S"))
                                 {
-                                    if (_ValorLocalExiste)
+                                    if (localExiste)
                                     {
                                         if (!(row["local"] is DBNull) && !string.IsNullOrEmpty(row["local"].ToString().Trim()))
                                             localNumero.Local = row["local"].ToString().Trim();
@@ -203,7 +203,7 @@ namespace  DotNet
                             {
                                 // A store-scoped sequence needs a store in order to be set; fin is
                                 // set before throwing although the throw leaves the loop anyway.
-                                if (pLocalAsignar.ToUpperInvariant().Equals("S") && string.IsNullOrEmpty(pLocal))
+                                if (porLocal.ToUpperInvariant().Equals("S") && string.IsNullOrEmpty(pLocal))
                                 {
                                     //Es una Condicion de numerador por local y no vino ningún local para setear.
                                     fin = true;
@@ -227,7 +227,7 @@ namespace  DotNet
                             }
                             else if (tipo_numeracion == 3) //Numeracion por primer número disponible (semiautomatica)
                             {
-                                if (pLocalAsignar.ToUpperInvariant().Equals("S") && string.IsNullOrEmpty(pLocal))
+                                if (porLocal.ToUpperInvariant().Equals("S") && string.IsNullOrEmpty(pLocal))
                                 {
                                     //Es una Condicion de numerador por local y no vino ningún local para setear.
                                     fin = true;
