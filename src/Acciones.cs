@@ -81,9 +81,9 @@ namespace DotNet
                 _cmd.CommandText = _sql;
                 _cmd.Parameters.Clear();
                 _cmd.Parameters.AddWithValue("@transaccion", _TRANS);
-                _cmd.Parameters.AddWithValue("@nombre", (object)_item.Nombre ?? string.Empty);
-                _cmd.Parameters.AddWithValue("@tipo", (object)_item.Tipo ?? string.Empty);
-                _cmd.Parameters.AddWithValue("@valor", (object)_item.Valor ?? string.Empty);
+                _cmd.Parameters.AddWithValue("@nombre", _item.Nombre ?? string.Empty);
+                _cmd.Parameters.AddWithValue("@tipo", _item.Tipo ?? string.Empty);
+                _cmd.Parameters.AddWithValue("@valor", _item.Valor ?? string.Empty);
 
                 _cmd.ExecuteNonQuery();
 
@@ -97,7 +97,7 @@ namespace DotNet
             OdbcParameter p1 = new OdbcParameter("@fecha", DateTime.Now.Date);
             p1.DbType = DbType.Date;
             _cmd.Parameters.Add(p1);
-            _cmd.Parameters.AddWithValue("@rutina", (object)pNombreAccion ?? string.Empty);
+            _cmd.Parameters.AddWithValue("@rutina", pNombreAccion ?? string.Empty);
             _cmd.Parameters.AddWithValue("@transaccion", _TRANS);
             _cmd.CommandText = _sql;
             _cmd.ExecuteNonQuery();
@@ -136,7 +136,7 @@ namespace DotNet
             {
 
                 using OdbcCommand _cmd = new OdbcCommand("SELECT * FROM " + _PARS + " WHERE transaccion=?", pConnectionClass.OdbcConn);
-                _cmd.Parameters.AddWithValue("@transaccion", (object)pNumeroTransaccion ?? string.Empty);
+                _cmd.Parameters.AddWithValue("@transaccion", pNumeroTransaccion ?? string.Empty);
                 using OdbcDataReader _data = _cmd.ExecuteReader();
                 while (_data.Read())
                 {
@@ -175,7 +175,7 @@ namespace DotNet
             string _sqlERRS = "accierr";
 
             using OdbcCommand _cmdErr = new OdbcCommand("SELECT * FROM " + _sqlERRS + " WHERE transaccion=?", pConnectionClass.OdbcConn);
-            _cmdErr.Parameters.AddWithValue("@transaccion", (object)pNumeroTransaccion ?? string.Empty);
+            _cmdErr.Parameters.AddWithValue("@transaccion", pNumeroTransaccion ?? string.Empty);
             using OdbcDataReader _dataErr = _cmdErr.ExecuteReader();
             string _ret = string.Empty;
             if (_dataErr.Read())

@@ -117,7 +117,7 @@ namespace ConnectionUtils
         private static OdbcCommand Comando(OdbcConnection pConexion, string pSql, params object[] pValores)
         {
             OdbcCommand wCmd = new OdbcCommand(pSql, pConexion);
-            foreach (object wValor in pValores) wCmd.Parameters.AddWithValue("?", (object)wValor ?? DBNull.Value);
+            foreach (object wValor in pValores) wCmd.Parameters.AddWithValue("?", wValor ?? DBNull.Value);
             return wCmd;
         }
 
