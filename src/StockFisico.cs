@@ -41,14 +41,14 @@ namespace DotNet
             dalStock = new DALStock(pConnectionClass.TipoBaseDatos);
 
             double factorConversionUnidad = 1;
-            // Only the text after the first ':' of pContabilidad is used as the price list key.
+            // The text after the first ':' of pContabilidad names the unit to convert to.
             // Without ':' the factor stays 1 and balances keep the stock unit. pContabilidad must
             // not be null, because Contains would throw.
             if (pContabilidad.Contains(':'))
             {
                 ListaDePrecio listaDePrecio = new ListaDePrecio(pConnectionClass.TipoBaseDatos);
-                string txtMonedaLP = pContabilidad.Split(':')[1];
-                factorConversionUnidad = listaDePrecio.GetFactorConversionUnidad(pArticulo, txtMonedaLP, pConnectionClass, pDatosLlamada);
+                string unidadMedida = pContabilidad.Split(':')[1];
+                factorConversionUnidad = listaDePrecio.GetFactorConversionUnidad(pArticulo, unidadMedida, pConnectionClass, pDatosLlamada);
             }
             Tuple<string, bool> dalErrores = new Tuple<string, bool>("ESTASTK", true);
 
@@ -181,8 +181,8 @@ namespace DotNet
                     if (pContabilidad.Contains(':'))
                     {
                         ListaDePrecio listaDePrecio = new ListaDePrecio(pConnectionClass.TipoBaseDatos);
-                        string txtMonedaLP = pContabilidad.Split(':')[1];
-                        factorConversionUnidad = listaDePrecio.GetFactorConversionUnidad(stock.Value.Articulo, txtMonedaLP, pConnectionClass, pDatosLlamada);
+                        string unidadMedida = pContabilidad.Split(':')[1];
+                        factorConversionUnidad = listaDePrecio.GetFactorConversionUnidad(stock.Value.Articulo, unidadMedida, pConnectionClass, pDatosLlamada);
                     }
                     StockFisicoSaldoArticulos stockFisicoSaldoArticulos = new StockFisicoSaldoArticulos();
                     stockFisicoSaldoArticulos.Articulo = stock.Value.Articulo;
@@ -251,8 +251,8 @@ namespace DotNet
             if (pContabilidad.Contains(':'))
             {
                 ListaDePrecio listaDePrecio= new ListaDePrecio(pConnectionClass.TipoBaseDatos);
-                string txtMonedaLP = pContabilidad.Split(':')[1];
-                factorConversionUnidad = listaDePrecio.GetFactorConversionUnidad(pArticulo, txtMonedaLP, pConnectionClass, pDatosLlamada);
+                string unidadMedida = pContabilidad.Split(':')[1];
+                factorConversionUnidad = listaDePrecio.GetFactorConversionUnidad(pArticulo, unidadMedida, pConnectionClass, pDatosLlamada);
             }
             return sFF / factorConversionUnidad;
         }
@@ -335,8 +335,8 @@ namespace DotNet
             if (pContabilidad.Contains(':'))
             {
                 ListaDePrecio listaDePrecio = new ListaDePrecio(pConnectionClass.TipoBaseDatos);
-                string txtMonedaLP = pContabilidad.Split(':')[1];
-                factorConversionUnidad = listaDePrecio.GetFactorConversionUnidad(pArticulo, txtMonedaLP, pConnectionClass, pDatosLlamada);
+                string unidadMedida = pContabilidad.Split(':')[1];
+                factorConversionUnidad = listaDePrecio.GetFactorConversionUnidad(pArticulo, unidadMedida, pConnectionClass, pDatosLlamada);
             }
             return sFF / factorConversionUnidad;
         }
@@ -384,8 +384,8 @@ namespace DotNet
             if (pContabilidad.Contains(':'))
             {
                 ListaDePrecio listaDePrecio = new ListaDePrecio(pConnectionClass.TipoBaseDatos);
-                string txtMonedaLP = pContabilidad.Split(':')[1];
-                factorConversionUnidad = listaDePrecio.GetFactorConversionUnidad(pArticulo, txtMonedaLP, pConnectionClass, pDatosLlamada);
+                string unidadMedida = pContabilidad.Split(':')[1];
+                factorConversionUnidad = listaDePrecio.GetFactorConversionUnidad(pArticulo, unidadMedida, pConnectionClass, pDatosLlamada);
             }
 
             return sFF / factorConversionUnidad;

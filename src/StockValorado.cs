@@ -60,7 +60,7 @@ namespace  DotNet
                     dummySaldoStockFisicoAlDia.Estado = true;
 				dummySaldoStockFisicoAlDia.Saldo = true;
 
-                Tuple<string, bool> columnaFechaStock = new Tuple<string, bool>("ESTASTK", true);
+                Tuple<string, bool> dalErrores = new Tuple<string, bool>("ESTASTK", true);
 
                 if (pAl_dia)
                 {
@@ -68,7 +68,7 @@ namespace  DotNet
                     // month. Example: fechaHasta 2024-03-15 reads months through 2024-02-29, leap
                     // day included via DaysInMonth.
                     resultado = this.dalStock.GetSaldoStockValoradoMes(pEstado, pArticulo, pDeposito, pContabilidad.Substring(0, 2),
-                                                                                        new DateTime(fechaHasta.AddMonths(-1).Year, fechaHasta.AddMonths(-1).Month, DateTime.DaysInMonth(fechaHasta.AddMonths(-1).Year, fechaHasta.AddMonths(-1).Month)), pConnectionClass, pDatosLlamada,ref columnaFechaStock);
+                                                                                        new DateTime(fechaHasta.AddMonths(-1).Year, fechaHasta.AddMonths(-1).Month, DateTime.DaysInMonth(fechaHasta.AddMonths(-1).Year, fechaHasta.AddMonths(-1).Month)), pConnectionClass, pDatosLlamada,ref dalErrores);
 
                     // The current month is added from day-level movements, from the 1st to
                     // fechaHasta, so the two parts meet without overlap or gap.
@@ -78,7 +78,7 @@ namespace  DotNet
                 {
                     // The valued mode reads only the monthly table with fechaHasta itself, so
                     // movements within the month are not added separately.
-                    resultado = this.dalStock.GetSaldoStockValoradoMes(pEstado, pArticulo, pDeposito, pContabilidad.Substring(0, 2), fechaHasta, pConnectionClass, pDatosLlamada,ref columnaFechaStock);
+                    resultado = this.dalStock.GetSaldoStockValoradoMes(pEstado, pArticulo, pDeposito, pContabilidad.Substring(0, 2), fechaHasta, pConnectionClass, pDatosLlamada,ref dalErrores);
                 }
 
                 double factorUnidadMedidaParametrizada = 1;
@@ -168,7 +168,7 @@ namespace  DotNet
                     dummySaldoStockFisicoAlDia.Estado = true;
                 dummySaldoStockFisicoAlDia.Saldo = true;
 
-                Tuple<string, bool> columnaFechaStock = new Tuple<string, bool>("ESTASTK", true);
+                Tuple<string, bool> dalErrores = new Tuple<string, bool>("ESTASTK", true);
 
                 if (pAl_dia)
                 {
@@ -182,7 +182,7 @@ namespace  DotNet
                         // its last day as in GetSaldoFinalStockValorado. Example: end 2024-03-15
                         // gives 2024-02-01.
                         resultado = this.dalStock.GetStockValoradoMes_TipoSaldo(pTipoSaldo, pEstado, pArticulo, pDeposito, pContabilidad.Substring(0, 2), mesSiguienteDesde,
-                                                                                            new DateTime(fechaHasta.AddMonths(-1).Year, fechaHasta.AddMonths(-1).Month, 1), pConnectionClass, pDatosLlamada, ref columnaFechaStock);
+                                                                                            new DateTime(fechaHasta.AddMonths(-1).Year, fechaHasta.AddMonths(-1).Month, 1), pConnectionClass, pDatosLlamada, ref dalErrores);
 
                         resultado += Convert.ToDouble(this.dalStock.GetSaldoStockAlDia(pTipoSaldo, false, pContabilidad.Substring(0, 2), pEstado, pArticulo, pDeposito, "", pFechaDesde.Value, mesSiguienteDesde.AddDays(-1), dummySaldoStockFisicoAlDia, pConnectionClass, pDatosLlamada).Saldo);
 
@@ -196,7 +196,7 @@ namespace  DotNet
                 else
                 {
                     // The valued mode passes the whole start-to-end range to the monthly query.
-                    resultado = this.dalStock.GetStockValoradoMes_TipoSaldo(pTipoSaldo, pEstado, pArticulo, pDeposito, pContabilidad.Substring(0, 2), pFechaDesde.Value, fechaHasta, pConnectionClass, pDatosLlamada, ref columnaFechaStock);
+                    resultado = this.dalStock.GetStockValoradoMes_TipoSaldo(pTipoSaldo, pEstado, pArticulo, pDeposito, pContabilidad.Substring(0, 2), pFechaDesde.Value, fechaHasta, pConnectionClass, pDatosLlamada, ref dalErrores);
                 }
 
                 double factorUnidadMedidaParametrizada = 1;
