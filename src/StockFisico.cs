@@ -669,8 +669,7 @@ namespace DotNet
         public DateTime PSIGFUltStockFisMov(string pEstado, string pDeposito, ConnectionClass pConnectionClass)
         {
             dalStock = new DALStock(pConnectionClass.TipoBaseDatos);
-            DateTime retorno = dalStock.PSIGFUltStockFisMov(pEstado, pDeposito, pConnectionClass.OdbcConn);
-            return retorno;
+            return dalStock.PSIGFUltStockFisMov(pEstado, pDeposito, pConnectionClass.OdbcConn);
         }
 
         /// <summary>
@@ -679,8 +678,7 @@ namespace DotNet
         public DateTime PSIGFUltStockFisMes(string pEstado, string pDeposito, ConnectionClass pConnectionClass)
         {
             dalStock = new DALStock(pConnectionClass.TipoBaseDatos);
-            DateTime retorno = dalStock.PSIGFUltStockFisMes(pEstado, pDeposito, pConnectionClass.OdbcConn);
-            return retorno;
+            return dalStock.PSIGFUltStockFisMes(pEstado, pDeposito, pConnectionClass.OdbcConn);
         }
 
         /// <summary>
