@@ -174,7 +174,7 @@ namespace DotNet
                     // A null value in a typed column sorts before any value.
                     res = Nullable.Compare(fila1.Datos.Find(d => d.idColumna == idColumna).ValorDateTime, fila2.Datos.Find(d => d.idColumna == idColumna).ValorDateTime);
                     break;
-                case "Int":
+                case "Int32":
                     res = Nullable.Compare(fila1.Datos.Find(d => d.idColumna == idColumna).ValorInt, fila2.Datos.Find(d => d.idColumna == idColumna).ValorInt);
                     break;
                 case "Double":

@@ -71,3 +71,6 @@ INSERT INTO facturas_linea (fecha, tipodoc, numero, posicion, codlinea, articulo
 INSERT INTO param_monitor (codmoni, descmoni, fechadesde, fechahasta, ordenc1, ascdes1) VALUES ('N12', 'Por grabada a fin de anio', 20241201, 20250131, 76, 'A');
 INSERT INTO param_monitor_docsele (codmoni, tipodoc) VALUES ('N12', 'NC');
 INSERT INTO param_monitor_items (codmoni, item, posicion) VALUES ('N12', 1, 1), ('N12', 2, 2), ('N12', 3, 3);
+-- N13 shows May's documents by number, then by write date without showing it.
+INSERT INTO param_monitor (codmoni, descmoni, fechadesde, fechahasta, ordenc1, ordenc2) VALUES ('N13', 'Por numero y grabada', 20240430, 20240601, 3, 76);
+INSERT INTO param_monitor_items (codmoni, item, posicion) VALUES ('N13', 1, 1), ('N13', 2, 2), ('N13', 3, 3);

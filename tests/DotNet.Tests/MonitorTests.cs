@@ -18,7 +18,7 @@ namespace DotNet.Tests
     /// client's column titled "Cliente"; M2 shows the total to pay of the FC; M3 shows March's FC
     /// by total descending without showing it; M4 shows every document with a routine column.
     /// Monitor.sql adds five May documents, two July ones, three at year end and the monitors
-    /// N0 to N12.
+    /// N0 to N13.
     /// </summary>
     public class MonitorTests : IClassFixture<BaseDatos>
     {
@@ -180,9 +180,10 @@ namespace DotNet.Tests
         }
 
         [Fact]
-        public void SortsBySellerAndClientNameOrByWriteDateWithoutShowingThem()
+        public void SortsBySellerAndClientNameOrByNumberAndWriteDateWithoutShowingThem()
         {
-            foreach ((string wCodMoni, double[] wNumeros) in new[] { ("N4", new[] { 13.0, 10.0, 9.0, 11.0 }), ("N7", new[] { 13.0, 11.0, 10.0, 9.0 }) })
+            foreach ((string wCodMoni, double[] wNumeros) in new[] { ("N4", new[] { 13.0, 10.0, 9.0, 11.0 }), ("N7", new[] { 13.0, 11.0, 10.0, 9.0 }),
+                ("N13", new[] { 9.0, 10.0, 11.0, 12.0, 13.0 }) })
             {
                 MonitorContract wMonitor = this.Mostrar(wCodMoni);
 
